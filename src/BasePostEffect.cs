@@ -1,0 +1,6 @@
+public class BasePostEffect
+{
+	public string systemName;
+
+	public float chance;
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class Cheating : MonoBehaviour {
+    public UILabel cheatline;
+    private int tutnumber;
+    public void onSubmitClick()
+    {
+        if (cheatline.text == "bullets")
+            MapGUI.AdSupport(5000f);
+        if (cheatline.text.Contains("tut"))
+        {
+            tutnumber = System.Convert.ToInt32(cheatline.text.Replace("tut ", string.Empty));
+            GlobalTutorial.tutorialcount = tutnumber;
+        }
+
+    }
+    void Update()
+    {
+        
+    }
+}

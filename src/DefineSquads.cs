@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DefineSquads : MonoBehaviour 
+{
+	public UISprite MainSprite;
+	public static string spritename=string.Empty;
+
+	public void Define()
+	{
+		spritename = MainSprite.spriteName;
+	}
+}

@@ -1,0 +1,5 @@
+public class OtherBonusPair
+{
+    public OtherBonusType Bonus;
+    public float Value;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class RateWindowMain : MonoBehaviour
+{
+	void Start ()
+	{
+	}
+	
+	void Update () {
+	
+	}
+}

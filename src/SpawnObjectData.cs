@@ -1,0 +1,8 @@
+public class SpawnObjectData
+{
+    public SpawnObjectData()
+    { }
+
+    public string SpawnObject { get; set; }
+    public int Level { get; set; }
+}
