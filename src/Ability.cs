@@ -364,6 +364,19 @@ public class Ability
         }
     }
 
+    /// <summary>
+    /// Runs the ability of the unit when its usage type comes up, then reports that it is done.
+    /// </summary>
+    public IEnumerator ExecuteContinue(UnitCombatController unit, Action onComplete)
+    {
+        UnitCombatController target = this is AuraAbility ? unit : SelectUnitsForExecute().FirstOrDefault();
+        if (target != null)
+        {
+            yield return unit.View.StartCoroutine(Execute(target));
+        }
+        onComplete();
+    }
+
     private bool NeedMeeleTeleportation(EchelonPosition sourcePosition, EchelonPosition targetPosition)
     {
         return Vector3.Distance(sourcePosition.transform.position, targetPosition.transform.position) > 3f;

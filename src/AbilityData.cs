@@ -124,7 +124,8 @@ public class AbilityData : ParameterContainer
         /// <summary>
         /// Это юнит, не учитывается и не применяется. Только для для MovementAbilityData
         /// </summary>
-        Movement
+        Movement,
+        Bullet = Manual
     }
 
     public enum TargetType
@@ -145,7 +146,8 @@ public class AbilityData : ParameterContainer
     public enum SoundTime
     {
         Use,
-        OnHit        
+        OnHit,
+        OnStart = Use
     }
 
     public enum VisualType

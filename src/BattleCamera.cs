@@ -117,13 +117,13 @@ public class BattleCamera : MonoBehaviour {
 	}
 	CameraActionMode NeedActionCamera (UnitView attacker, UnitView target, AbilityInfo abilityInfo) {
 		float chance = RuntimeVariables.RandomDecimal(0.0f, 1.0f);
-		if (_settings == null || chance > _frequency || abilityInfo.OriginalData.Type != BaseData.DataType.AbilityData || Mathf.Abs(attacker.UnitController.Echelon - target.UnitController.Echelon) < 1) {
+		if (_settings == null || chance > _frequency || abilityInfo.OriginalData.Type != AbilityData.UsageType.Manual || Mathf.Abs(attacker.UnitController.Echelon - target.UnitController.Echelon) < 1) {
 			return CameraActionMode.None;
 		}
 		if (abilityInfo.OriginalData.Target == AbilityData.TargetType.Self) {
 			return CameraActionMode.None;
 		}
-		if (abilityInfo.PrimaryEffect.Spreading != AbilityEffect.SpreadingType.Single) {
+		if (abilityInfo.PrimaryEffect.Spreading != SpreadingType.Point) {
 			return CameraActionMode.None;
 		}
 		// If has "meele" effect => show meele camera
@@ -191,7 +191,7 @@ public class BattleCamera : MonoBehaviour {
 			case CameraActionMode.Melee:			// Melee melee melee melee
 				Vector3 deltaV = (target.DamageRecieverTransform.position - attacker.DamageRecieverTransform.position) / 2;
 				lookAtTarget = deltaV + attacker.DamageRecieverTransform.position;
-				if (attacker.UnitController.Side == AbilityTarget.Friendlies) {
+				if (attacker.UnitController.Side == UnitBattleSide.Attacker) {
 					cameraPos = lookAtTarget + attacker.transform.forward * _meleeOffsets.z +
 						attacker.transform.right * _meleeOffsets.x + attacker.transform.up * _meleeOffsets.y;
 				} else {

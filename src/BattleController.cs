@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BattleCore.Interface.Menu;
 using Core;
 using System.Globalization;
 using UnityEngine;
@@ -259,7 +258,7 @@ public class BattleController : MonoBehaviour
                     battleEnded = true;
                     break;
                 }
-                while (unit.Data.ActionPoints - apUsed > 0 && unit.Data.IsAlive && _unitOrder[currentUnit].OrderInitiative > 0 && !battleEnded)
+                while (unit.Data.ActionPoints - apUsed > 0 && unit.Data.IsAlive && _unitOrder[currentUnit].OrderInitiative > 0 && !CheckBattleResolve())
                 {
                     if (apUsed > 0)
                     {
@@ -1530,8 +1529,8 @@ public class BattleController : MonoBehaviour
                 if (CanCover(ActiveUnit))
                 {
                     Persistant.Sounds.PlayUnitMovesToCover(ActiveUnit);
+                    ActiveCommand = PlayerCommands.GetInCover;
                 }
-                ActiveCommand = PlayerCommands.GetInCover;
                 break;
             case PlayerCommands.Whait:
                 ActiveCommand = PlayerCommands.Whait;

@@ -199,6 +199,11 @@ public class BattleData
         _stationData = GenetateStationData(stationModel);
     }
 
+    public BattleData(List<UnitXMLData> attackers, List<UnitXMLData> defenders, bool atackerIsHuman, bool defenderIsHuman)
+        : this(attackers, defenders, atackerIsHuman, defenderIsHuman, SquadAiName.Basic, SquadAiName.Basic, null)
+    {
+    }
+
     public BattleData()
     {
     }

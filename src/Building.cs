@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CytaFenUtil;
 using UnityEngine;
 
 public class Building

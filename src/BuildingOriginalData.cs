@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Metro2033.Parser;
 
 /// <summary>
 /// Описывает требования для того, чтобы агент нанимателя мог создать

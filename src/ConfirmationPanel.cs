@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BattleCore;
 using UnityEngine;
 
 public class ConfirmationPanel : MonoBehaviour
@@ -211,7 +210,7 @@ public class ConfirmationPanel : MonoBehaviour
 
     public void OnOutOfPanelClick(GameObject clickedObject)
     {
-        if (BattleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Spawn || BattleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Self)
+        if (_battleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Spawn || _battleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Self)
         {
             StartCoroutine(HideAllConfirmations());
             _battleController.ReselectUnits();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Metro2033.Parser;
 using UnityEngine;
 
 public static class FirstSaveGenerator

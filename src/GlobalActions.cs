@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Metro2033.Parser;
 
 using UnityEngine;
 
@@ -552,7 +553,7 @@ public class CloseSpawnAction : GlobalAction
             return;
         }
 
-        spawns = spawns.Where(x => _mapPoints.Any(y => y == x.Place)).ToList();
+        spawns = spawns.Where(x => _mapPoints.Any(y => y.SysName == x.Place)).ToList();
 
         if (spawns.Count < 1)
         {

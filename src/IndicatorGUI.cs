@@ -124,7 +124,7 @@ public class IndicatorGUI : MonoBehaviour {
 		if( MapCore.Map.BattleManager.ConflictSituation(squad, mapPoint)) {
 			return MapAction.Attack;
 		}
-		if(station != null && station.Owner.GetRelation(MapCore.Map.HumanPlayer.Faction) < 60 && station.Owner.Faction != Faction.Neutral && station.Owner.GetRelation(MapCore.Map.HumanPlayer.Faction) > 0) {
+		if(station != null && (int)station.Owner.GetRelation(MapCore.Map.HumanPlayer.Faction) < 60 && station.Owner.Faction != Faction.Neutral && (int)station.Owner.GetRelation(MapCore.Map.HumanPlayer.Faction) > 0) {
 			return MapAction.Diplomacy; 
 		}
 		return MapAction.Move;

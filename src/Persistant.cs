@@ -46,7 +46,7 @@ public static class Persistant
     {
         if(level.Contains("map") || level.Contains("battle"))
         {
-            if(GlobalSettings.UILayout == UILayoutMode.OldWay)
+            if(GlobalSettings.LayoutMode == UILayoutMode.OldWay)
                 level = "universal_" + level;
             else
                 level = "universal_" + level;

@@ -715,7 +715,7 @@ public class Squad
         {
             foreach (var bonus in bonuses)
             {
-                unit.AddBonusAbility(bonus);
+                unit.AddBonusAbility(bonus, true);
             }
         }
     }

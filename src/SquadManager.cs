@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AssemblyCSharp;
 using UnityEngine;
 
 public class SquadManager
@@ -167,7 +166,7 @@ public class SquadManager
         return squad;
     }
 
-    public Squad GenerateNewSquad(Player player, MapPoint mapPoint, SquadType squadType, Squad motherSquad, SquadBehaviourSuggestion.SquadBehaviourDefinition behaviour = null)
+    public Squad GenerateNewSquad(Player player, MapPoint mapPoint, SquadType squadType, Squad motherSquad = null, SquadBehaviourSuggestion.SquadBehaviourDefinition behaviour = null)
     {
         if (motherSquad != null && motherSquad.SquadType == SquadType.Garissoned)
         {

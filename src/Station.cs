@@ -469,7 +469,7 @@ public class Station
             List<AbilityData> abilities = building.GetAbilityForUnit(unitData);
             foreach (AbilityData abilityData in abilities)
             {
-                unitData.AddBonusAbility(abilityData);
+                unitData.AddBonusAbility(abilityData, false);
             }
         }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Metro2033.Gui;
 
 
 public class UIDonateWindow : BaseInterface

@@ -1,11 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Talnelio.Core.util;
-using Talnelio.Metro2033.Utils.Backend;
-using GameCore;
-using MapCore;
-using Metro2033.Utils.Backend;
-using SimpleUi;
 using UnityEngine;
 
 public class UnibillPurchaseManagerInstance : PurchaseManagerInstance

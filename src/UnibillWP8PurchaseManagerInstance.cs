@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Talnelio.Core.util;
-using Talnelio.Metro2033.Utils.Backend;
-using GameCore;
-using MapCore;
 using UnityEngine;
 
 public class UnibillWP8PurchaseManagerInstance : UnibillPurchaseManagerInstance
@@ -42,8 +38,8 @@ public class UnibillWP8PurchaseManagerInstance : UnibillPurchaseManagerInstance
                     string eventName = CombineFailName(product);
                     AnalyticsLogger.LogEvent(eventName, new Dictionary<string, string>()
                 {
-                    {"quest", QuestManager.ExtractActiveQuestName()},
-                    {"turn", Map.TurnNumber.ToString()}
+                    {"quest", MapCore.QuestManager.ExtractActiveQuestName()},
+                    {"turn", MapCore.Map.TurnNumber.ToString()}
                 }
                );
                 if (callback != null)
@@ -62,8 +58,8 @@ public class UnibillWP8PurchaseManagerInstance : UnibillPurchaseManagerInstance
                     string eventName = CombineRefundName(product);
                     AnalyticsLogger.LogEvent(eventName, new Dictionary<string, string>()
                 {
-                    {"quest", QuestManager.ExtractActiveQuestName()},
-                    {"turn", Map.TurnNumber.ToString()}
+                    {"quest", MapCore.QuestManager.ExtractActiveQuestName()},
+                    {"turn", MapCore.Map.TurnNumber.ToString()}
                 }
                );
                 
@@ -84,8 +80,8 @@ public class UnibillWP8PurchaseManagerInstance : UnibillPurchaseManagerInstance
                     string eventName = CombineCanceledName(product);
                     AnalyticsLogger.LogEvent(eventName, new Dictionary<string, string>()
                 {
-                    {"quest", QuestManager.ExtractActiveQuestName()},
-                    {"turn", Map.TurnNumber.ToString()}
+                    {"quest", MapCore.QuestManager.ExtractActiveQuestName()},
+                    {"turn", MapCore.Map.TurnNumber.ToString()}
                 }
                );
                 
@@ -107,8 +103,8 @@ public class UnibillWP8PurchaseManagerInstance : UnibillPurchaseManagerInstance
                 string eventName = CombineSuccessName(product);
                 AnalyticsLogger.LogEvent(eventName, new Dictionary<string, string>()
                 {
-                    {"quest", QuestManager.ExtractActiveQuestName()},
-                    {"turn", Map.TurnNumber.ToString()}
+                    {"quest", MapCore.QuestManager.ExtractActiveQuestName()},
+                    {"turn", MapCore.Map.TurnNumber.ToString()}
                 }
                 );
 

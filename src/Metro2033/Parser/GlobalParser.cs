@@ -341,7 +341,7 @@ namespace Metro2033.Parser
                 };
             }
 
-            if (source.StartsWith("[") && source.EndsWith("]"))
+            if (IsBracketed(source))
             {
                 source = source.Substring(1, source.Length - 2);
             }
@@ -363,7 +363,7 @@ namespace Metro2033.Parser
                 return condition;
             }
 
-            if (source.StartsWith("[") && source.EndsWith("]"))
+            if (IsBracketed(source))
             {
                 source = source.Substring(1, source.Length - 2);
             }
@@ -428,7 +428,7 @@ namespace Metro2033.Parser
                 };
             }
 
-            if (source.StartsWith("[") && source.EndsWith("]"))
+            if (IsBracketed(source))
             {
                 source = source.Substring(1, source.Length - 2);
             }
@@ -855,6 +855,26 @@ namespace Metro2033.Parser
             var remains = Cut(prefix, source);
             var value = remains.Substring(1, remains.Length - 2);
             return value;
+        }
+
+        private static bool IsBracketed(string source)
+        {
+            if (!source.StartsWith("[") || !source.EndsWith("]"))
+            {
+                return false;
+            }
+
+            for (int i = 1, depth = 1; i < source.Length - 1; i++)
+            {
+                depth += source[i] == '[' ? 1 : source[i] == ']' ? -1 : 0;
+
+                if (depth == 0)
+                {
+                    return false;
+                }
+            }
+
+            return true;
         }
 
         public static string Cut(string prefix, string source)

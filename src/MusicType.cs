@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum MusicType
+{
+    Menu,
+    Battle
+}
+
+public class MusicBinding
+{
+    public MusicType Type;
+    public List<AudioClip> Clips = new List<AudioClip>();
+}

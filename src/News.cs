@@ -1,0 +1,6 @@
+public class News
+{
+    public string SystemName;
+    public string TitleKey;
+    public string TextKey;
+}

@@ -1,0 +1,18 @@
+public enum SettleStatus
+{
+    NotSettlable,
+    Settlable
+}
+
+public static class StationSettleStatus
+{
+    public const SettleStatus NonSettlable = SettleStatus.NotSettlable;
+}
+
+public enum StationCommands
+{
+    None,
+    Enter,
+    Settle,
+    Bunker
+}

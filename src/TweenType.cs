@@ -1,0 +1,6 @@
+public enum TweenType
+{
+    LocalPos,
+    Alpha,
+    Scale
+}

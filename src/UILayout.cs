@@ -1,0 +1,12 @@
+public enum UILayout
+{
+    Phone,
+    TABLET,
+    IPADPRO
+}
+
+public enum UILayoutMode
+{
+    Universal,
+    OldWay
+}

@@ -1,0 +1,12 @@
+public enum UnitSounds
+{
+    None,
+    Selected,
+    Move,
+    Cover,
+    Ability1,
+    Hit,
+    Miss,
+    Kill,
+    Cookies
+}

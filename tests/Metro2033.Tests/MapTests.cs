@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MapTests : GameTest
+{
+    private Map NewCampaign()
+    {
+        Boot();
+        Run("MenuLoader NewGame");
+        return MapCore.Map;
+    }
+
+    private static MapPoint Point(string name)
+    {
+        return MapCore.Map.MapPoints.First(x => x.SysName == name);
+    }
+
+    private static Squad NewSquad(string at, Faction faction, string preset)
+    {
+        return MapCore.Map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads[preset], faction, null, Point(at));
+    }
+
+    [Fact]
+    public void NewCampaignBuildsTheMapFromTheFirstSave()
+    {
+        var map = NewCampaign();
+
+        Assert.Same(map.HumanPlayer, map.CurrentPlayer);
+        Assert.Equal(Faction.Hanse, map.HumanPlayer.Faction);
+        Assert.Equal(new[] { "kurskaya", "taganskaya" }, map.HumanPlayer.Stations.Select(x => x.Position.SysName));
+        Assert.Equal(3, Point("kurskaya").GetStation().GetGarrison().Units.Count);
+        Assert.Equal(Relation.War, map.GetPlayer(Faction.Reich).GetRelation(Faction.Hanse));
+        Assert.NotNull(GameObject.Find("paveletskaya"));
+        Assert.Contains("500", Run("labels ResourseInfoFrame"));
+    }
+
+    [Fact]
+    public void SavedGamesLoadBackTheSameMapAndEmptySlotsDoNot()
+    {
+        NewCampaign();
+        NewSquad("kurskaya", Faction.Hanse, "hanse_patrol");
+        Run("MapGUI OnSquadClick Light");
+        Run("tap taganskaya");
+        Run("tap taganskaya");
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI SaveSlot1");
+        Point("kurskaya").GetStation().ConstructBuilding(GameCore.DataBase.Buildings["storage"]);
+        Run("MapMenuNGUI ExitToMainMenu");
+
+        Run("LoadMenuFromMain LoadSlot1");
+        var kurskaya = Point("kurskaya").GetStation();
+        Assert.Equal(new[] { "forpost_hanse", "farm", "barracks" }, kurskaya.Buildings.Select(x => x.Original.SysName));
+        Assert.Equal(1, kurskaya.FreeSlotCount);
+        Assert.Equal(500, MapCore.Map.HumanPlayer.Resources.Money);
+        Assert.Same(Point("taganskaya"), MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light).CurrentPoint);
+
+        Run("MapGUI EndTurn");
+        Run("MapGUI EndTurn");
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI ExitToMainMenu");
+        Run("LoadMenuFromMain LoadAutoSlot");
+        Assert.Equal(2, MapCore.Map.TurnNumber);
+        Assert.True(MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light).CanMove);
+
+        Assert.False(GameCore.CheckSaveExistance(3));
+        Assert.Throws<Exception>(() => GameCore.Load(3));
+    }
+
+    [Fact]
+    public void EndTurnPlaysTheAiAndStartsTheNextDay()
+    {
+        var map = NewCampaign();
+        var human = map.HumanPlayer;
+        var income = human.GetIncome();
+
+        Run("MapGUI EndTurn");
+
+        Assert.Equal(2, map.TurnNumber);
+        Assert.Same(human, map.CurrentPlayer);
+        Assert.Equal(income.Money, human.UpkeepLog.Income.Money);
+        Assert.Equal(income.Food, human.UpkeepLog.Income.Food);
+        Assert.Equal(2, human.UpkeepLog.StationUpkeepLogs.Count);
+        Assert.Equal(2, PersistXMLSerializer.Load<SaveData>(Constants.AutoSaveSlot).TurnNumber);
+    }
+
+    [Fact]
+    public void StationsBuildSwitchDemolishLearnAndSettle()
+    {
+        var map = NewCampaign();
+        var human = map.HumanPlayer;
+        var kurskaya = Point("kurskaya").GetStation();
+
+        var pavelets = Point("paveletskaya").GetStation();
+        NewSquad("paveletskaya", Faction.Hanse, "hanse_patrol");
+        human.Resources = new ResourcesContainer { Money = 10, Food = 100 };
+        Run("tap paveletskaya");
+        Run("StationFrameGui OnActionButtonClick");
+        Assert.Equal(Faction.Wild, pavelets.Owner.Faction);
+        human.Resources = new ResourcesContainer { Money = 100, Food = 100 };
+        Run("StationFrameGui OnActionButtonClick");
+        Assert.Same(human, pavelets.Owner);
+        Assert.Equal(50, human.Resources.Money);
+
+        human.Resources = new ResourcesContainer { Money = 500, Food = 100 };
+        var storage = kurskaya.ConstructBuilding(GameCore.DataBase.Buildings["storage"]);
+        Assert.Equal(470, human.Resources.Money);
+        Assert.False(storage.IsConstucted);
+        Run("MapGUI EndTurn");
+        Assert.True(storage.IsConstucted);
+
+        var barracks = kurskaya.Buildings.First(x => x.Original.SysName == "barracks");
+        kurskaya.SetProductionStatus(barracks, true);
+        Assert.False(barracks.IsActive);
+        Assert.DoesNotContain(kurskaya.GetUnitsForHire(), x => x.Unit.UnitOriginalData.SysName == "sniper");
+        kurskaya.SetProductionStatus(barracks, false);
+        Assert.True(barracks.IsActive);
+
+        kurskaya.LearnTechnology(GameCore.DataBase.Technologies["armor_plates"]);
+        Assert.True(kurskaya.HasTechnology(GameCore.DataBase.Technologies["armor_plates"]));
+
+        kurskaya.SellBuilding(storage);
+        Assert.DoesNotContain(storage, kurskaya.Buildings);
+    }
+
+    [Fact]
+    public void UnitsAreHiredByBuildingsAndRelationsAndFormSquads()
+    {
+        var map = NewCampaign();
+        var human = map.HumanPlayer;
+        var kurskaya = Point("kurskaya").GetStation();
+
+        var hire = kurskaya.GetUnitsForHire();
+        Assert.Contains(hire, x => x.Unit.UnitOriginalData.SysName == "fighter");
+        var sniper = hire.First(x => x.Unit.UnitOriginalData.SysName == "sniper");
+        Assert.True(human.GetRelation(sniper.HireInfo.RelationRequirement.Faction) >= sniper.HireInfo.RelationRequirement.FactionRelation);
+
+        var squad = map.SquadManager.GenerateNewSquad(human, kurskaya.Position, SquadType.Assault);
+        Assert.Equal(SquadName.Light, squad.SquadName);
+        kurskaya.HireUnit(sniper.Unit, squad);
+        Assert.Equal(500 - 60, human.Resources.Money);
+        Assert.Single(squad.Units);
+
+        while (!squad.IsFull)
+        {
+            squad.AddNewUnit(new UnitData(new UnitXMLData(GameCore.DataBase.Units["militia"])), 1);
+        }
+        Assert.Equal(new[] { 2, 4 }, squad.Units.GroupBy(x => x.XmlData.Echelon).OrderBy(x => x.Key).Select(x => x.Count()));
+
+        squad.RemoveUnit(squad.Units[0]);
+        Assert.Equal(5, squad.Units.Count);
+        Assert.True(squad.Alive);
+    }
+
+    [Fact]
+    public void SquadsMoveOverConnectionsAvoidingBlocksAndPlayerOnlyLinksForAi()
+    {
+        var map = NewCampaign();
+        var squad = NewSquad("kurskaya", Faction.Hanse, "hanse_patrol");
+
+        Run("MapGUI OnSquadClick Light");
+        Assert.Same(squad, map.SelectedSquad);
+        Run("tap taganskaya");
+        Run("tap taganskaya");
+        Assert.Same(Point("taganskaya"), squad.CurrentPoint);
+        Assert.False(squad.CanMove);
+
+        Assert.Single(map.PathFinder.FindWay(Point("taganskaya"), Point("paveletskaya")));
+        var rats = NewSquad("oktyabrskaya", Faction.Wild, "wild_rats");
+        Assert.Equal(new[] { "tunnel_ring", "paveletskaya" }, rats.FindWay(Point("taganskaya"), Point("paveletskaya")).Select(x => x.End.SysName));
+
+        MapCore.StationBlockManager.BlockStation("paveletskaya", "quest_block", StationBlockData.BlockType.MovementBlock);
+        Assert.False(squad.SetNewCommand(Point("paveletskaya")));
+        MapCore.StationBlockManager.UnBlockStation("paveletskaya", StationBlockData.BlockType.MovementBlock);
+        Assert.True(squad.SetNewCommand(Point("paveletskaya")));
+    }
+
+    [Fact]
+    public void SquadCapturesAHostileStationAfterAnAutoResolvedBattle()
+    {
+        var map = NewCampaign();
+        var squad = NewSquad("paveletskaya", Faction.Hanse, "hanse_patrol");
+        var station = Point("dobryninskaya").GetStation();
+        int units = squad.Units.Count;
+
+        Run("MapGUI OnSquadClick Light");
+        Run("tap dobryninskaya");
+        Run("tap dobryninskaya");
+        Run("BattleResolveWindowNGUI AutoResolve");
+        Run("BattleResultWindowNGUI OnButtonBackPush");
+
+        Assert.Same(Point("dobryninskaya"), squad.CurrentPoint);
+        Assert.Equal(units, squad.Units.Count);
+        Assert.True(squad.Units.All(x => x.XmlData.Exp > 0));
+        Assert.Equal(Faction.Wild, station.Owner.Faction);
+        Assert.Empty(map.GetPlayer(Faction.Reich).Stations);
+    }
+
+    [Fact]
+    public void SpawnsCreateSquadsByDelayAndPeriodUntilTheirChargesEnd()
+    {
+        var map = NewCampaign();
+        var spawns = MapCore.SpawnManager;
+        Func<int> gangs = () => map.GetPlayer(Faction.Bandit).Squads.Count(x => x.SquadType == SquadType.Assault);
+
+        var spawn = spawns.OpenSpawn("spawn_bandits", Faction.Bandit, Point("park_kultury"));
+        Assert.Equal(1, gangs());
+        spawns.Execute();
+        spawns.Execute();
+        Assert.Equal(1, gangs());
+        spawns.Execute();
+        Assert.Equal(2, gangs());
+        Assert.False(spawn.IsActive);
+        Assert.Empty(spawns.Spawns);
+
+        var squad = NewSquad("kurskaya", Faction.Hanse, "hanse_patrol");
+        MapCore.StationBlockManager.BlockStation("taganskaya", "quest_block", StationBlockData.BlockType.MovementBlock);
+        Assert.False(squad.SetNewCommand(Point("taganskaya")));
+    }
+
+    [Fact]
+    public void DiplomacyBuysRelationsThatEndHostility()
+    {
+        var map = NewCampaign();
+        var bandit = map.GetPlayer(Faction.Bandit);
+        NewSquad("taganskaya", Faction.Bandit, "bandit_gang");
+        var patrol = NewSquad("taganskaya", Faction.Hanse, "hanse_patrol");
+        Assert.Single(map.SquadManager.GetHostileSquads(patrol));
+
+        Run("MapGUI ShowFaction Bandit");
+        for (int i = 0; i < 11; i++)
+        {
+            Run("TabDiplomacy OnImproveClick");
+        }
+
+        Assert.Equal(0, map.HumanPlayer.Resources.Money);
+        Assert.Equal(40, bandit.GetRelationValue(Faction.Hanse));
+        Assert.Equal(FactionRelation.Neutral, map.HumanPlayer.GetRelation(Faction.Bandit));
+        Assert.Empty(map.SquadManager.GetHostileSquads(patrol));
+    }
+
+    [Fact]
+    public void RelationsAndResourcesStayInTheirRanges()
+    {
+        var map = NewCampaign();
+        var human = map.HumanPlayer;
+
+        human.SetRelations(Faction.Red, 59);
+        Assert.Equal(FactionRelation.Neutral, human.GetRelation(Faction.Red));
+        human.IncreaseRelation(Faction.Red, 500);
+        Assert.Equal(100, human.GetRelationValue(Faction.Red));
+        human.SetRelations(Faction.Red, -5);
+        Assert.Equal(FactionRelation.War, human.GetRelation(Faction.Red));
+        Assert.False(human.BuyRelation(Faction.Wild));
+
+        human.AddResourses(new ResourcesContainer { Food = 10000, Money = 200000 });
+        Assert.Equal(human.StorageCapacity, human.Resources.Food);
+        Assert.Equal(Constants.MaxResourceCount, human.Resources.Money);
+    }
+
+    [Fact]
+    public void AiSquadsFollowTheirOrdersBurnEnemyStationsAndHireWithFreshIndices()
+    {
+        var map = NewCampaign();
+        var reich = map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["garrison_reich"], Faction.Reich,
+            Metro2033.Parser.GlobalParser.ParseSquadBehaviour("Attack:park_kultury"), Point("dobryninskaya"));
+
+        Run("MapGUI EndTurn");
+
+        Assert.Same(Point("oktyabrskaya"), reich.CurrentPoint);
+        Assert.Equal(3, reich.Units.Count);
+        Assert.Equal(Faction.Wild, Point("oktyabrskaya").GetStation().Owner.Faction);
+        var indices = map.Squads.SelectMany(x => x.Units).Select(x => x.Index).ToList();
+        Assert.True(Point("dobryninskaya").GetStation().GetGarrison().Units.Count > 3);
+        Assert.Equal(indices.Count, indices.Distinct().Count());
+        Assert.DoesNotContain(-1, indices);
+    }
+}
