@@ -51,6 +51,9 @@ public class MapCore : MonoBehaviour
         _map.Load(saveData);
         SpawnManager.Load(saveData.SpawnDatas ?? new System.Collections.Generic.List<SpawnSaveData>());
         QuestManager.Load(saveData.QuestSaveData);
+        var tutorial = FindObjectOfType<TutorialManager>();
+        if (tutorial != null)
+            tutorial.Initialize(saveData.TutorialSaveData);
         _map.BeginGame();
     }
 
@@ -73,6 +76,9 @@ public class MapCore : MonoBehaviour
             StationBlockDatas = StationBlockManager.Save(),
             QuestSaveData = QuestManager.Save()
         };
+        var tutorial = FindObjectOfType<TutorialManager>();
+        if (tutorial != null)
+            data.TutorialSaveData = tutorial.Save();
         Map.SaveTo(data);
         return Copy(data);
     }

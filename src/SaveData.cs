@@ -28,6 +28,8 @@ public class SaveData
     public List<StationBlockData> StationBlockDatas;
     [XmlElement("Quests")]
     public QuestSaveData QuestSaveData;
+    [XmlElement("Tutorial")]
+    public TutorialSaveData TutorialSaveData;
 }
 
 [XmlType("IndexGeneratorData")]

@@ -41,7 +41,12 @@ public class Spawn
 
     public bool IsActive
     {
-        get { return _isInfinite || _charges > 0; }
+        get { return (_isInfinite || _charges > 0) && !IsClosed; }
+    }
+
+    private bool IsClosed
+    {
+        get { return _original.CloseCondition != null && _original.CloseCondition.Check(MapCore.QuestManager.DataContext); }
     }
 
     public void HandlePeriodAndDelay()
