@@ -87,7 +87,7 @@ public static class MapScreens
 		mapGui.SquadMenu = Scene0.Child<UISquadMenu>(hud, "SquadMenu");
 		for (int i = 0; i < 5; i++)
 		{
-			Fill(Scene0.Child<UISquadCell>(mapGui.SquadMenu.gameObject, "SquadCell" + i));
+			Fill(Scene0.Child<UITouchReciever>(mapGui.SquadMenu.gameObject, "SquadCell" + i).gameObject.AddComponent<UISquadCell>());
 		}
 		Fill(mapGui.SquadMenu);
 

@@ -38,6 +38,7 @@ public class MenuLoader : MonoBehaviour
 
     public void NewTutorial()
     {
+        GlobalTutorial.tutorialcount = 0;
         StartCampaign(1);
     }
 

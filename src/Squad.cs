@@ -220,7 +220,7 @@ public class Squad
             ? MapCore.Map.MapPoints.FirstOrDefault(x => x.Index == data.DestanationPoint)
             : _currentPoint;
 
-        if (OnMove)
+        if (_destanationPoint != null && _currentPoint != _destanationPoint)
         {
             Path = FindWay(_currentPoint, _destanationPoint);
         }
@@ -605,8 +605,6 @@ public class Squad
         var station = CurrentStation;
         if (station != null)
         {
-            station.StationChanged += OnStationChanged;
-
             OnStationChanged(station);
         }
     }

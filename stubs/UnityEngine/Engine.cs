@@ -279,6 +279,12 @@ namespace UnityEngine
 							if ((object)copy[i] != null && map.TryGetValue(copy[i], out var m)) copy[i] = m;
 						f.SetValue(c, copy);
 					}
+					else if (value is IList list && !(value is Array) && list.Cast<object>().Any(e => e is Object x && map.ContainsKey(x)))
+					{
+						var copy = (IList)Activator.CreateInstance(value.GetType());
+						foreach (var e in list) copy.Add(e is Object x && map.TryGetValue(x, out var m) ? m : e);
+						f.SetValue(c, copy);
+					}
 				}
 		}
 

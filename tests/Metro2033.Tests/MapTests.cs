@@ -177,6 +177,28 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void ASquadKeepsItsOrderThroughASaveAndNoBonusOfTheStationItLeft()
+    {
+        NewCampaign();
+        var squad = NewSquad("kurskaya", Faction.Hanse, "hanse_patrol");
+        Run("MapGUI OnSquadClick Light");
+        Run("tap bunker");
+        Run("tap bunker");
+        var health = squad.Units.Select(x => x.MaxHealth).ToList();
+        Point("kurskaya").GetStation().ConstructBuilding(GameCore.DataBase.Buildings["storage"]);
+        Assert.Equal(health, squad.Units.Select(x => x.MaxHealth));
+
+        Assert.True(squad.SetNewCommand(Point("taganskaya")));
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI SaveSlot1");
+        Run("MapMenuNGUI ExitToMainMenu");
+        Run("LoadMenuFromMain LoadSlot1");
+        Run("MapGUI EndTurn");
+        Run("MapGUI EndTurn");
+        Assert.Same(Point("kurskaya"), MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light).CurrentPoint);
+    }
+
+    [Fact]
     public void SquadCapturesAHostileStationAfterAnAutoResolvedBattle()
     {
         var map = NewCampaign();

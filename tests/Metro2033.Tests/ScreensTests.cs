@@ -31,7 +31,7 @@ public class ScreensTests : GameTest
 	[Fact]
 	public void J4_TutorialHintsAdvanceWithThePlayersStepsAndStopAtTheEndingTurn()
 	{
-		GlobalTutorial.tutorialcount = 0;
+		GlobalTutorial.tutorialcount = 5;
 		NewGame("MenuLoader NewTutorial");
 		Assert.Contains("tutorial-step-0", Run("labels GlobalTutorial"));
 
@@ -162,7 +162,8 @@ public class ScreensTests : GameTest
 		Assert.False(notebook.gameObject.activeSelf);
 
 		var second = manager.ShowInterface<DialogWindowNGUI>(false);
-		second.Initialize("b", "second", "ok");
+		second.Initialize("b", "second", "yes");
+		Assert.Contains(second.GetComponentsInChildren<UILabel>(), x => x.text == "yes");
 		var answers = new List<string>();
 		first.OnButtonClick += x => answers.Add("first");
 		second.OnButtonClick += x => answers.Add("second");
