@@ -20,14 +20,8 @@ public static class NGUITools
 	}
 }
 
-public class UIGrid : MonoBehaviour
+public abstract class UIWidgetContainer : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 	public bool hideInactive = true;
 
 	private void Start()
@@ -45,7 +39,19 @@ public class UIGrid : MonoBehaviour
 		return list;
 	}
 
-	public void Reposition()
+	public abstract void Reposition();
+}
+
+public class UIGrid : UIWidgetContainer
+{
+	public enum Arrangement { Horizontal, Vertical }
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public int maxPerLine;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
+	public override void Reposition()
 	{
 		int x = 0, y = 0;
 		foreach (Transform child in GetChildList())
@@ -63,31 +69,15 @@ public class UIGrid : MonoBehaviour
 	}
 }
 
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
 	public enum Direction { Down, Up }
 
 	public int columns;
 	public Direction direction = Direction.Down;
 	public Vector2 padding = Vector2.zero;
-	public bool hideInactive = true;
 
-	private void Start()
-	{
-		Reposition();
-	}
-
-	public List<Transform> GetChildList()
-	{
-		var list = new List<Transform>();
-		foreach (Transform child in transform)
-		{
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		}
-		return list;
-	}
-
-	public void Reposition()
+	public override void Reposition()
 	{
 		List<Transform> children = GetChildList();
 		int perRow = columns > 0 ? columns : Mathf.Max(1, children.Count);

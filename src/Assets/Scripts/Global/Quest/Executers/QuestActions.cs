@@ -33,7 +33,7 @@ namespace Assets.Scripts.Global.Quest.Executers
         }
     }
 
-    public class AddSign : GlobalAction
+    public abstract class SignAction : GlobalAction
     {
         private StationSuggestion _station;
         private string _sign;
@@ -50,30 +50,26 @@ namespace Assets.Scripts.Global.Quest.Executers
         {
             foreach (Station station in GlobalCP.PickStations(_station))
             {
-                MapCore.QuestManager.AddSign(station.Position.SysName, _sign);
+                ApplySign(station.Position.SysName, _sign);
             }
+        }
+
+        protected abstract void ApplySign(string station, string sign);
+    }
+
+    public class AddSign : SignAction
+    {
+        protected override void ApplySign(string station, string sign)
+        {
+            MapCore.QuestManager.AddSign(station, sign);
         }
     }
 
-    public class CloseSign : GlobalAction
+    public class CloseSign : SignAction
     {
-        private StationSuggestion _station;
-        private string _sign;
-
-        protected override void Init(string source)
+        protected override void ApplySign(string station, string sign)
         {
-            string[] arguments = source.Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
-
-            _station = GlobalParser.ParseSuggestionStation(arguments[0]);
-            _sign = arguments[1];
-        }
-
-        protected override void InternalExecute(LocalDataContext context)
-        {
-            foreach (Station station in GlobalCP.PickStations(_station))
-            {
-                MapCore.QuestManager.CloseSign(station.Position.SysName, _sign);
-            }
+            MapCore.QuestManager.CloseSign(station, sign);
         }
     }
 
