@@ -54,19 +54,9 @@ public class QuestTests
 
 public class QuestGameTests : GameTest
 {
-    private static Station StationAt(string name)
-    {
-        return MapCore.Map.Stations.First(x => x.Position.SysName == name);
-    }
-
     private void EndTurn()
     {
-        BaseInterface window;
-        for (int i = 0; i < 10 && (window = UnityEngine.Object.FindObjectsOfType<BaseInterface>().FirstOrDefault(x => x.Showing)) != null; i++)
-        {
-            Run(window.GetType().Name + " OnButtonBackPush");
-        }
-
+        CloseWindows();
         Run("MapGUI EndTurn");
     }
 

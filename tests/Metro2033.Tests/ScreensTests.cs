@@ -14,18 +14,9 @@ public class ScreensTests : GameTest
 		CloseWindows();
 	}
 
-	private void CloseWindows()
-	{
-		BaseInterface window;
-		for (int i = 0; i < 10 && (window = UnityEngine.Object.FindObjectsOfType<BaseInterface>().FirstOrDefault(x => x.Showing)) != null; i++)
-		{
-			Run(window.GetType().Name + " OnButtonBackPush");
-		}
-	}
-
 	private static Station Kurskaya
 	{
-		get { return MapCore.Map.Stations.First(x => x.Position.SysName == "kurskaya"); }
+		get { return StationAt("kurskaya"); }
 	}
 
 	[Fact]
