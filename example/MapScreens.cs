@@ -172,6 +172,9 @@ public static class MapScreens
 		Window<StationUnitsHire>(manager);
 		Window<CardsMarket>(manager);
 		Window<UIDonateWindow>(manager);
+		var bullets = Scene0.Child<BaseInterface>(manager, "NotEnoughBullets");
+		Scene0.Set(Scene0.Child<UILabelLocalizer>(bullets.gameObject, "NotEnoughBullets.text"), "_localizationKey", "no_money_for_unit_hire");
+		Message(Scene0.Child<UIButton>(bullets.gameObject, "NotEnoughBullets.back"), bullets, "OnButtonBackPush");
 
 		var menu = Window<MapMenuNGUI>(manager);
 		var slots = Get<List<UIButton>>(menu, "_slotButtons");
@@ -183,7 +186,7 @@ public static class MapScreens
 		var helpPage = Get<List<GameObject>>(help, "_pages")[0];
 		Scene0.Child<UIScrollView>(helpPage, "GlobalHelpNGUI.scrollView");
 		Scene0.Child<UIScrollBar>(helpPage, "GlobalHelpNGUI.scrollBar");
-		Fill(helpPage.AddComponent<GlobalHelpMapUI>());
+		MenuScene.MapHelp(helpPage);
 
 		var barrack = Window<BarrackWindowNGUI>(manager);
 		barrack.prefabsPlace.AddComponent<UITable>();

@@ -92,17 +92,24 @@ public static class MenuScene
 		mapHelp.transform.SetParent(hud.transform, false);
 		Scene0.Child<UIScrollView>(mapHelp, "MapHelpScrollView");
 		Scene0.Child<UIScrollBar>(mapHelp, "MapHelpScroll");
-		var mapHelpPage = mapHelp.AddComponent<GlobalHelpMapUI>();
-		mapHelpPage.GeneralGoGrid = Scene0.Child<UIGrid>(mapHelp, "General");
-		mapHelpPage.GeneralGo = mapHelpPage.GeneralGoGrid.gameObject;
-		mapHelpPage.ResourceTab = Label(mapHelpPage.GeneralGo, "ResourceTab", null).gameObject;
-		mapHelpPage.StationsGo = Label(mapHelp, "Stations", null).gameObject;
-		mapHelpPage.BattleInterfaceGo = Label(mapHelp, "BattleInterface", null).gameObject;
+		MapHelp(mapHelp);
 
 		var info = Scene0.Child<InfoMenu>(hud, "InfoMenu");
 		info.scroll = Scene0.Child<UIScrollBar>(info.gameObject, "InfoScroll");
 		info.scrollview = Scene0.Child<UIScrollView>(info.gameObject, "InfoScrollView");
 		Label(info.gameObject, "InfoTitle", "menu-info");
+	}
+
+	/// <summary>The help pages on the map's interface, as the menu's help and the map's help window hold them.</summary>
+	public static void MapHelp(GameObject page)
+	{
+		var help = page.AddComponent<GlobalHelpMapUI>();
+		help.GeneralGoGrid = Scene0.Child<UIGrid>(page, "General");
+		help.GeneralGo = help.GeneralGoGrid.gameObject;
+		Label(help.GeneralGo, "GeneralText", "metro_helper_map_general");
+		help.ResourceTab = Label(help.GeneralGo, "ResourceTab", "metro_helper_map_resources").gameObject;
+		help.StationsGo = Label(page, "Stations", "metro_helper_map_stations").gameObject;
+		help.BattleInterfaceGo = Label(page, "BattleInterface", "metro_helper_map_battle").gameObject;
 	}
 
 	static void BuildStore(GameObject hud)

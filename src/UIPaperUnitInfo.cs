@@ -39,6 +39,11 @@ public class UIPaperUnitInfo : UIPaperPage<UnitContext>
 	public override void Cleanup()
 	{
 		_info.Cleanup();
+		foreach (var toggle in _abilities.GetComponentsInChildren<TabAbilityToggle>())
+		{
+			toggle.gameObject.SetActive(false);
+			Destroy(toggle.gameObject);
+		}
 		UnitHire = null;
 		UnitDismiss = null;
 	}

@@ -1,4 +1,4 @@
-// Stands in for the Unibill store plug-in (Unibiller and its item/event types): products from unibillInventory.csv, every purchase fails, nothing is ever paid.
+// Stands in for the Unibill store plug-in (Unibiller and its item/event types): products and their prices from unibillInventory.csv, every purchase fails, nothing is ever paid.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,15 +13,16 @@ public enum PurchaseType { Consumable, NonConsumable }
 
 public class PurchasableItem
 {
-	public PurchasableItem(string id, PurchaseType purchaseType)
+	public PurchasableItem(string id, PurchaseType purchaseType, string price)
 	{
 		Id = id;
 		PurchaseType = purchaseType;
+		localizedPriceString = price;
 	}
 
 	public string Id { get; private set; }
 	public PurchaseType PurchaseType { get; private set; }
-	public string localizedPriceString { get { return string.Empty; } }
+	public string localizedPriceString { get; private set; }
 }
 
 public class PurchaseEvent
@@ -63,9 +64,9 @@ public static class Unibiller
 		foreach (string line in File.ReadAllLines(path))
 		{
 			string[] columns = line.Split(';');
-			if (columns.Length >= 2 && !line.StartsWith("#"))
+			if (columns.Length >= 3 && !line.StartsWith("#"))
 			{
-				_items[columns[0].Trim()] = new PurchasableItem(columns[0].Trim(), (PurchaseType)Enum.Parse(typeof(PurchaseType), columns[1].Trim()));
+				_items[columns[0].Trim()] = new PurchasableItem(columns[0].Trim(), (PurchaseType)Enum.Parse(typeof(PurchaseType), columns[1].Trim()), columns[2].Trim());
 			}
 		}
 		foreach (PurchasableItem item in runtimeProducts ?? new PurchasableItem[0])

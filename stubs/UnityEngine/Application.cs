@@ -155,6 +155,8 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> Loaded = new Dictionary<string, Object>();
+		// the shipped clips are blank placeholders with no samples to measure: each plays as a three-minute track
+		const float PlaceholderClipLength = 180f;
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -183,7 +185,7 @@ namespace UnityEngine
 				case ".png": case ".jpg":
 					var png = File.ReadAllBytes(file);
 					asset = png.Length >= 24 ? new Texture2D(BigEndian(png, 16), BigEndian(png, 20)) : new Texture2D(0, 0); break;
-				case ".wav": case ".ogg": case ".mp3": asset = new AudioClip(); break;
+				case ".wav": case ".ogg": case ".mp3": asset = new AudioClip { length = PlaceholderClipLength }; break;
 				default: return null;
 			}
 			asset.name = name;

@@ -72,6 +72,8 @@ public class BootMenuStoreTests : GameTest
 		var music = Find<MusicManager>("Music").GetComponent<AudioSource>();
 		Assert.True(music.isPlaying);
 		Assert.Equal("theme_01", music.clip.name);
+		Run("frames 300");
+		Assert.Equal(GlobalSettings.UserPreferences.MusicVolume, music.volume);
 		Assert.Equal("Autosave: empty", Find<UILabel>("LoadSlot0Label").text);
 		Assert.False(Find<UIButton>("ContinueButton").isEnabled);
 	}
@@ -86,7 +88,7 @@ public class BootMenuStoreTests : GameTest
 		var money = MapCore.Map.HumanPlayer.Resources.Money;
 		PlayerPrefs.SetString("UniqueDeviceId", "copied-from-another-phone");
 
-		Run("MapGUI OpenCardShop");
+		Assert.Contains("CardsMarket.pack1: Buy for $1.99", Run("MapGUI OpenCardShop") + Run("labels CardsMarket"));
 		var log = Run("CardsMarket BuyItem1");
 		Assert.Contains("Strange", log);
 		Assert.True(PersistentStuffBehaviour.IsVersionLegal());
@@ -121,9 +123,12 @@ public class BootMenuStoreTests : GameTest
 			Assert.Equal("Sound", Find<UILabel>("SoundToggleLabel").text);
 			Find<UILabelLocalizer>("SoundToggleLabel").LocalizationKey = "no-such-key";
 			Assert.Equal("*no-such-key*", Find<UILabel>("SoundToggleLabel").text);
+			GlobalSettings.UserPreferences.Localization = (int)GameLocalization.Language.Rus;
 
 			Host.Reset();
 			Boot();
+			Assert.Equal(GameLocalization.Language.Rus, GlobalSettings.Localization.CurrentLanguage);
+			Assert.Equal("Sound", Find<UILabel>("SoundToggleLabel").text);
 			Assert.False(GlobalSettings.UserPreferences.SoundEffectsEnabled);
 			Assert.True(Find<UIToggle>("SoundToggle").value);
 			Assert.Equal(0.2f, Find<UISlider>("MusicSlider").value, 3);
@@ -165,6 +170,7 @@ public class BootMenuStoreTests : GameTest
 		Assert.Contains("https://example.org/metro2033wars/community" + Environment.NewLine, faq);
 		Assert.All(Find<GlobalHelpHints>("HelpHints").Labels, x => Assert.DoesNotContain("*", x.text));
 		Assert.Contains("In 2013", Find<UILabel>("HistoryText").text);
+		Assert.StartsWith("The map shows", Find<UILabel>("GeneralText").text);
 
 		Run("SelectLockScreenNGUI SetLockScreen");
 		Assert.Equal("Fighter", WindowsPhoneSplash.LockScreens.Last());

@@ -134,7 +134,16 @@ public class MapTests : GameTest
         var hire = kurskaya.GetUnitsForHire();
         Assert.Contains(hire, x => x.Unit.UnitOriginalData.SysName == "fighter");
         var sniper = hire.First(x => x.Unit.UnitOriginalData.SysName == "sniper");
-        Assert.True(human.GetRelation(sniper.HireInfo.RelationRequirement.Faction) >= sniper.HireInfo.RelationRequirement.FactionRelation);
+        var needed = sniper.HireInfo.RelationRequirement;
+        Assert.NotEqual(human.Faction, needed.Faction);
+        Assert.True(human.GetRelation(needed.Faction) < needed.FactionRelation);
+        Run("MapGUI ShowFaction " + needed.Faction);
+        for (int i = 0; i < 10; i++)
+        {
+            Run("TabDiplomacy OnImproveClick");
+        }
+        Assert.Equal(needed.FactionRelation, human.GetRelation(needed.Faction));
+        human.Resources = new ResourcesContainer { Money = 500, Food = 100 };
 
         var squad = map.SquadManager.GenerateNewSquad(human, kurskaya.Position, SquadType.Assault);
         Assert.Equal(SquadName.Light, squad.SquadName);

@@ -52,7 +52,9 @@ public class ScreensTests : GameTest
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
 		int buildings = Kurskaya.Buildings.Count;
 		Run("UIPaperStationBuildings ShowConstruction 0");
-		Assert.Contains("buildingInfo.price: 40", Run("labels UIPageBuildingInfo"));
+		string info = Run("labels UIPageBuildingInfo");
+		Assert.Contains("buildingInfo.price: 40", info);
+		Assert.DoesNotContain("*", info);
 		Run("tap UIPaperStationBuildings.buildingInfo.buildButton");
 		Assert.Equal(buildings + 1, Kurskaya.Buildings.Count);
 		Assert.Equal(money - 40, MapCore.Map.HumanPlayer.Resources.Money);
@@ -130,7 +132,10 @@ public class ScreensTests : GameTest
 		var garrison = Kurskaya.GetGarrison();
 		int units = garrison.Units.Count;
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
-		Run("tap UIPageStationUnits.hireUnits0");
+		Run("tap UIPageStationUnits.hireUnits2");
+		string militia = Run("tap UIPageStationUnits.hireUnits0") + Run("labels UIPaperUnitInfo");
+		Assert.DoesNotContain("Aimed shot", militia);
+		Assert.DoesNotContain("*", militia);
 		Run("TabUnitInfo ActionButtonClick");
 		Assert.Equal(units + 1, garrison.Units.Count);
 		Assert.True(MapCore.Map.HumanPlayer.Resources.Money < money);
@@ -187,5 +192,14 @@ public class ScreensTests : GameTest
 		Run("UIPaperStationBuildings OnSwitchClick");
 		Assert.True(Kurskaya.Buildings[0].IsActive);
 		Assert.Contains("The forpost cannot be stopped", Run("labels DialogWindowNGUI"));
+		CloseWindows();
+
+		Run("tap kurskaya");
+		Run("StationFrameGui OnSquadButtonClick");
+		int units = Kurskaya.GetGarrison().Units.Count;
+		Run("tap UIPageStationUnits.hireUnits0");
+		Run("TabUnitInfo ActionButtonClick");
+		Assert.Equal(units, Kurskaya.GetGarrison().Units.Count);
+		Assert.Contains("NotEnoughBullets.text: Not enough bullets to hire", Run("labels BaseInterface"));
 	}
 }
