@@ -55,7 +55,11 @@ public static class MapScreens
 		BuildHud(root, cameraControlls);
 
 		Scene0.Child<CardsManager>(root, "CardsManager");
-		Fill(Scene0.Child<GlobalTutorial>(root, "GlobalTutorial"));
+		var tutorialHint = Template<TutoralObject>("TutorialHint");
+		tutorialHint.gameObject.AddComponent<Collider>();
+		var globalTutorial = Scene0.Child<GlobalTutorial>(root, "GlobalTutorial");
+		Scene0.Set(globalTutorial, "_hintTemplate", tutorialHint);
+		Fill(globalTutorial);
 		var tutorial = Scene0.Child<TutorialManager>(root, "TutorialManager");
 		Scene0.Set(tutorial, "_tutorials", new List<Tutorial>());
 		Fill(tutorial);

@@ -29,7 +29,6 @@ public static class MenuScene
 		Set(menu, "_continueButton", Button(menu.gameObject, "ContinueButton", "menu-continue", menu.ContinueGame));
 		Set(menu, "_loadMenu", loadMenu);
 		Button(menu.gameObject, "NewGameButton", "menu-new-game", menu.NewGame);
-		Button(menu.gameObject, "TutorialButton", "menu-tutorial", menu.NewTutorial);
 
 		var labels = new List<UILabel>();
 		var buttons = new List<UIButton>();
@@ -47,7 +46,7 @@ public static class MenuScene
 		tutorial.TutButton1 = Button(tutorial.gameObject, "Tutorial1Button", null, tutorial.Tutorial1SlotLoad).gameObject;
 		tutorial.TutButton2 = Button(tutorial.gameObject, "Tutorial2Button", null, tutorial.Tutorial2SlotLoad).gameObject;
 		tutorial.TutButton3 = Button(tutorial.gameObject, "Tutorial3Button", null, tutorial.Tutorial3SlotLoad).gameObject;
-		tutorial.TutButton4 = Button(tutorial.gameObject, "Tutorial4Button", null, null).gameObject;
+		tutorial.TutButton4 = Button(tutorial.gameObject, "Tutorial4Button", "menu-tutorial", menu.NewTutorial).gameObject;
 	}
 
 	static void BuildSettings(GameObject hud)

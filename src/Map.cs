@@ -287,20 +287,20 @@ public class Map : MonoBehaviour
                     squad.Refresh();
                 }
             }
-            newPhase = true;
             if (newDay)
             {
                 SaveNewDay();
             }
             if (player.IsHuman)
             {
-                foreach (var squad in player.Squads.Where(x => x.OnMove).ToList())
+                foreach (var squad in player.Squads.Where(x => newPhase && x.OnMove).ToList())
                 {
                     yield return StartCoroutine(MoveSquad(squad));
                 }
                 SquadManager.SquadCleanUp();
                 break;
             }
+            newPhase = true;
             yield return StartCoroutine(MapGui.HideInterface());
             yield return StartCoroutine(AIPhase(player));
             _currentPlayerIndex++;

@@ -255,6 +255,7 @@ public class MapGUI : MonoBehaviour
 	{
 		if ( string.Equals(decision, GlobalSettings.Localization.LocalizeString("ui-yes"), StringComparison.InvariantCultureIgnoreCase ) )
 		{
+			EndTurnLabel.text = GlobalSettings.Localization.LocalizeString("ui-turns-counter") + " " + MapCore.QuestManager.DataContext.GetValue("turn");
 			MapCore.Map.EndPlayerPhase();
 		}
 	}

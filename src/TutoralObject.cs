@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A hint of the tutorial campaign's current step; the step goes on when the player does what it asks.
+/// A hint of the tutorial campaign's current step; the step goes on when the player does what it asks,
+/// or, where the hint only explains, when the player taps it.
 /// </summary>
 public class TutoralObject : MonoBehaviour
 {
@@ -49,6 +50,14 @@ public class TutoralObject : MonoBehaviour
 		_text.text = GlobalSettings.Localization.LocalizeString(key);
 		Shown.Add(this);
 		alreadystarted = true;
+	}
+
+	private void OnClick()
+	{
+		if (GlobalTutorial.HintOnlyExplains)
+		{
+			DestroyObjects(true, true);
+		}
 	}
 
 	private void OnDestroy()

@@ -43,7 +43,6 @@ public class MapTests : GameTest
         NewSquad("kurskaya", Faction.Hanse, "hanse_patrol");
         Run("MapGUI OnSquadClick Light");
         Run("tap taganskaya");
-        Run("tap taganskaya");
         Run("MapGUI OpenMenu");
         Run("MapMenuNGUI SaveSlot1");
         Point("kurskaya").GetStation().ConstructBuilding(GameCore.DataBase.Buildings["storage"]);
@@ -54,7 +53,9 @@ public class MapTests : GameTest
         Assert.Equal(new[] { "forpost_hanse", "farm", "barracks" }, kurskaya.Buildings.Select(x => x.Original.SysName));
         Assert.Equal(1, kurskaya.FreeSlotCount);
         Assert.Equal(500, MapCore.Map.HumanPlayer.Resources.Money);
-        Assert.Same(Point("taganskaya"), MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light).CurrentPoint);
+        var light = MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light);
+        Assert.Same(Point("kurskaya"), light.CurrentPoint);
+        Assert.Same(Point("taganskaya"), light.Destination);
 
         Run("MapGUI EndTurn");
         Run("MapGUI EndTurn");
@@ -66,6 +67,19 @@ public class MapTests : GameTest
 
         Assert.False(GameCore.CheckSaveExistance(3));
         Assert.Throws<Exception>(() => GameCore.Load(3));
+
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI ExitToMainMenu");
+        Run("tap Tutorial4Button");
+        Run("MapGUI EndTurn");
+        Run("BattleResolveWindowNGUI AutoResolve");
+        CloseWindows();
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI ExitToMainMenu");
+        Run("tap LoadSlot4");
+        Assert.Equal(1, MenuLoader.CampaignIndex);
+        Assert.Equal(2, MapCore.Map.TurnNumber);
+        Assert.NotNull(MapCore.Map.GetPoint(83).GetStation());
     }
 
     [Fact]
@@ -83,6 +97,11 @@ public class MapTests : GameTest
         Assert.Equal(income.Food, human.UpkeepLog.Income.Food);
         Assert.Equal(2, human.UpkeepLog.StationUpkeepLogs.Count);
         Assert.Equal(2, PersistXMLSerializer.Load<SaveData>(Constants.AutoSaveSlot).TurnNumber);
+
+        Run("MapGUI EndTurn");
+        Run("tap DialogWindowNGUI.buttons1");
+        Assert.Equal(3, map.TurnNumber);
+        Assert.Contains("EndTurnLabel: Day 2", Run("labels MapGUI"));
     }
 
     [Fact]

@@ -20,24 +20,33 @@ public class ScreensTests : GameTest
 	}
 
 	[Fact]
-	public void J4_TutorialHintsAdvanceWithThePlayersStepsAndStopAtTheEndingTurn()
+	public void J4_TutorialHintsExplainGoOnWithThePlayersStepsSaveChaptersThatLoadAfterARestartAndEndAtTheLastStep()
 	{
 		GlobalTutorial.tutorialcount = 5;
-		NewGame("MenuLoader NewTutorial");
-		Assert.Contains("tutorial-step-0", Run("labels GlobalTutorial"));
-
+		NewGame("tap Tutorial4Button");
+		Assert.Contains("Welcome to the metro", Run("labels GlobalTutorial"));
+		Run("tap TutorialHint(Clone)");
+		Run("tap TutorialHint(Clone)");
+		Run("tap TutorialHint(Clone)");
+		Assert.Equal(2, GlobalTutorial.tutorialcount);
+		Run("tap SquadCell0");
+		Assert.Contains("Light is selected", Run("labels GlobalTutorial"));
 		Run("MapGUI EndTurn");
-		Assert.Equal(1, GlobalTutorial.tutorialcount);
-		Assert.Contains("tutorial-step-1", Run("labels GlobalTutorial"));
+		Assert.Contains("Bandits from Paveletskaya", Run("labels GlobalTutorial"));
 
-		for (int i = 0; i < 10 && MapCore.Map.TurnNumber <= Constants.TutorialEndingTurn; i++)
-		{
-			CloseWindows();
-			Run("MapGUI EndTurn");
-		}
-		CloseWindows();
+		GlobalTutorial.tutorialcount = 9;
+		Run("tap TutorialHint(Clone)");
+		Assert.True(GameCore.CheckSaveExistance(Constants.Tutorial1));
+		GlobalTutorial.tutorialcount = 65;
+		Run("tap TutorialHint(Clone)");
 		Assert.True(GlobalTutorial.Finished);
-		Assert.DoesNotContain("tutorial-step", Run("labels GlobalTutorial"));
+		Assert.Empty(Run("labels GlobalTutorial"));
+
+		Host.Reset();
+		Boot();
+		Run("tap Tutorial1Button");
+		Assert.Equal(1, MenuLoader.CampaignIndex);
+		Assert.Contains("Chapter 1: the station", Run("labels GlobalTutorial"));
 	}
 
 	[Fact]
