@@ -36,7 +36,12 @@ public class Commands
 				Host.RunFrames(words.Count > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1);
 				return "";
 			case "tap":
-				return Tap(string.Join(" ", words.Skip(1)));
+				return Press(string.Join(" ", words.Skip(1)), 0);
+			case "hold":
+				return Press(string.Join(" ", words.Skip(1)), (int)(Constants.LongPressDelay / Host.FrameTime) + 2);
+			case "drag":
+				if (words.Count != 3) throw new ArgumentException("usage: drag <object> <target>");
+				return Drag(words[1], words[2]);
 			case "labels":
 				return Labels(words.Count > 1 ? words[1] : null);
 			default:
@@ -45,19 +50,46 @@ public class Commands
 		}
 	}
 
-	string Tap(string name)
+	// a finger on that object's spot, held there for some frames, then lifted
+	string Press(string name, int frames)
+	{
+		var touched = Touched(name, out var at);
+		UICamera.currentTouch = new UICamera.MouseOrTouch { current = touched, pos = at };
+		touched.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.RunFrames(frames);
+		touched.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		touched.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		return "";
+	}
+
+	// a finger pressing that object's spot, moving to the target's and lifted there, as NGUI reports it
+	string Drag(string name, string targetName)
+	{
+		var dragged = Touched(name, out var from);
+		var target = Touched(targetName, out var to);
+		var touch = UICamera.currentTouch = new UICamera.MouseOrTouch { current = dragged, pos = from };
+		dragged.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		dragged.SendMessage("OnDragStart", null, SendMessageOptions.DontRequireReceiver);
+		touch.pos = to;
+		touch.current = target;
+		dragged.SendMessage("OnDrag", to - from, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnDragOver", dragged, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnDrop", dragged, SendMessageOptions.DontRequireReceiver);
+		dragged.SendMessage("OnDragEnd", null, SendMessageOptions.DontRequireReceiver);
+		dragged.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		UICamera.currentTouch = null;
+		return "";
+	}
+
+	// what a finger on that object's spot touches: the collider there (its own or its parent's), else the object
+	static GameObject Touched(string name, out Vector2 at)
 	{
 		var target = GameObject.Find(name);
 		if (target == null) throw new ArgumentException("no active object " + name);
-		var touchField = FindType("UICamera", false)?.GetField("currentTouch");
-		var touch = touchField == null ? null : Activator.CreateInstance(touchField.FieldType);
-		touch?.GetType().GetField("current")?.SetValue(touch, target);
-		touchField?.SetValue(null, touch);
-		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-		touchField?.SetValue(null, null);
-		return "";
+		at = target.transform.position;
+		var hit = target.GetComponentInParent<Collider>();
+		return hit != null ? hit.gameObject : target;
 	}
 
 	string Labels(string component)
@@ -132,14 +164,14 @@ public class Commands
 		return Object.FindObjectsOfType(type).Cast<Component>().Where(c => objectName == null || c.gameObject.name == objectName);
 	}
 
-	Type FindType(string name, bool required = true)
+	Type FindType(string name)
 	{
 		if (_types.TryGetValue(name, out var found)) return found;
 		try { Assembly.Load("Metro2033"); } catch (System.IO.IOException) { }
 		found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
 			.FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
-		if (found == null && required) throw new ArgumentException("no component type " + name);
-		return found == null ? null : _types[name] = found;
+		if (found == null) throw new ArgumentException("no component type " + name);
+		return _types[name] = found;
 	}
 
 	static IEnumerable<Type> Types(Assembly assembly)

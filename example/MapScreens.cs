@@ -34,7 +34,15 @@ public static class MapScreens
 		{ "_buttons", "OnButtonPressed" }, { "_squadButtons", "GiveToSquad" }, { "_healButton", "Heal" },
 		{ "_buyButton", "BuyFood" }, { "_sellButton", "SellFood" }, { "_retreatButton", "Retreat" },
 		{ "_improveButton", "OnImproveClick" }, { "_actionButton", "ActionButtonClick" },
-		{ "_buildButton", "OnBuildClick" }, { "_destroyButton", "OnDemolishClick" },
+		{ "_buildButton", "OnBuildClick" }, { "_destroyButton", "OnDemolishClick" }, { "_buildings", "ShowBuilding" },
+		{ "_constructions", "ShowConstruction" }, { "_technologies", "LearnTechnology" }, { "_buttonConfurm", "OnConfurmPush" },
+		{ "_buttonReject", "OnDecline" }, { "_buttonDialog", "OnDialogPush" },
+	};
+
+	// the function a row calls on its own component when tapped
+	static readonly Dictionary<Type, string> RowFunctions = new Dictionary<Type, string>
+	{
+		{ typeof(UIFactionItem), "OnFactionClick" }, { typeof(QuestListItem), "OnButtonClick" },
 	};
 
 	static GameObject _templates;
@@ -53,6 +61,9 @@ public static class MapScreens
 		var manager = Scene0.Child<InterfaceManager>(root, "InterfaceManager");
 		BuildWindows(manager.gameObject);
 		BuildHud(root, cameraControlls);
+		var quality = root.AddComponent<QualitySelectorMap>();
+		quality.HUD = Object.FindObjectOfType<MapGUI>().gameObject;
+		quality.Windows = manager.gameObject;
 
 		Scene0.Child<CardsManager>(root, "CardsManager");
 		Fill(Scene0.Child<GlobalTutorial>(root, "GlobalTutorial"));
@@ -158,7 +169,8 @@ public static class MapScreens
 		Window<HungerScreenNGUI>(manager);
 		Window<NextDayWindowNGUI>(manager);
 		Window<QuestDialogPannel>(manager);
-		Window<MarketPlaceWindowNGUI>(manager);
+		var market = Window<MarketPlaceWindowNGUI>(manager);
+		Message(Scene0.Child<UIButton>(market.gameObject, "MarketPlaceWindowNGUI.storeButton"), market, "OpenStore");
 		Window<RateWindowNGUI>(manager);
 		Window<CardsAfterAll>(manager);
 		Window<HealUnitWindow>(manager);
@@ -188,17 +200,25 @@ public static class MapScreens
 		var barrack = Window<BarrackWindowNGUI>(manager);
 		barrack.prefabsPlace.AddComponent<UITable>();
 		barrack.tohealprefabplace.AddComponent<UITable>();
-		barrack.UnitPrefab = Template<Card>("CardItem").transform;
+		var card = Template<Card>("CardItem");
+		card.gameObject.AddComponent<RowName>();
+		Message(card, card, "OpenCardsToSquadsInterface");
+		barrack.UnitPrefab = card.transform;
 		barrack.UnitPrefab.gameObject.tag = "CardItem";
+		barrack.HealButton.AddComponent<UISprite>();
 
 		var station = Window<StationWindowNGUI>(manager);
 		var stationBuildings = Page<UIPaperStationBuildings>(station.Left);
 		var buildingInfo = Get<UIPageBuildingInfo>(stationBuildings, "_buildingInfo");
 		Message(Get<UIButton>(buildingInfo, "_buildButton"), stationBuildings, "OnBuildClick");
 		Message(Get<UIButton>(buildingInfo, "_destroyButton"), stationBuildings, "OnDemolishClick");
+		var stop = Scene0.Child<UIButton>(buildingInfo.gameObject, "UIPaperStationBuildings.buildingInfo.stopButton");
+		Get<UILabel>(buildingInfo, "_stopButtonLabel").transform.SetParent(stop.transform, false);
+		Message(stop, stationBuildings, "OnSwitchClick");
 		var units = Page<UIPaperStationUnits>(station.Left);
 		var pages = Get<PaperController>(units, "_pages");
-		Page<UIPageStationUnits>(pages);
+		var stationUnits = Page<UIPageStationUnits>(pages);
+		Message(Scene0.Child<UIButton>(stationUnits.gameObject, "UIPageStationUnits.nextSquad"), stationUnits, "NextSquad");
 		Page<UIPageStationSquads>(pages);
 		Page<UIPaperUnitInfo>(station.Right);
 		Page<UIPageBuildingStory>(station.Right);
@@ -342,6 +362,11 @@ public static class MapScreens
 		if (component is UnitAvatar && template)
 		{
 			Fill(go.AddComponent<UISelector>());
+			go.AddComponent<RowName>();
+		}
+		if (RowFunctions.TryGetValue(type, out var function))
+		{
+			Message(component, component, function);
 		}
 		if (component is TabAbilityToggle)
 		{
@@ -390,14 +415,14 @@ public static class MapScreens
 
 	static void Message(Component owner, string field, object widget, int index)
 	{
-		if (widget is UIButton button && ButtonFunctions.TryGetValue(field, out var function) && owner.GetType().GetMethod(function) != null)
+		if (widget is Component button && ButtonFunctions.TryGetValue(field, out var function) && owner.GetType().GetMethod(function) != null)
 		{
 			Message(button, owner, function, index);
 		}
 	}
 
-	// a button of a window, which the interface manager may copy: the reference is the copy's own
-	static void Message(UIButton button, Component target, string function, int argument = -1)
+	// a button or row of a window, which the interface manager may copy: the reference is the copy's own
+	static void Message(Component button, Component target, string function, int argument = -1)
 	{
 		var message = button.gameObject.AddComponent<ButtonMessage>();
 		message.Target = target;
@@ -419,6 +444,11 @@ public class ButtonMessage : MonoBehaviour
 
 	void OnClick()
 	{
+		var button = GetComponent<UIButton>();
+		if (button != null && !button.isEnabled)
+		{
+			return;
+		}
 		if (Argument < 0)
 		{
 			Target.SendMessage(Function);
@@ -427,5 +457,22 @@ public class ButtonMessage : MonoBehaviour
 		{
 			Target.SendMessage(Function, Argument);
 		}
+	}
+}
+
+/// <summary>
+/// A row the game clones from one template: each clone takes the first index no active row of that name has,
+/// so that the rows are named apart.
+/// </summary>
+public class RowName : MonoBehaviour
+{
+	void Start()
+	{
+		int index = 0;
+		while (GameObject.Find(name + index) != null)
+		{
+			index++;
+		}
+		name += index;
 	}
 }

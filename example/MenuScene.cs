@@ -108,6 +108,9 @@ public static class MenuScene
 	static void BuildStore(GameObject hud)
 	{
 		var store = Scene0.Child<BookStoreWindows>(hud, "BookStore");
+		var title = Label(store.gameObject, "BookStoreTitle", null).gameObject.AddComponent<UILabelLocalizerPlatform>();
+		Set(title, "_androidAndIOSLocalizationKey", "menu-store");
+		Set(title, "_windowsPhoneLocalizationKey", "menu-store");
 		var chapters = new List<GameObject>();
 		var parts = new Dictionary<string, EventDelegate.Callback> { { "Second", store.OnBuySecondPush }, { "Third", store.OnBuyThirdPush }, { "Full", store.OnBuyFullPush } };
 		foreach (var part in parts)
@@ -143,6 +146,7 @@ public static class MenuScene
 	{
 		var select = Scene0.Child<SelectLockScreenNGUI>(hud, "LockScreen");
 		var wheel = Scene0.Child<ControlledUIObject>(select.gameObject, "Wheel");
+		wheel.gameObject.AddComponent<Collider>();
 		var center = new GameObject("Center").transform;
 		center.SetParent(select.transform, false);
 		var screens = new List<LockScreenItemNGUI>();

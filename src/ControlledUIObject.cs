@@ -13,6 +13,8 @@ public class ControlledUIObject : MonoBehaviour
 	public event Action<ControlledUIObject> DragStart;
 	public event Action<ControlledUIObject> DragEnd;
 
+	public bool IsDragged { get; private set; }
+
 	public virtual void OnClick()
 	{
 		if (Click != null)
@@ -23,32 +25,31 @@ public class ControlledUIObject : MonoBehaviour
 
 	public virtual void OnDragStart()
 	{
+		IsDragged = true;
 		if (DragStart != null)
 		{
 			DragStart(this);
 		}
 	}
 
+	/// <summary>
+	/// Follows the finger while dragged.
+	/// </summary>
+	public void OnDrag(Vector2 delta)
+	{
+		if (IsDragged)
+		{
+			transform.position += new Vector3(delta.x, delta.y, 0f);
+		}
+	}
+
 	public virtual void OnDragEnd()
 	{
+		IsDragged = false;
 		if (DragEnd != null)
 		{
 			DragEnd(this);
 		}
-	}
-
-	/// <summary>
-	/// Drags this object and drops it on the anchor object of that name, as a finger would.
-	/// </summary>
-	public void DropOn(string anchorName)
-	{
-		OnDragStart();
-		GameObject anchor = GameObject.Find(anchorName);
-		if (anchor != null)
-		{
-			anchor.SendMessage("OnDrop", gameObject, SendMessageOptions.DontRequireReceiver);
-		}
-		OnDragEnd();
 	}
 
 	public virtual void Clear()

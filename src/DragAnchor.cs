@@ -10,6 +10,11 @@ public class DragAnchor : MonoBehaviour
 
 	public void OnDrop(GameObject dragged)
 	{
+		ControlledUIObject controlled = dragged.GetComponent<ControlledUIObject>();
+		if (controlled != null && !controlled.IsDragged)
+		{
+			return;
+		}
 		DragAnchor oldAnchor = dragged.transform.parent != null
 			? dragged.transform.parent.GetComponentInParent<DragAnchor>()
 			: null;

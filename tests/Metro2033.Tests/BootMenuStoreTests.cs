@@ -96,7 +96,7 @@ public class BootMenuStoreTests : GameTest
 		Run("CardsMarket OnButtonBackPush");
 
 		Run("ResourseInfoFrame OnShopButtonClick");
-		Run("MarketPlaceWindowNGUI OpenStore");
+		Run("tap MarketPlaceWindowNGUI.storeButton");
 		log = Run("UIDonateWindow PurchaseBulletsSmall");
 		Assert.Contains("Unibill: purchase of metro2033wars.dark.bullets.small failed", log);
 		Assert.Contains(GoogleAnalyticsV4.instance.Hits, x => x.Contains("ResourceStore_Buy_Bullets_Small_Fail"));
@@ -113,6 +113,7 @@ public class BootMenuStoreTests : GameTest
 		{
 			Boot();
 			Assert.Equal(new Vector3(0.9f, 0.9f, 0.9f), GameObject.Find("HUD").transform.localScale);
+			Assert.Equal("Book store", Find<UILabel>("BookStoreTitle").text);
 
 			Run("tap SoundToggle");
 			Find<UISlider>("MusicSlider").value = 0.2f;
@@ -127,6 +128,8 @@ public class BootMenuStoreTests : GameTest
 			Assert.False(GlobalSettings.UserPreferences.SoundEffectsEnabled);
 			Assert.True(Find<UIToggle>("SoundToggle").value);
 			Assert.Equal(0.2f, Find<UISlider>("MusicSlider").value, 3);
+			Run("MenuLoader NewGame");
+			Assert.Equal(new Vector3(0.75f, 0.75f, 0.75f), GameObject.Find("MapGUI").transform.localScale);
 		}
 		finally
 		{
@@ -166,11 +169,16 @@ public class BootMenuStoreTests : GameTest
 		Assert.All(Find<GlobalHelpHints>("HelpHints").Labels, x => Assert.DoesNotContain("*", x.text));
 		Assert.Contains("In 2013", Find<UILabel>("HistoryText").text);
 
-		Run("SelectLockScreenNGUI SetLockScreen");
-		Assert.Equal("Fighter", WindowsPhoneSplash.LockScreens.Last());
 		Assert.Equal(ImageStatus.Old, LockScreenDataBase.GetImageStatus(LockImage.Fighter));
 		Assert.Equal(ImageStatus.New, LockScreenDataBase.GetImageStatus(LockImage.Sniper));
 		Assert.Equal("Fighter lock screen", Find<UILabel>("Description").text);
+		foreach (var image in Enum.GetValues(typeof(LockImage)).Cast<LockImage>().Reverse())
+		{
+			Run("drag LockImage" + image + " Center");
+			Run("tap SetLockScreenButton");
+			Assert.Equal(image.ToString(), WindowsPhoneSplash.LockScreens.Last());
+		}
+		Assert.Equal(ImageStatus.Old, LockScreenDataBase.GetImageStatus(LockImage.Sniper));
 
 		Run("MenuLoader NewGame");
 		Run("UniRate ShowPrompt");

@@ -111,13 +111,19 @@ public class MapTests : GameTest
         Assert.True(storage.IsConstucted);
 
         var barracks = kurskaya.Buildings.First(x => x.Original.SysName == "barracks");
-        kurskaya.SetProductionStatus(barracks, true);
+        string barracksRow = "tap UIPaperStationBuildings.buildings" + kurskaya.Buildings.IndexOf(barracks);
+        CloseWindows();
+        Run("tap kurskaya");
+        Run("StationFrameGui OnActionButtonClick");
+        Run(barracksRow);
+        Run("tap UIPaperStationBuildings.buildingInfo.stopButton");
         Assert.False(barracks.IsActive);
         Assert.DoesNotContain(kurskaya.GetUnitsForHire(), x => x.Unit.UnitOriginalData.SysName == "sniper");
-        kurskaya.SetProductionStatus(barracks, false);
+        Run(barracksRow);
+        Run("tap UIPaperStationBuildings.buildingInfo.stopButton");
         Assert.True(barracks.IsActive);
 
-        kurskaya.LearnTechnology(GameCore.DataBase.Technologies["armor_plates"]);
+        Run("tap UIPaperStationBuildings.technologies0");
         Assert.True(kurskaya.HasTechnology(GameCore.DataBase.Technologies["armor_plates"]));
 
         kurskaya.SellBuilding(storage);
@@ -151,6 +157,29 @@ public class MapTests : GameTest
         squad.RemoveUnit(squad.Units[0]);
         Assert.Equal(5, squad.Units.Count);
         Assert.True(squad.Alive);
+
+        // the station's pages: the squad's units, then its squads, where a garrison unit is dragged into a new squad and one of the squad's into the garrison
+        Run("tap kurskaya");
+        Run("StationFrameGui OnSquadButtonClick");
+        Run("tap UIPageStationUnits.nextSquad");
+        Assert.Contains("squadName: Light", Run("labels UIPageStationUnits"));
+        Run("UIPaperStationUnits ShowSquads");
+        Run("tap UIPageStationSquads.portaitPrefab(Clone)1");
+        Assert.Contains("actionButtonText: Dismiss", Run("labels UIPaperUnitInfo"));
+        Run("drag UIPageStationSquads.portaitPrefab(Clone)0 UIPageStationSquads.squadViews2");
+        Run("drag UIPageStationSquads.portaitPrefab(Clone)3 UIPageStationSquads.squadViews0");
+        CloseWindows();
+        Assert.Single(human.Squads.Single(x => x.SquadName == SquadName.WayFinders).Units);
+        Assert.Equal(4, squad.Units.Count);
+        Assert.Equal(3, kurskaya.GetGarrison().Units.Count);
+
+        // a long press on the squad's cell shows it, a tap opens its formation, where a unit is dragged to the back echelon
+        Run("hold SquadCell0");
+        Run("tap SquadMenu.squadView");
+        Assert.Equal(1, squad.Units[0].XmlData.Echelon);
+        Run("drag SquadOverviewWindowNGUI.formation.unitAvatarPrefab(Clone)0 SquadOverviewWindowNGUI.formation.echelons2");
+        CloseWindows();
+        Assert.Equal(2, squad.Units[0].XmlData.Echelon);
     }
 
     [Fact]

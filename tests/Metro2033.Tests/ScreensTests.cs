@@ -51,7 +51,7 @@ public class ScreensTests : GameTest
 		Run("StationFrameGui OnActionButtonClick");
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
 		int buildings = Kurskaya.Buildings.Count;
-		Run("UIPaperStationBuildings ShowConstruction 0");
+		Run("tap UIPaperStationBuildings.constructions0");
 		Assert.Contains("buildingInfo.price: 40", Run("labels UIPageBuildingInfo"));
 		Run("tap UIPaperStationBuildings.buildingInfo.buildButton");
 		Assert.Equal(buildings + 1, Kurskaya.Buildings.Count);
@@ -94,16 +94,18 @@ public class ScreensTests : GameTest
 		Assert.Contains("sniper", PlayerPrefsArray.GetStringArray("cardssysnames"));
 		CloseWindows();
 
+		Run("MapGUI OpenBunker");
 		var card = CardsManager.unit.First(x => x.cardsys == "fighter");
-		MapCore.Map.MapGui.OpenCardsToSquads(card.cardid, card);
-		Run("CardsToSquads GiveToSquad 0");
+		Run("tap CardItem(Clone)1"); // the fighter's card, after the scout's that every player has
+		Run("tap CardsToSquads.squadButtons0");
 		Assert.Contains(MapCore.Map.HumanPlayer.Squads, x => x.HavePremiumCard(card));
 		Assert.Equal(1, PlayerPrefsArray.GetIntArray("cardscondition")[Array.IndexOf(CardsManager.unit, card)]);
 
 		CardsManager.DeadUnit(card.cardid, 1);
 		money = MapCore.Map.HumanPlayer.Resources.Money;
-		MapCore.Map.MapGui.OpenHealUnit(card);
-		Run("HealUnitWindow Heal");
+		Run("BarrackWindowNGUI HospitalClick");
+		Run("tap CardItem(Clone)1");
+		Run("tap HealUnitWindow.healButton");
 		Assert.Equal(0, card.cardcondition);
 		Assert.Equal(money - CardsManager.CardHealBulletCount, MapCore.Map.HumanPlayer.Resources.Money);
 
@@ -120,25 +122,33 @@ public class ScreensTests : GameTest
 		Assert.Contains("stations0.name: Kurskaya", Run("MapGUI OpenNotebook") + Run("labels UIPaperEmpireOverview"));
 		Run("NotebookWindowNGUI SelectTab Factions");
 		Assert.Contains("items0.faction", Run("labels UIPaperFactionList"));
+		Run("tap UIPaperFactionList.items1");
+		Assert.Contains("diplomacy.faction: Red Line", Run("labels UIPaperFactionInfo"));
 		CloseWindows();
 		Run("MapGUI OnQuestPush");
 		Assert.Contains("UIPaperQuestsList.items0.questName", Run("labels UIPaperQuestsList"));
+		Run("tap 0");
+		Run("tap UIPaperQuestInfo.panel.buttonDialog");
+		Assert.Contains("QuestDialogPannel.text: Stalker", Run("labels QuestDialogPannel"));
 		CloseWindows();
 
 		Run("tap kurskaya");
 		Run("StationFrameGui OnSquadButtonClick");
 		var garrison = Kurskaya.GetGarrison();
-		int units = garrison.Units.Count;
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
-		Run("tap UIPageStationUnits.hireUnits0");
-		Run("TabUnitInfo ActionButtonClick");
-		Assert.Equal(units + 1, garrison.Units.Count);
+		for (int i = garrison.Units.Count; i <= Constants.MaxSquadCapacity; i++)
+		{
+			// the last hire, into a full squad, finds the button disabled
+			Run("tap UIPageStationUnits.hireUnits0");
+			Run("tap UIPaperUnitInfo.info.actionButton");
+		}
+		Assert.Equal(Constants.MaxSquadCapacity, garrison.Units.Count);
 		Assert.True(MapCore.Map.HumanPlayer.Resources.Money < money);
 
 		Run("tap UIPageStationUnits.units0");
-		Run("TabUnitInfo ActionButtonClick");
+		Run("tap UIPaperUnitInfo.info.actionButton");
 		Run("tap DialogWindowNGUI.buttons1");
-		Assert.Equal(units, garrison.Units.Count);
+		Assert.Equal(Constants.MaxSquadCapacity - 1, garrison.Units.Count);
 	}
 
 	[Fact]
@@ -177,14 +187,14 @@ public class ScreensTests : GameTest
 		Run("StationFrameGui OnActionButtonClick");
 		int buildings = Kurskaya.Buildings.Count;
 
-		Run("UIPaperStationBuildings ShowConstruction 0");
-		Run("UIPaperStationBuildings OnBuildClick");
+		Run("tap UIPaperStationBuildings.constructions0");
+		Run("tap UIPaperStationBuildings.buildingInfo.buildButton");
 		Assert.Equal(buildings, Kurskaya.Buildings.Count);
 		Assert.Contains("Not enough bullets", Run("labels DialogWindowNGUI"));
 		Run("DialogWindowNGUI OnButtonPressed 0");
 
-		Run("UIPaperStationBuildings ShowBuilding 0");
-		Run("UIPaperStationBuildings OnSwitchClick");
+		Run("tap UIPaperStationBuildings.buildings0");
+		Run("tap UIPaperStationBuildings.buildingInfo.stopButton");
 		Assert.True(Kurskaya.Buildings[0].IsActive);
 		Assert.Contains("The forpost cannot be stopped", Run("labels DialogWindowNGUI"));
 	}
