@@ -368,7 +368,7 @@ public class BattleController : MonoBehaviour
             yield return StartCoroutine(UnitActionPannel.Instance.ResetButtons());
             EchelonSelector.Instance.SelectAvailableEchelons(ActiveUnit);
             Ability selectedAbility = ActiveUnit.BaseAbility;
-            if (selectedAbility.SelectUnitsForExecute().Count < 1)
+            if (selectedAbility == null || selectedAbility.SelectUnitsForExecute().Count < 1)
             {
                 selectedAbility = AvailableManualAbilities.FirstOrDefault(x => x.Info.OriginalData.Target != AbilityData.TargetType.Spawn && x.Charged && x.SelectUnitsForExecute().Count > 0);
                 if (selectedAbility == null)
@@ -376,7 +376,10 @@ public class BattleController : MonoBehaviour
                     selectedAbility = ActiveUnit.BaseAbility;
                 }
             }
-            yield return StartCoroutine(SetNewActiveAbility(selectedAbility));
+            if (selectedAbility != null)
+            {
+                yield return StartCoroutine(SetNewActiveAbility(selectedAbility));
+            }
         }
         else
         {
@@ -1024,7 +1027,7 @@ public class BattleController : MonoBehaviour
                 victotyInfo.AttackerIsWinner = true;
                 foreach (UnitCombatController unit in Units)
                 {
-                    if (unit.View.name.Contains("silver") || unit.View.name.Contains("gold"))
+                    if (unit.View.name.ToLower().Contains("silver") || unit.View.name.ToLower().Contains("gold"))
                     {
                         CardsManager.DeadUnit(unit.Data.XmlData.PremiumId,unit.Data.XmlData.Exp);
                     }
@@ -1059,7 +1062,7 @@ public class BattleController : MonoBehaviour
                 victotyInfo.AttackerIsWinner = false;
                 foreach (UnitCombatController unit in Units)
                 {
-                    if (unit.View.name.Contains("silver") || unit.View.name.Contains("gold"))
+                    if (unit.View.name.ToLower().Contains("silver") || unit.View.name.ToLower().Contains("gold"))
                     {
                         CardsManager.DeadUnit(unit.Data.XmlData.PremiumId, unit.Data.XmlData.Exp);
                     }

@@ -141,6 +141,7 @@ public class BattleManager
             {
                 yield break;
             }
+            defenderBattleResolve = BattleResolveCommand.AutoResolve;
         }
 
         if (attackSquad.Player.IsHuman)

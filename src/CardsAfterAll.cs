@@ -22,7 +22,9 @@ public class CardsAfterAll : BaseInterface
 
 	private static void AddCard(string icon)
 	{
-		UnitOriginalData unit = GameCore.DataBase.Units.FirstOrDefault(x => x.AvatarName == "unit-" + icon);
+		// the icon's plain silver card unit, not a named hero's that shares its icon (scout_skadov_SILVER)
+		UnitOriginalData unit = GameCore.DataBase.Units.Where(x => x.AvatarName == "unit-" + icon && x.SysName.ToLower().EndsWith("_silver"))
+			.OrderBy(x => x.SysName.Length).FirstOrDefault();
 		if (unit == null)
 		{
 			Debug.LogWarning("no unit for card " + icon);

@@ -847,7 +847,7 @@ public class Squad
     {
         foreach (var unit in killedUnits)
         {
-            if (unit.Name.Contains("gold") || unit.Name.Contains("silver"))
+            if (unit.Name.ToLower().Contains("gold") || unit.Name.ToLower().Contains("silver"))
             {
                 CardsManager.DeadUnit(unit.XmlData.PremiumId , unit.XmlData.Exp);
             }

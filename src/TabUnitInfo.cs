@@ -60,12 +60,12 @@ public class TabUnitInfo : MonoBehaviour
 		_contextArg = arg;
 		var unit = arg.Unit;
 
-		if (unit.Name.Contains("gold"))
+		if (unit.Name.ToLower().Contains("gold"))
 		{
 			Gold.SetActive(true);
 			_actionButton.gameObject.SetActive(false);
 		}
-		if (unit.Name.Contains("silver"))
+		if (unit.Name.ToLower().Contains("silver"))
 		{
 			Silver.SetActive(true);
 			_actionButton.gameObject.SetActive(false);

@@ -30,7 +30,7 @@ public class UnitAvatar : ControlledUIObject
 	{
 		_portrait.spriteName = _isInteractable ? Unit.UnitOriginalData.AvatarName : "unit-unknown";
 		_level.text = _isInteractable ? Unit.Level.ToString() : "?";
-		_health.text = _isInteractable ? string.Format("{0}/{1}", (int)Unit.Health, Unit.MaxHealth) : string.Empty;
+		_health.text = _isInteractable ? string.Format("{0}/{1}", Mathf.Max(0, (int)Unit.Health), Unit.MaxHealth) : string.Empty;
 		_scull.SetActive(false);
 		_levelUp.SetActive(false);
 	}

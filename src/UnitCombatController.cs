@@ -47,11 +47,11 @@ public class UnitCombatController
     }
 
     /// <summary>
-    /// The unit's own first manual ability: its basic attack.
+    /// The unit's first manual ability that it can use now (charged, not cooling down); none when it has none.
     /// </summary>
     public Ability BaseAbility
     {
-        get { return _abilities.FirstOrDefault(x => x.Info.OriginalData.Type == AbilityData.UsageType.Manual); }
+        get { return _abilities.FirstOrDefault(x => x.Info.OriginalData.Type == AbilityData.UsageType.Manual && x.Charged); }
     }
 
     public void SetEchelon(int echelon)

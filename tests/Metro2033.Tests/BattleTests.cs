@@ -71,7 +71,7 @@ public class BattleTests : GameTest
 	public void ManualBattleRunsFromPlacementToTheSurvivorsTheMapGets()
 	{
 		Begin();
-		var info = Fight(Squad("1:fighter", "2:engineer", "2:medic:10"), Squad("2:rat", "2:rat"), true, false, "2:1");
+		var info = Fight(Squad("1:fighter", "0:engineer", "2:medic:10"), Squad("2:rat", "2:rat"), true, false, "2:1");
 		Assert.All(Battle.Units, x => Assert.Equal(x.Side == UnitBattleSide.Attacker, x.Echelon < Constants.EchelonCount / 2));
 		var order = Battle.UnitOrder.Select(x => x.OrderInitiative).ToList();
 		Assert.Equal(order.OrderByDescending(x => x), order);
@@ -86,15 +86,16 @@ public class BattleTests : GameTest
 		Assert.Equal(60, fighter.Data.Accuracy);
 		Attack("rat_d1");
 		Assert.Equal("engineer_a2", Battle.ActiveUnit.View.name);
+		Attack("rat_d1");
+		Assert.True(Battle.ActiveAbility.Charged);
 		Play("tap AbilityButton2");
 		Play("tap SpawnConfirmation(Clone)");
 		Assert.Contains(Battle.Units, x => x.Data.XmlData.SystemName == "turrel" && x.Side == UnitBattleSide.Attacker);
-		Play("tap SkipButton");
 
 		for (int step = 0; step < 60 && info.VictotyInfo.AttackerSurvivours == null; step++)
 		{
 			var unit = Battle.ActiveUnit;
-			var target = unit.BaseAbility.SelectUnitsForExecute().FirstOrDefault();
+			var target = unit.BaseAbility == null ? null : unit.BaseAbility.SelectUnitsForExecute().FirstOrDefault();
 			if (target != null)
 			{
 				Attack(target.View.name);

@@ -204,12 +204,17 @@ public class MapTests : GameTest
         var map = NewCampaign();
         var squad = NewSquad("paveletskaya", Faction.Hanse, "hanse_patrol");
         var station = Point("dobryninskaya").GetStation();
+        station.ConstructBuilding(GameCore.DataBase.Buildings["barracks_2"], false, true);
+        station.ConstructBuilding(GameCore.DataBase.Buildings["barricade"], false, true);
         int units = squad.Units.Count;
 
         Run("MapGUI OnSquadClick Light");
         Run("tap dobryninskaya");
         Run("tap dobryninskaya");
         Run("BattleResolveWindowNGUI AutoResolve");
+        string results = Run("labels BattleResultWindowNGUI");
+        Assert.Contains("defender.unitAvatarPrefab.health: 0/", results);
+        Assert.DoesNotContain("health: -", results);
         Run("BattleResultWindowNGUI OnButtonBackPush");
 
         Assert.Same(Point("dobryninskaya"), squad.CurrentPoint);
@@ -250,8 +255,9 @@ public class MapTests : GameTest
         var patrol = NewSquad("taganskaya", Faction.Hanse, "hanse_patrol");
         Assert.Single(map.SquadManager.GetHostileSquads(patrol));
 
+        map.HumanPlayer.Resources = new ResourcesContainer { Money = 1000, Food = 100 };
         Run("MapGUI ShowFaction Bandit");
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < 21; i++)
         {
             Run("TabDiplomacy OnImproveClick");
         }

@@ -85,6 +85,23 @@ public class QuestGameTests : GameTest
         Assert.Contains(StationAt("kurskaya").Buildings, x => x.Original.SysName == "storage");
         Assert.Contains(MapCore.NewsManger.GetActualNews(), x => x.SystemName == "news_bandits");
         Assert.Contains(GlobalSettings.Localization.LocalizeString("quest-succeeded-help_bauman"), Run("labels QuestInfoPanelNGUI"));
+        Assert.Equal(SquadAiName.Coordinated, MapCore.Map.GetPlayer(Faction.Reich).Squads.Single(x => x.Tag == "reich_patrol").SquadAiName);
+
+        // the bandits' raid is beaten, then Park Kultury is taken and settled: the boss quest's capture fires
+        EndTurn();
+        Run("DialogWindowNGUI OnButtonPressed 1");
+        Run("BattleResolveWindowNGUI AutoResolve");
+        CloseWindows();
+        Run("MapGUI OnSquadClick Light");
+        Run("tap park_kultury");
+        Run("tap park_kultury");
+        Run("BattleResolveWindowNGUI AutoResolve");
+        CloseWindows();
+        float food = hanse.Resources.Food;
+        Run("tap park_kultury");
+        Run("StationFrameGui OnActionButtonClick");
+        Assert.Equal(food + 20, hanse.Resources.Food);
+        Assert.True(quests.CheckQuestState("boss3_bandit", QuestState.Succeeded));
     }
 
     [Fact]
@@ -102,6 +119,13 @@ public class QuestGameTests : GameTest
 
         EndTurn();
         Run("DialogWindowNGUI OnButtonPressed 1");
+        // the gang raids Kurskaya: the human defender chooses, its patrol retreats, the garrison holds
+        Assert.Contains("attacker.factionTitle: Bandits", Run("labels BattleResolveWindowNGUI"));
+        Run("BattleResolveWindowNGUI Retreat");
+        Assert.Contains("BattleResultWindowNGUI.result: Victory", Run("labels BattleResultWindowNGUI"));
+        CloseWindows();
+        Assert.NotSame(StationAt("kurskaya").Position, patrol.CurrentPoint);
+        Assert.Same(MapCore.Map.HumanPlayer, StationAt("kurskaya").Owner);
 
         Assert.False(MapCore.StationBlockManager.BlockCheck("park_kultury", StationBlockData.BlockType.MovementBlock));
         Assert.True(patrol.SetNewCommand(park));
@@ -121,6 +145,6 @@ public class QuestGameTests : GameTest
         Assert.Equal(6, stations("#ring").Length);
         Assert.Equal(new[] { "dobryninskaya" }, stations("@closest[hanse*reich]"));
         Assert.Equal(new[] { Faction.Hanse }, GlobalCP.PickFactions(GlobalParser.ParseSuggestionFaction("@human")));
-        Assert.Equal(new[] { "militia" }, GlobalParser.ParseSuggestionUnit("#mili").Names);
+        Assert.Equal(new[] { "militia", "militia_SILVER" }, GlobalParser.ParseSuggestionUnit("#mili").Names);
     }
 }

@@ -89,18 +89,29 @@ public class ScreensTests : GameTest
 	{
 		NewGame();
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
-		Run("MapGUI OpenCardAfterAll fighter sniper 1000");
+		Run("MapGUI OpenCardAfterAll wolf botanist 1000");
 		Assert.Equal(money + 1000, MapCore.Map.HumanPlayer.Resources.Money);
-		Assert.Contains("sniper", PlayerPrefsArray.GetStringArray("cardssysnames"));
+		Assert.Contains("science_man_SILVER", PlayerPrefsArray.GetStringArray("cardssysnames"));
 		CloseWindows();
 
-		var card = CardsManager.unit.First(x => x.cardsys == "fighter");
+		var card = CardsManager.unit.First(x => x.cardsys == "cave_wolf_SILVER");
 		MapCore.Map.MapGui.OpenCardsToSquads(card.cardid, card);
 		Run("CardsToSquads GiveToSquad 0");
-		Assert.Contains(MapCore.Map.HumanPlayer.Squads, x => x.HavePremiumCard(card));
+		var garrison = MapCore.Map.HumanPlayer.Squads.Single(x => x.HavePremiumCard(card));
 		Assert.Equal(1, PlayerPrefsArray.GetIntArray("cardscondition")[Array.IndexOf(CardsManager.unit, card)]);
 
-		CardsManager.DeadUnit(card.cardid, 1);
+		// the card's squad loses a manual battle: the card is stored dead
+		var gang = MapCore.Map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["bandit_gang"], Faction.Bandit, null, garrison.CurrentPoint);
+		MapCore.Map.StartCoroutine(MapCore.Map.BattleManager.HandleBattlePhase(gang, garrison.CurrentPoint));
+		Run("frames 1");
+		Run("BattleResolveWindowNGUI ManualBattle");
+		Run("tap MenuButton");
+		Run("BattleMenuNGUI OnSurrenderClick");
+		Assert.DoesNotContain("health: -", Run("labels BattleResultWindowNGUI"));
+		CloseWindows();
+		card = CardsManager.idtoCard(card.cardid);
+		Assert.Equal(2, card.cardcondition);
+
 		money = MapCore.Map.HumanPlayer.Resources.Money;
 		MapCore.Map.MapGui.OpenHealUnit(card);
 		Run("HealUnitWindow Heal");
