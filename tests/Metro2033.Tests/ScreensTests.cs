@@ -100,23 +100,36 @@ public class ScreensTests : GameTest
 	{
 		NewGame();
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
-		Run("MapGUI OpenCardAfterAll fighter sniper 1000");
+		Run("MapGUI OpenCardAfterAll wolf botanist 1000");
 		Assert.Equal(money + 1000, MapCore.Map.HumanPlayer.Resources.Money);
-		Assert.Contains("sniper", PlayerPrefsArray.GetStringArray("cardssysnames"));
+		Assert.Contains("science_man_SILVER", PlayerPrefsArray.GetStringArray("cardssysnames"));
 		CloseWindows();
 
 		Run("MapGUI OpenBunker");
-		var card = CardsManager.unit.First(x => x.cardsys == "fighter");
-		Run("tap CardItem(Clone)1"); // the fighter's card, after the scout's that every player has
+		var card = CardsManager.unit.First(x => x.cardsys == "cave_wolf_SILVER");
+		Run("tap CardItem(Clone)1"); // the wolf's card, after the scout's that every player has
 		Run("tap CardsToSquads.squadButtons0");
-		Assert.Contains(MapCore.Map.HumanPlayer.Squads, x => x.HavePremiumCard(card));
+		var garrison = MapCore.Map.HumanPlayer.Squads.Single(x => x.HavePremiumCard(card));
 		Assert.Equal(1, PlayerPrefsArray.GetIntArray("cardscondition")[Array.IndexOf(CardsManager.unit, card)]);
 
-		CardsManager.DeadUnit(card.cardid, 1);
+		// the card's squad loses a manual battle: the card is stored dead
+		var gang = MapCore.Map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["bandit_gang"], Faction.Bandit, null, garrison.CurrentPoint);
+		MapCore.Map.StartCoroutine(MapCore.Map.BattleManager.HandleBattlePhase(gang, garrison.CurrentPoint));
+		Run("frames 1");
+		Run("BattleResolveWindowNGUI ManualBattle");
+		Run("tap MenuButton");
+		Run("BattleMenuNGUI OnSurrenderClick");
+		Assert.DoesNotContain("health: -", Run("labels BattleResultWindowNGUI"));
+		CloseWindows();
+		card = CardsManager.idtoCard(card.cardid);
+		Assert.Equal(2, card.cardcondition);
+
 		money = MapCore.Map.HumanPlayer.Resources.Money;
+		Run("MapGUI OpenBunker");
 		Run("BarrackWindowNGUI HospitalClick");
 		Run("tap CardItem(Clone)1");
 		Run("tap HealUnitWindow.healButton");
+		card = CardsManager.idtoCard(card.cardid);
 		Assert.Equal(0, card.cardcondition);
 		Assert.Equal(money - CardsManager.CardHealBulletCount, MapCore.Map.HumanPlayer.Resources.Money);
 
