@@ -271,7 +271,8 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(Members))
 				{
 					var value = f.GetValue(c);
-					if (value is Object o && map.TryGetValue(o, out var mapped)) f.SetValue(c, mapped);
+					if (value is Delegate) f.SetValue(c, null); // events and callbacks are not serialized, so a copy has none
+					else if (value is Object o && map.TryGetValue(o, out var mapped)) f.SetValue(c, mapped);
 					else if (value is Object[] array && array.Any(e => (object)e != null && map.ContainsKey(e)))
 					{
 						var copy = (Object[])array.Clone();
