@@ -5,7 +5,7 @@ public static class GameCore
 {
 	public static DataBase DataBase { get; private set; }
 	public static SaveData TempSaveData { get; private set; }
-	public static int CampaignIndex { get; private set; }
+	public static int CampaignIndex { get { return MenuLoader.CampaignIndex; } private set { MenuLoader.CampaignIndex = value; } }
 	public static CombatInformation CombatInformation { get; private set; }
 
 	public static void Load(int saveSlot)

@@ -38,8 +38,6 @@ public class MapCore : MonoBehaviour
 
     void Start()
     {
-        if (GameCore.TempSaveData != null)
-            MenuLoader.CampaignIndex = GameCore.TempSaveData.CampainIndex;
         int campaignIndex = MenuLoader.CampaignIndex;
         _map.Initialize(campaignIndex);
         SpawnManager = new SpawnManager();

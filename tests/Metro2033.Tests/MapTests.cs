@@ -79,6 +79,8 @@ public class MapTests : GameTest
         Run("tap LoadSlot4");
         Assert.Equal(1, MenuLoader.CampaignIndex);
         Assert.Equal(2, MapCore.Map.TurnNumber);
+        Run("tap MapGUI.QuestButton");
+        Assert.Contains("Hire a Fighter", Run("labels UIPaperQuestsList"));
         Assert.NotNull(MapCore.Map.GetPoint(83).GetStation());
     }
 
