@@ -287,7 +287,7 @@ public class Map : MonoBehaviour
                     squad.Refresh();
                 }
             }
-            if (newDay)
+            if (newDay && !player.IsHuman)
             {
                 SaveNewDay();
             }
@@ -298,6 +298,10 @@ public class Map : MonoBehaviour
                     yield return StartCoroutine(MoveSquad(squad));
                 }
                 SquadManager.SquadCleanUp();
+                if (newDay)
+                {
+                    SaveNewDay();
+                }
                 break;
             }
             newPhase = true;

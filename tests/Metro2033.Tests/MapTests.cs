@@ -63,7 +63,9 @@ public class MapTests : GameTest
         Run("MapMenuNGUI ExitToMainMenu");
         Run("LoadMenuFromMain LoadAutoSlot");
         Assert.Equal(2, MapCore.Map.TurnNumber);
-        Assert.True(MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light).CanMove);
+        light = MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light);
+        Assert.Same(Point("taganskaya"), light.CurrentPoint);
+        Assert.False(light.CanMove);
 
         Assert.False(GameCore.CheckSaveExistance(3));
         Assert.Throws<Exception>(() => GameCore.Load(3));
