@@ -103,6 +103,10 @@ public class Map : MonoBehaviour
         {
             var attacker = SquadManager.GetSquadById(GameCore.CombatInformation.AttackerIndex);
             yield return StartCoroutine(BattleManager.HandleBattlePhase(attacker, attacker.CurrentPoint));
+            if (attacker.Alive)
+            {
+                attacker.TryCapureStation(attacker.CurrentStation);
+            }
             SquadManager.SquadCleanUp();
         }
         yield return StartCoroutine(PlayPhases(false));

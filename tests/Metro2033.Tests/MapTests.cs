@@ -285,6 +285,17 @@ public class MapTests : GameTest
         Assert.True(squad.Units.All(x => x.XmlData.Exp > 0));
         Assert.Equal(Faction.Wild, station.Owner.Faction);
         Assert.Empty(map.GetPlayer(Faction.Reich).Stations);
+
+        // raiders who win a manual battle by the defender's surrender burn the station as well
+        map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["bandit_gang"], Faction.Bandit,
+            Metro2033.Parser.GlobalParser.ParseSquadBehaviour("Attack:taganskaya"), Point("tunnel_ring"));
+        Run("MapGUI EndTurn");
+        Run("MapGUI EndTurn");
+        Run("BattleResolveWindowNGUI ManualBattle");
+        Run("tap MenuButton");
+        Run("BattleMenuNGUI OnSurrenderClick");
+        Run("BattleResultWindowNGUI OnButtonBackPush");
+        Assert.Equal(Faction.Wild, Point("taganskaya").GetStation().Owner.Faction);
     }
 
     [Fact]
