@@ -63,6 +63,7 @@ public class UnitXMLData
             Exp = Exp,
             Echelon = Echelon,
             BonusAbilities = BonusAbilities,
+            TemporaryAbilities = new List<string>(TemporaryAbilities),
             Damage = Damage,
             CanMoveThisTurn = CanMoveThisTurn,
             PremiumId = PremiumId

@@ -286,16 +286,18 @@ public class MapTests : GameTest
         Assert.Equal(Faction.Wild, station.Owner.Faction);
         Assert.Empty(map.GetPlayer(Faction.Reich).Stations);
 
-        // raiders who win a manual battle by the defender's surrender burn the station as well
+        // a raid fought by hand: the garrison keeps its station bonus in battle, and the raiders who win by a surrender burn the station
+        var garrison = Point("kurskaya").GetStation().GetGarrison().Units.Select(x => x.MaxHealth).ToList();
         map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["bandit_gang"], Faction.Bandit,
-            Metro2033.Parser.GlobalParser.ParseSquadBehaviour("Attack:taganskaya"), Point("tunnel_ring"));
+            Metro2033.Parser.GlobalParser.ParseSquadBehaviour("Attack:kurskaya"), Point("park_kultury"));
         Run("MapGUI EndTurn");
         Run("MapGUI EndTurn");
         Run("BattleResolveWindowNGUI ManualBattle");
+        Assert.Equal(garrison, BattleCore.BattleController.Units.Where(x => x.Side == UnitBattleSide.Defender).Select(x => x.Data.MaxHealth));
         Run("tap MenuButton");
         Run("BattleMenuNGUI OnSurrenderClick");
         Run("BattleResultWindowNGUI OnButtonBackPush");
-        Assert.Equal(Faction.Wild, Point("taganskaya").GetStation().Owner.Faction);
+        Assert.Equal(Faction.Wild, Point("kurskaya").GetStation().Owner.Faction);
     }
 
     [Fact]
