@@ -34,6 +34,7 @@ public static class BattleScene
 		BuildActionPannel(root);
 		BuildConfirmations(root, templates);
 		BuildPopups(root, templates);
+		BuildTutorial(root, templates);
 
 		PrefabsCarry<Projectile>("Effects/Projectiles");
 		PrefabsCarry<AttackEffectHandler>("Effects/Attack");
@@ -77,6 +78,15 @@ public static class BattleScene
 		clip.length = 1f;
 		Scene0.Set(popups, "_stringOriginal", label.gameObject);
 		Scene0.Set(popups, "_clips", new List<AnimationClip> { clip });
+	}
+
+	// the tutorial's hints, shown over the battle as over the map
+	static void BuildTutorial(GameObject root, GameObject templates)
+	{
+		var hint = Scene0.Child<TutoralObject>(templates, "TutorialHint");
+		Scene0.Set(hint, "_text", Scene0.Child<UILabel>(hint.gameObject, "TutorialHint.text"));
+		hint.gameObject.AddComponent<Collider>();
+		Scene0.Set(Scene0.Child<GlobalTutorial>(root, "GlobalTutorial"), "_hintTemplate", hint);
 	}
 
 	static void Button(GameObject parent, string name, EventDelegate.Callback onClick)

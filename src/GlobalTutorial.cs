@@ -30,7 +30,7 @@ public class GlobalTutorial : MonoBehaviour
 
 	private void Update()
 	{
-		if (MenuLoader.CampaignIndex != 1 || Finished || !MapCore.IsActive || MapCore.Map.HumanPlayer == null)
+		if (MenuLoader.CampaignIndex != 1 || Finished || (MapCore.IsActive && MapCore.Map.HumanPlayer == null))
 		{
 			return;
 		}
@@ -40,14 +40,14 @@ public class GlobalTutorial : MonoBehaviour
 			TutoralObject.DestroyObjects();
 			return;
 		}
-		if (TutoralObject.alreadystarted || (!TutoralObject.showImmediately && MapCore.InterfaceManager.InterfaceOpened))
+		if (TutoralObject.alreadystarted || (!TutoralObject.showImmediately && MapCore.IsActive && MapCore.InterfaceManager.InterfaceOpened))
 		{
 			return;
 		}
 		int chapter = System.Array.IndexOf(ChapterSteps, tutorialcount);
 		if (chapter >= 0 && TutoralObject.startwith == 0)
 		{
-			if (!MapCore.Map.MapControllsIsActive)
+			if (!MapCore.IsActive || !MapCore.Map.MapControllsIsActive)
 			{
 				return;
 			}

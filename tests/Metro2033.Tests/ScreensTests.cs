@@ -33,6 +33,14 @@ public class ScreensTests : GameTest
 		Assert.Contains("Light is selected", Run("labels GlobalTutorial"));
 		Run("MapGUI EndTurn");
 		Assert.Contains("Bandits from Paveletskaya", Run("labels GlobalTutorial"));
+		Run("MapGUI EndTurn");
+		Run("BattleResolveWindowNGUI ManualBattle");
+		Assert.Contains("The bandits attack", Run("labels GlobalTutorial"));
+		Run("tap fighter_a1");
+		Assert.Contains("Now confirm the shot", Run("labels GlobalTutorial"));
+		Run("tap MenuButton");
+		Run("BattleMenuNGUI OnSurrenderClick");
+		CloseWindows();
 
 		GlobalTutorial.tutorialcount = 9;
 		Run("tap TutorialHint(Clone)");
