@@ -103,6 +103,10 @@ public class Map : MonoBehaviour
         {
             var attacker = SquadManager.GetSquadById(GameCore.CombatInformation.AttackerIndex);
             yield return StartCoroutine(BattleManager.HandleBattlePhase(attacker, attacker.CurrentPoint));
+            if (attacker.Alive)
+            {
+                attacker.TryCapureStation(attacker.CurrentStation);
+            }
             SquadManager.SquadCleanUp();
         }
         yield return StartCoroutine(PlayPhases(false));
@@ -287,7 +291,7 @@ public class Map : MonoBehaviour
                     squad.Refresh();
                 }
             }
-            if (newDay)
+            if (newDay && !player.IsHuman)
             {
                 SaveNewDay();
             }
@@ -298,6 +302,10 @@ public class Map : MonoBehaviour
                     yield return StartCoroutine(MoveSquad(squad));
                 }
                 SquadManager.SquadCleanUp();
+                if (newDay)
+                {
+                    SaveNewDay();
+                }
                 break;
             }
             newPhase = true;

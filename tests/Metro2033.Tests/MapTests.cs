@@ -63,7 +63,9 @@ public class MapTests : GameTest
         Run("MapMenuNGUI ExitToMainMenu");
         Run("LoadMenuFromMain LoadAutoSlot");
         Assert.Equal(2, MapCore.Map.TurnNumber);
-        Assert.True(MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light).CanMove);
+        light = MapCore.Map.HumanPlayer.Squads.Single(x => x.SquadName == SquadName.Light);
+        Assert.Same(Point("taganskaya"), light.CurrentPoint);
+        Assert.False(light.CanMove);
 
         Assert.False(GameCore.CheckSaveExistance(3));
         Assert.Throws<Exception>(() => GameCore.Load(3));
@@ -79,6 +81,8 @@ public class MapTests : GameTest
         Run("tap LoadSlot4");
         Assert.Equal(1, MenuLoader.CampaignIndex);
         Assert.Equal(2, MapCore.Map.TurnNumber);
+        Run("tap MapGUI.QuestButton");
+        Assert.Contains("Hire a Fighter", Run("labels UIPaperQuestsList"));
         Assert.NotNull(MapCore.Map.GetPoint(83).GetStation());
     }
 
@@ -281,6 +285,19 @@ public class MapTests : GameTest
         Assert.True(squad.Units.All(x => x.XmlData.Exp > 0));
         Assert.Equal(Faction.Wild, station.Owner.Faction);
         Assert.Empty(map.GetPlayer(Faction.Reich).Stations);
+
+        // a raid fought by hand: the garrison keeps its station bonus in battle, and the raiders who win by a surrender burn the station
+        var garrison = Point("kurskaya").GetStation().GetGarrison().Units.Select(x => x.MaxHealth).ToList();
+        map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["bandit_gang"], Faction.Bandit,
+            Metro2033.Parser.GlobalParser.ParseSquadBehaviour("Attack:kurskaya"), Point("park_kultury"));
+        Run("MapGUI EndTurn");
+        Run("MapGUI EndTurn");
+        Run("BattleResolveWindowNGUI ManualBattle");
+        Assert.Equal(garrison, BattleCore.BattleController.Units.Where(x => x.Side == UnitBattleSide.Defender).Select(x => x.Data.MaxHealth));
+        Run("tap MenuButton");
+        Run("BattleMenuNGUI OnSurrenderClick");
+        Run("BattleResultWindowNGUI OnButtonBackPush");
+        Assert.Equal(Faction.Wild, Point("kurskaya").GetStation().Owner.Faction);
     }
 
     [Fact]
