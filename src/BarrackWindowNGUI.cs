@@ -28,6 +28,11 @@ public class BarrackWindowNGUI : BaseInterface
 			NonPremium.SetActive (true);
 		}
 
+		foreach (GameObject place in new[] { prefabsPlace, tohealprefabplace }) {
+			while (place.transform.childCount > 0) {
+				DestroyImmediate (place.transform.GetChild (0).gameObject);
+			}
+		}
 		AddUnits ();
 		AddUnitsToHeal ();
 		this.StartCoroutine (RefreshDeathTimeCoroutine ());

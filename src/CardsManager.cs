@@ -47,7 +47,7 @@ public class CardsManager : MonoBehaviour
 		
 		for (int i = 0; i < allsquads.Length; i++) 
 		{
-			if (allsquads[i].SquadName == SquadName.Light) 
+			if (allsquads[i].SquadName == SquadName.Light && !allsquads[i].IsFull) 
 			{
 				allsquads[i].AddNewUnit (placed, -1);
 				allsquads[i].Units.Reverse();

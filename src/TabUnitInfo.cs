@@ -60,6 +60,9 @@ public class TabUnitInfo : MonoBehaviour
 		_contextArg = arg;
 		var unit = arg.Unit;
 
+		Gold.SetActive(false);
+		Silver.SetActive(false);
+		_actionButton.gameObject.SetActive(true);
 		if (unit.Name.ToLower().Contains("gold"))
 		{
 			Gold.SetActive(true);

@@ -75,7 +75,7 @@ public class UIPaperStationBuildings : UIPaperPage<Station>
 
 	public void OnSwitchClick()
 	{
-		if (Allowed(BuildingAction.OnOffSwitch))
+		if (_buildingInfo.Building != null && Allowed(BuildingAction.OnOffSwitch))
 		{
 			Building building = _buildingInfo.Building;
 			Context.SetProductionStatus(building, !building.StopedByPlayer);

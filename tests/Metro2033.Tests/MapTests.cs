@@ -144,6 +144,10 @@ public class MapTests : GameTest
         Run("tap UIPaperStationBuildings.buildingInfo.stopButton");
         Assert.True(barracks.IsActive);
 
+        Run("tap UIPaperStationBuildings.constructions0");
+        Assert.DoesNotContain("Exception", Run("tap UIPaperStationBuildings.buildingInfo.stopButton")); // a preview has nothing to stop
+        Assert.True(barracks.IsActive);
+
         Run("tap UIPaperStationBuildings.technologies0");
         Assert.True(kurskaya.HasTechnology(GameCore.DataBase.Technologies["armor_plates"]));
 
@@ -183,6 +187,8 @@ public class MapTests : GameTest
             squad.AddNewUnit(new UnitData(new UnitXMLData(GameCore.DataBase.Units["militia"])), 1);
         }
         Assert.Equal(new[] { 2, 4 }, squad.Units.GroupBy(x => x.XmlData.Echelon).OrderBy(x => x.Key).Select(x => x.Count()));
+        NewSquad("paveletskaya", Faction.Bandit, "bandit_gang"); // a preset squad brings the Skadov card, which finds Light full
+        Assert.Equal(Constants.MaxSquadCapacity, squad.Units.Count);
 
         squad.RemoveUnit(squad.Units[0]);
         Assert.Equal(5, squad.Units.Count);

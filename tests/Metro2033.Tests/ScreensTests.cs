@@ -106,11 +106,22 @@ public class ScreensTests : GameTest
 		CloseWindows();
 
 		Run("MapGUI OpenBunker");
+		CloseWindows();
+		Run("MapGUI OpenBunker"); // opened again, it lists each card once
+		Assert.Equal(CardsManager.unit.Length, UnityEngine.Object.FindObjectOfType<BarrackWindowNGUI>().prefabsPlace.transform.childCount);
 		var card = CardsManager.unit.First(x => x.cardsys == "cave_wolf_SILVER");
 		Run("tap CardItem(Clone)1"); // the wolf's card, after the scout's that every player has
 		Run("tap CardsToSquads.squadButtons0");
 		var garrison = MapCore.Map.HumanPlayer.Squads.Single(x => x.HavePremiumCard(card));
 		Assert.Equal(1, PlayerPrefsArray.GetIntArray("cardscondition")[Array.IndexOf(CardsManager.unit, card)]);
+
+		// after the card unit's page (no Dismiss), a plain unit's page shows Dismiss again
+		Run("tap kurskaya");
+		Run("StationFrameGui OnSquadButtonClick");
+		Run("tap UIPageStationUnits.units3");
+		Run("tap UIPageStationUnits.units0");
+		Assert.Contains("info.actionButton.label", Run("labels UIPaperUnitInfo"));
+		CloseWindows();
 
 		// the card's squad loses a manual battle: the card is stored dead
 		var gang = MapCore.Map.SquadManager.CreateSquadFromPreset(GameCore.DataBase.Squads["bandit_gang"], Faction.Bandit, null, garrison.CurrentPoint);
@@ -127,7 +138,7 @@ public class ScreensTests : GameTest
 		money = MapCore.Map.HumanPlayer.Resources.Money;
 		Run("MapGUI OpenBunker");
 		Run("BarrackWindowNGUI HospitalClick");
-		Run("tap CardItem(Clone)1");
+		Run("tap CardItem(Clone)3"); // the wolf's row in the hospital, after the three cards' overview rows
 		Run("tap HealUnitWindow.healButton");
 		card = CardsManager.idtoCard(card.cardid);
 		Assert.Equal(0, card.cardcondition);
