@@ -43,9 +43,9 @@ public static class MenuScene
 		Set(loadMenu, "_loadButtons", buttons);
 
 		var tutorial = Scene0.Child<LoadTutorialFromMain>(hud, "TutorialMenu");
-		tutorial.TutButton1 = Button(tutorial.gameObject, "Tutorial1Button", null, tutorial.Tutorial1SlotLoad).gameObject;
-		tutorial.TutButton2 = Button(tutorial.gameObject, "Tutorial2Button", null, tutorial.Tutorial2SlotLoad).gameObject;
-		tutorial.TutButton3 = Button(tutorial.gameObject, "Tutorial3Button", null, tutorial.Tutorial3SlotLoad).gameObject;
+		tutorial.TutButton1 = Button(tutorial.gameObject, "Tutorial1Button", "menu-tutorial-1", tutorial.Tutorial1SlotLoad).gameObject;
+		tutorial.TutButton2 = Button(tutorial.gameObject, "Tutorial2Button", "menu-tutorial-2", tutorial.Tutorial2SlotLoad).gameObject;
+		tutorial.TutButton3 = Button(tutorial.gameObject, "Tutorial3Button", "menu-tutorial-3", tutorial.Tutorial3SlotLoad).gameObject;
 		tutorial.TutButton4 = Button(tutorial.gameObject, "Tutorial4Button", "menu-tutorial", menu.NewTutorial).gameObject;
 	}
 
