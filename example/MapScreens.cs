@@ -36,7 +36,7 @@ public static class MapScreens
 		{ "_improveButton", "OnImproveClick" }, { "_actionButton", "ActionButtonClick" },
 		{ "_buildButton", "OnBuildClick" }, { "_destroyButton", "OnDemolishClick" }, { "_buildings", "ShowBuilding" },
 		{ "_constructions", "ShowConstruction" }, { "_technologies", "LearnTechnology" }, { "_buttonConfurm", "OnConfurmPush" },
-		{ "_buttonReject", "OnDecline" }, { "_buttonDialog", "OnDialogPush" },
+		{ "_buttonReject", "OnDecline" }, { "_buttonDialog", "OnDialogPush" }, { "_visitButton", "OnButtonPressed" },
 	};
 
 	// the function a row calls on its own component when tapped
@@ -206,7 +206,9 @@ public static class MapScreens
 
 		var barrack = Window<BarrackWindowNGUI>(manager);
 		barrack.prefabsPlace.AddComponent<UITable>();
+		barrack.prefabsPlace.transform.SetParent(barrack.OverviewGO.transform, false);
 		barrack.tohealprefabplace.AddComponent<UITable>();
+		barrack.tohealprefabplace.transform.SetParent(barrack.HospitalGO.transform, false);
 		var card = Template<Card>("CardItem");
 		card.gameObject.AddComponent<RowName>();
 		Message(card, card, "OpenCardsToSquadsInterface");
@@ -237,7 +239,8 @@ public static class MapScreens
 
 		var quests = Window<QuestOverviewWindowNGUI>(manager);
 		Page<UIPaperQuestsList>(quests.Left);
-		Page<UIPaperQuestInfo>(quests.Right);
+		var questInfo = Page<UIPaperQuestInfo>(quests.Right);
+		Message(Get<UIButton>(Get<QuestInfoPanelNGUI>(questInfo, "_panel"), "_buttonClose"), quests, "OnButtonBackPush");
 	}
 
 	static T Window<T>(GameObject manager) where T : BaseInterface

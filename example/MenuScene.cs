@@ -62,9 +62,9 @@ public static class MenuScene
 	{
 		var faq = Scene0.Child<GlobalHelpFaq>(hud, "HelpFaq");
 		faq.faqcount = 10;
-		faq.HintLabels = new[] { Label(faq.gameObject, "FaqHint1", null), Label(faq.gameObject, "FaqHint2", null), Label(faq.gameObject, "FaqHint3", null) };
 		faq.HintsGo = new GameObject("FaqHints");
 		faq.HintsGo.transform.SetParent(faq.transform, false);
+		faq.HintLabels = new[] { Label(faq.HintsGo, "FaqHint1", null), Label(faq.HintsGo, "FaqHint2", null), Label(faq.HintsGo, "FaqHint3", null) };
 		faq.hintslabel = Label(faq.gameObject, "FaqTitle", null);
 		faq.FaqPrefab = Label(templates, "FaqItem", null).gameObject;
 		faq.FaqLinkPrefab1 = Label(templates, "FaqLink1", null).gameObject;
