@@ -43,9 +43,9 @@ public static class MenuScene
 		Set(loadMenu, "_loadButtons", buttons);
 
 		var tutorial = Scene0.Child<LoadTutorialFromMain>(hud, "TutorialMenu");
-		tutorial.TutButton1 = Button(tutorial.gameObject, "Tutorial1Button", null, tutorial.Tutorial1SlotLoad).gameObject;
-		tutorial.TutButton2 = Button(tutorial.gameObject, "Tutorial2Button", null, tutorial.Tutorial2SlotLoad).gameObject;
-		tutorial.TutButton3 = Button(tutorial.gameObject, "Tutorial3Button", null, tutorial.Tutorial3SlotLoad).gameObject;
+		tutorial.TutButton1 = Button(tutorial.gameObject, "Tutorial1Button", "menu-tutorial-1", tutorial.Tutorial1SlotLoad).gameObject;
+		tutorial.TutButton2 = Button(tutorial.gameObject, "Tutorial2Button", "menu-tutorial-2", tutorial.Tutorial2SlotLoad).gameObject;
+		tutorial.TutButton3 = Button(tutorial.gameObject, "Tutorial3Button", "menu-tutorial-3", tutorial.Tutorial3SlotLoad).gameObject;
 		tutorial.TutButton4 = Button(tutorial.gameObject, "Tutorial4Button", "menu-tutorial", menu.NewTutorial).gameObject;
 	}
 
@@ -62,9 +62,9 @@ public static class MenuScene
 	{
 		var faq = Scene0.Child<GlobalHelpFaq>(hud, "HelpFaq");
 		faq.faqcount = 10;
-		faq.HintLabels = new[] { Label(faq.gameObject, "FaqHint1", null), Label(faq.gameObject, "FaqHint2", null), Label(faq.gameObject, "FaqHint3", null) };
 		faq.HintsGo = new GameObject("FaqHints");
 		faq.HintsGo.transform.SetParent(faq.transform, false);
+		faq.HintLabels = new[] { Label(faq.HintsGo, "FaqHint1", null), Label(faq.HintsGo, "FaqHint2", null), Label(faq.HintsGo, "FaqHint3", null) };
 		faq.hintslabel = Label(faq.gameObject, "FaqTitle", null);
 		faq.FaqPrefab = Label(templates, "FaqItem", null).gameObject;
 		faq.FaqLinkPrefab1 = Label(templates, "FaqLink1", null).gameObject;
