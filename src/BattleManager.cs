@@ -176,6 +176,7 @@ public class BattleManager
 
         if (attackerBattleResolve == BattleResolveCommand.ManualBattle || defenderBattleResolve == BattleResolveCommand.ManualBattle)
         {
+            _combatInformation.DayStart = _map.DayStartMoves;
             GameCore.AcceptCombatInfo(_combatInformation);
             SaveToFileMethod();
             Persistant.LoadLevel("battle");

@@ -20,6 +20,9 @@ public class CombatInformation
     [XmlElement(typeof(VictotyInforamtion))]
     public VictotyInforamtion VictotyInfo;
 
+    [XmlAttribute("DayStart")]
+    public bool DayStart;
+
     public CombatInformation() {}
 
     public CombatInformation(Squad attacker, Squad defender)

@@ -28,6 +28,7 @@ public class Map : MonoBehaviour
     public int TurnNumber { get; private set; }
     public bool MapControllsIsActive { get; private set; }
     public bool SquadsOnMove { get; private set; }
+    public bool DayStartMoves { get; private set; }
 
     public Player CurrentPlayer
     {
@@ -99,9 +100,11 @@ public class Map : MonoBehaviour
     {
         _phaseInProgress = true;
         MapGui.SetToPlayer(HumanPlayer);
+        bool dayStart = false;
         if (BattleManager.IsReturnFromBattle)
         {
             var attacker = SquadManager.GetSquadById(GameCore.CombatInformation.AttackerIndex);
+            dayStart = GameCore.CombatInformation.DayStart;
             yield return StartCoroutine(BattleManager.HandleBattlePhase(attacker, attacker.CurrentPoint));
             if (attacker.Alive)
             {
@@ -109,7 +112,7 @@ public class Map : MonoBehaviour
             }
             SquadManager.SquadCleanUp();
         }
-        yield return StartCoroutine(PlayPhases(false));
+        yield return StartCoroutine(PlayPhases(false, dayStart));
     }
 
     public void SaveTo(SaveData data)
@@ -272,7 +275,7 @@ public class Map : MonoBehaviour
         StartCoroutine(PlayPhases(true));
     }
 
-    private IEnumerator PlayPhases(bool newPhase)
+    private IEnumerator PlayPhases(bool newPhase, bool dayStart = false)
     {
         while (true)
         {
@@ -297,12 +300,14 @@ public class Map : MonoBehaviour
             }
             if (player.IsHuman)
             {
-                foreach (var squad in player.Squads.Where(x => newPhase && x.OnMove).ToList())
+                DayStartMoves = newDay || dayStart;
+                foreach (var squad in player.Squads.Where(x => (newPhase || dayStart) && x.OnMove).ToList())
                 {
                     yield return StartCoroutine(MoveSquad(squad));
                 }
+                DayStartMoves = false;
                 SquadManager.SquadCleanUp();
-                if (newDay)
+                if (newDay || dayStart)
                 {
                     SaveNewDay();
                 }

@@ -20,7 +20,7 @@ public class Player
         {
             _relations.Add((int)FactionRelation.Neutral);
         }
-        UpkeepLog = new PlayerUpkeepLog { Viewed = true };
+        UpkeepLog = data.UpkeepLog ?? new PlayerUpkeepLog { Viewed = true };
     }
 
     public event Action<ResourcesContainer> OnResourceChange;
@@ -82,7 +82,8 @@ public class Player
             IsHuman = IsHuman,
             Food = _resources.Food,
             Money = _resources.Money,
-            Relations = new List<int>(_relations)
+            Relations = new List<int>(_relations),
+            UpkeepLog = UpkeepLog
         };
     }
 

@@ -54,6 +54,8 @@ public class PlayerData
     public float Food;
     [XmlArray("Relations"), XmlArrayItem(typeof(int))]
     public List<int> Relations;
+    [XmlElement("Upkeep")]
+    public PlayerUpkeepLog UpkeepLog;
 }
 
 [XmlType("StationData")]

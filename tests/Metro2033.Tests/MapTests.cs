@@ -108,6 +108,20 @@ public class MapTests : GameTest
         CloseWindows();
         Assert.Equal(3, map.TurnNumber);
         Assert.Contains("EndTurnLabel: Day 2", Run("labels MapGUI"));
+
+        // the day begins with an ordered attack fought by hand: after the battle the day is saved and reported
+        NewSquad("kurskaya", Faction.Hanse, "hanse_patrol");
+        Run("MapGUI OnSquadClick Light");
+        Run("tap park_kultury");
+        Run("MapGUI EndTurn");
+        Run("MapGUI EndTurn");
+        Run("tap DialogWindowNGUI.buttons1");
+        Run("BattleResolveWindowNGUI ManualBattle");
+        Run("tap MenuButton");
+        Run("BattleMenuNGUI OnSurrenderClick");
+        Run("BattleResultWindowNGUI OnButtonBackPush");
+        Assert.Contains("NextDayWindowNGUI.turn: Day 4", Run("labels NextDayWindowNGUI"));
+        Assert.Equal(4, PersistXMLSerializer.Load<SaveData>(Constants.NextDaySlot).TurnNumber);
     }
 
     [Fact]
