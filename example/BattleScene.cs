@@ -85,7 +85,7 @@ public static class BattleScene
 	{
 		var hint = Scene0.Child<TutoralObject>(templates, "TutorialHint");
 		Scene0.Set(hint, "_text", Scene0.Child<UILabel>(hint.gameObject, "TutorialHint.text"));
-		hint.gameObject.AddComponent<Collider>();
+		hint.gameObject.AddComponent<BoxCollider>();
 		Scene0.Set(Scene0.Child<GlobalTutorial>(root, "GlobalTutorial"), "_hintTemplate", hint);
 	}
 

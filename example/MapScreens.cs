@@ -67,7 +67,7 @@ public static class MapScreens
 
 		Scene0.Child<CardsManager>(root, "CardsManager");
 		var tutorialHint = Template<TutoralObject>("TutorialHint");
-		tutorialHint.gameObject.AddComponent<Collider>();
+		tutorialHint.gameObject.AddComponent<BoxCollider>();
 		var globalTutorial = Scene0.Child<GlobalTutorial>(root, "GlobalTutorial");
 		Scene0.Set(globalTutorial, "_hintTemplate", tutorialHint);
 		Fill(globalTutorial);
@@ -102,7 +102,9 @@ public static class MapScreens
 		mapGui.SquadMenu = Scene0.Child<UISquadMenu>(hud, "SquadMenu");
 		for (int i = 0; i < 5; i++)
 		{
-			Fill(Scene0.Child<UITouchReciever>(mapGui.SquadMenu.gameObject, "SquadCell" + i).gameObject.AddComponent<UISquadCell>());
+			var cell = Scene0.Child<UITouchReciever>(mapGui.SquadMenu.gameObject, "SquadCell" + i).gameObject;
+			cell.AddComponent<BoxCollider>();
+			Fill(cell.AddComponent<UISquadCell>());
 		}
 		Fill(mapGui.SquadMenu);
 

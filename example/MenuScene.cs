@@ -152,7 +152,7 @@ public static class MenuScene
 	{
 		var select = Scene0.Child<SelectLockScreenNGUI>(hud, "LockScreen");
 		var wheel = Scene0.Child<ControlledUIObject>(select.gameObject, "Wheel");
-		wheel.gameObject.AddComponent<Collider>();
+		wheel.gameObject.AddComponent<BoxCollider>();
 		var center = new GameObject("Center").transform;
 		center.SetParent(select.transform, false);
 		var screens = new List<LockScreenItemNGUI>();
@@ -180,7 +180,7 @@ public static class MenuScene
 	static UIButton Button(GameObject parent, string name, string key, EventDelegate.Callback onClick)
 	{
 		var button = Scene0.Child<UIButton>(parent, name);
-		button.gameObject.AddComponent<Collider>();
+		button.gameObject.AddComponent<BoxCollider>();
 		if (onClick != null) EventDelegate.Add(button.onClick, onClick);
 		Label(button.gameObject, name + "Label", key);
 		return button;

@@ -1,4 +1,4 @@
-// Stands in for Unity's camera, screen input, physics and colliders: a camera that projects, input with no device, physics with no hits.
+// Stands in for Unity's camera, screen input, physics and colliders (BoxCollider): a camera that projects, input with no device, physics with no hits.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -43,9 +43,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
+	}
+	public class BoxCollider : Collider
+	{
 	}
 	public struct RaycastHit
 	{
