@@ -46,7 +46,7 @@ public class PersistentStuffBehaviour : MonoBehaviour
     {
         if (_instance != null)
         {
-            Destroy(_instance.gameObject);
+            Destroy(gameObject);
             return;
         }
 

@@ -24,7 +24,7 @@ public class UILabelLocalizer : MonoBehaviour
             if (_label == null)
                 _label = GetComponent<UILabel>();
 
-            _label.text = GlobalSettings.Localization[_localizationKey];
+            SlashN();
         }
     }
 
@@ -80,5 +80,10 @@ public class UILabelLocalizer : MonoBehaviour
         }
         
         SlashN();
+    }
+
+    public void OnDestroy()
+    {
+        GlobalSettings.Localization.LocalizationChanged -= OnLocalizationChanged;
     }
 }

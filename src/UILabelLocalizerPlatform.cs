@@ -45,4 +45,9 @@ public class UILabelLocalizerPlatform : MonoBehaviour
             _label.text = localized;
         }
     }
+
+    public void OnDestroy()
+    {
+        GlobalSettings.Localization.LocalizationChanged -= OnLocalizationChanged;
+    }
 }

@@ -76,6 +76,11 @@ public class BootMenuStoreTests : GameTest
 		Assert.Equal(GlobalSettings.UserPreferences.MusicVolume, music.volume);
 		Assert.Equal("Autosave: empty", Find<UILabel>("LoadSlot0Label").text);
 		Assert.False(Find<UIButton>("ContinueButton").isEnabled);
+
+		Application.LoadLevel(0);
+		Host.RunUntilIdle();
+		Assert.True(PersistentStuffBehaviour.Instance);
+		Assert.True(music);
 	}
 
 	[Fact]
@@ -133,8 +138,12 @@ public class BootMenuStoreTests : GameTest
 			Assert.False(GlobalSettings.UserPreferences.SoundEffectsEnabled);
 			Assert.True(Find<UIToggle>("SoundToggle").value);
 			Assert.Equal(0.2f, Find<UISlider>("MusicSlider").value, 3);
+			var menuLabels = new[] { Find<UILabel>("SoundToggleLabel"), Find<UILabel>("BookStoreTitle") };
 			Run("MenuLoader NewGame");
 			Assert.Equal(new Vector3(0.75f, 0.75f, 0.75f), GameObject.Find("MapGUI").transform.localScale);
+			menuLabels[0].text = menuLabels[1].text = "left";
+			GlobalSettings.Localization.LoadLocalization(GameLocalization.Language.En);
+			Assert.Equal("leftleft", menuLabels[0].text + menuLabels[1].text);
 		}
 		finally
 		{
