@@ -41,14 +41,18 @@ public class BookStoreWindows : BaseInterface
 	private bool _rearrange;
 
 	private string currentproduct=string.Empty;
+
+	private System.Action<Unibill.UnibillState> _onBillerReady;
+
+	private System.Action _onPurchasesRestored;
 	 
 	public void Awake()
 	{
 		RearrangeButtons();
-		if (Unibiller.Initialised) {
-			Unibiller.onBillerReady += (x) => {
+		if (PurchaseManager.Instance != null && !Unibiller.Initialised) {
+			Unibiller.onBillerReady += _onBillerReady = (x) => {
 				RearrangeButtons();
-				PurchaseManager.Instance.OnPurchasesRestored+=()=>{
+				PurchaseManager.Instance.OnPurchasesRestored+=_onPurchasesRestored=()=>{
 					 RearrangeButtons();
 				};
 
@@ -199,7 +203,7 @@ public class BookStoreWindows : BaseInterface
 				GlobalSettings.Localization.LocalizeString("ui-buy-bullets-wait-title"), 
 				GlobalSettings.Localization.LocalizeString("ui-buy-bullets-wait-text"), 
 				GlobalSettings.Localization.LocalizeString("ui-buy-bullets-wait-button"), 
-				() => Persistant.Splash.HideDialog(),
+				() => Persistant.Splash.HideDark(),
 				"problem"
 				);
 			}
@@ -265,5 +269,11 @@ public class BookStoreWindows : BaseInterface
 	public void OnApplicationFocus()
 	{
 		RearrangeButtons ();
+	}
+
+	public void OnDestroy()
+	{
+		Unibiller.onBillerReady -= _onBillerReady;
+		PurchaseManager.Instance.OnPurchasesRestored -= _onPurchasesRestored;
 	}
 }

@@ -537,7 +537,7 @@ public class CardsMarket : BaseInterface
                         GlobalSettings.Localization.LocalizeString("ui-buy-bullets-wait-title"),
                         GlobalSettings.Localization.LocalizeString("ui-buy-bullets-wait-text"),
                         GlobalSettings.Localization.LocalizeString("ui-buy-bullets-wait-button"),
-                        null,
+                        () => Persistant.Splash.HideDark(),
                         "problem");
                 }
                 else if (Unibiller.Initialised)
