@@ -256,7 +256,7 @@ public class TutorialManager : MonoBehaviour
 		var prev = GetPhase(key);
 
 		//Impossible phase
-		if (phase >= tutorial.PhasesPrefabs.Count || prev >= phase || phase - prev > 1 ||
+		if (phase >= tutorial.PhasesPrefabs.Count || prev > phase || phase - prev > 1 ||
 			(tutorial.playOnlyOnce && prev == phase))
 			return false;
 
@@ -277,7 +277,7 @@ public class TutorialManager : MonoBehaviour
 		
 		//Set sorting depth for inner GameObjects.
 		var go = tutorial.PhasesPrefabs[phase];
-		var index = tutorial.PhasesPrefabs.IndexOf(go);
+		var index = phase;
 		var depth = tutorial.PhasesDepths != null && index < tutorial.PhasesDepths.Count && tutorial.PhasesDepths[index] > 0
 						? (tutorial.PhasesDepths[index])
 						: tutorial.SortLayer;
@@ -292,7 +292,7 @@ public class TutorialManager : MonoBehaviour
 
 	public void SetPhase(string key, int phase)
 	{
-		var phaseDatas = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => x.SysName == key);
+		var phaseDatas = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => string.Equals(x.SysName, key, StringComparison.OrdinalIgnoreCase));
 
 		if (phaseDatas != null)
 		{
@@ -308,7 +308,7 @@ public class TutorialManager : MonoBehaviour
 		if (tutorial != null)
 		{
 			var tutorialPhase = -1;
-			var phaseDatas = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => x.SysName == key);
+			var phaseDatas = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => string.Equals(x.SysName, key, StringComparison.OrdinalIgnoreCase));
 			if (phaseDatas != null)
 				tutorialPhase = phaseDatas.Phase;
 

@@ -16,7 +16,7 @@ public class TutorialNextOrHide : MonoBehaviour
 
 	public virtual void OnClick()
 	{
-		TutorialManager managet = null;
+		TutorialManager managet = FindObjectOfType<TutorialManager>();
 
 		if (managet == null)
 			return;

@@ -55,6 +55,21 @@ public class ScreensTests : GameTest
 		Run("tap Tutorial1Button");
 		Assert.Equal(1, MenuLoader.CampaignIndex);
 		Assert.Contains("Chapter 1: the station", Run("labels GlobalTutorial"));
+
+		var manager = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+		Scene0.Set(manager, "_tutorials", new List<Tutorial> { new Tutorial { Key = "hint", PhasesPrefabs = new List<GameObject> { new GameObject("HintPhase0"), new GameObject("HintPhase1") } } });
+		Assert.True(manager.ShowTutorial("hint", 0));
+		var next = new GameObject("NextHint").AddComponent<TutorialNextOrHide>();
+		next.gameObject.AddComponent<BoxCollider>();
+		Scene0.Set(next, "_nextTutorial", "hint");
+		Scene0.Set(next, "_nextPhase", 1);
+		Run("tap NextHint");
+		Assert.Equal(1, manager.GetPhase("hint"));
+		var hide = new GameObject("HideHint").AddComponent<TutorialNextOrHide>();
+		hide.gameObject.AddComponent<BoxCollider>();
+		Scene0.Set(hide, "_hideThisAfterClick", true);
+		Run("tap HideHint");
+		Assert.False(manager.TutorialIsActive);
 	}
 
 	[Fact]
