@@ -9,8 +9,8 @@ public class Cheating : MonoBehaviour {
             MapGUI.AdSupport(5000f);
         if (cheatline.text.Contains("tut"))
         {
-            tutnumber = System.Convert.ToInt32(cheatline.text.Replace("tut ", string.Empty));
-            GlobalTutorial.tutorialcount = tutnumber;
+            if (int.TryParse(cheatline.text.Replace("tut ", string.Empty), out tutnumber))
+                GlobalTutorial.tutorialcount = tutnumber;
         }
 
     }

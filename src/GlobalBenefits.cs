@@ -125,6 +125,7 @@ public class GlobalBenefits : BaseInterface
 		string text = string.Empty;
 		string[] array = this.benefitstring.Split(new char[]
 		{
+			'\r',
 			'\n'
 		});
 		foreach (string text2 in array)
@@ -322,6 +323,7 @@ public class GlobalBenefits : BaseInterface
 			if (Time.time - this.timeStarted > 2f)
 			{
 				this.isDownloading = false;
+				benefitwww.Dispose();
 				yield break;
 			}
 			yield return null;
@@ -334,6 +336,7 @@ public class GlobalBenefits : BaseInterface
 		else
 		{
 			this.benefitstring = benefitwww.text;
+			benefitwww.Dispose();
 			if (this.benefitstring != null && !this.benefitstring.Contains("<!DOCTYPE html>"))
 			{
 				this.SetBenefit();

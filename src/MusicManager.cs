@@ -164,7 +164,7 @@ public class MusicManager : MonoBehaviour
 
 	private AudioClip RandomExcept(List<AudioClip> list, AudioClip except)
 	{
-		int index = except != null && list.Contains(except) ? list.IndexOf(except) : 0;
+		int index = except != null && list.Contains(except) ? list.IndexOf(except) : -1;
 		int selected = index;
 
 		do

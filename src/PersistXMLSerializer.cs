@@ -128,8 +128,8 @@ public class PersistXMLSerializer
         catch (Exception e)
         {
             System.Exception ee = e.InnerException;
-            string s = ee.ToString();
-            throw e;
+            string s = ee != null ? ee.ToString() : e.ToString();
+            throw;
         }
 
         using (Stream writer = GetEncryptedXmlStream(_fileNameCrypt))

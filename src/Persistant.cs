@@ -168,6 +168,7 @@ public static class Persistant
             {
                 if (Time.realtimeSinceStartup - timeStarted > 5f)
                 {
+                    www.Dispose();
                     if (action != null)
                     {
                         action(false);
