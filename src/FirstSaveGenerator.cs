@@ -30,7 +30,7 @@ public static class FirstSaveGenerator
 			fileStream = GetResourceStream(firstSaveCsv);
         }
 
-        StreamReader reader = new StreamReader(fileStream);
+        using StreamReader reader = new StreamReader(fileStream);
         var mapNamesStr = reader.ReadLine();
         List<string> mapNames = mapNamesStr.Replace("\"", string.Empty).Replace(" ", string.Empty).Trim().Split(GlobalParser.SeparatorColumns, StringSplitOptions.RemoveEmptyEntries).ToList();
         
@@ -45,7 +45,7 @@ public static class FirstSaveGenerator
             {
                 //в строке 2 элемента: имя станции и ее данные
                 //мы перебираем карты, поэтому добавляем 2
-                if (split.Length < (i * 2 + 1))
+                if (split.Length < (i * 2 + 2))
                 {
                     break;
                 }

@@ -13,7 +13,7 @@ public class StationTags
 	{
 		string text = "CSV/station-tags";
 		Stream stream = (Application.platform != RuntimePlatform.WindowsPlayer) ? this.GetResourceStream(text) : this.GetFileStream(text);
-		StreamReader streamReader = new StreamReader(stream);
+		using StreamReader streamReader = new StreamReader(stream);
 		string text2 = streamReader.ReadLine();
 		List<string> list = (from x in text2.Replace(" ", string.Empty).Trim().ToLower().Split(GlobalParser.SeparatorColumns, StringSplitOptions.RemoveEmptyEntries)
 		select x).ToList<string>();
@@ -29,7 +29,7 @@ public class StationTags
 					break;
 				}
 				string text4 = array[i * 2];
-				string[] array2 = array[i * 2 + 1].Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
+				string[] array2 = (array.Length > i * 2 + 1 ? array[i * 2 + 1] : string.Empty).Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
 				this.AddTag(text4, "#" + list[i]);
 				this.AddTags(text4, array2);
 			}

@@ -51,6 +51,7 @@ public class DataTests : IDisposable
 		Assert.All(db.Buildings.SelectMany(x => x.Technologies.Concat(x.ConstructionReq)), x => Assert.True(db.Technologies[x] != null || db.Buildings[x] != null, x));
 		Assert.All(db.Spawns, x => Assert.NotNull(db.Squads[x.Squad]));
 		Assert.Equal(db.Spawns.Count(), db.Spawns.ToDictionary(x => x.SystemName, y => y).Count);
+		Assert.Contains("#hidden", new StationTags().TagsByStation("bunker")); // the station in a row's last column, with no tags column after it
 
 		string firstSave = ((TextAsset)Resources.Load(string.Format(Constants.Paths.FirstSave, campaign))).text;
 		foreach (string entry in firstSave.Split(',', ';', '\n').Select(x => x.Trim()))
