@@ -118,7 +118,13 @@ public class QuestManager
             window.Initialize(change.Key, change.Value);
         }
 
-        window.WindowClosed += () => MapCore.InterfaceManager.StartCoroutine(FireNextFrame());
+        window.WindowClosed -= OnOverviewClosed;
+        window.WindowClosed += OnOverviewClosed;
+    }
+
+    private void OnOverviewClosed()
+    {
+        MapCore.InterfaceManager.StartCoroutine(FireNextFrame());
     }
 
     private IEnumerator FireNextFrame()

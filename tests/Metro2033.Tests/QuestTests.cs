@@ -33,10 +33,11 @@ public class QuestTests
 
     [Theory]
     [InlineData("2+3^4", 14)]
-    [InlineData("10-2-3", 11)]
+    [InlineData("10-2-3", 5)]
     [InlineData("local:a+7%2", 4)]
     [InlineData("reputation:Friendly-local:a", 59)]
     [InlineData("local:missing", 0)]
+    [InlineData("{10}-{2}", 8)]
     public void ValuesSplitAtTheirFirstOperatorInOrderPlusMinusTimesDivide(string source, int expected)
     {
         Assert.Equal(expected, GlobalParser.ParseValue(source).Value(Context()));

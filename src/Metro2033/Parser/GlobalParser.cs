@@ -390,13 +390,20 @@ namespace Metro2033.Parser
 
         public static GlobalValue ParseValue(string source)
         {
-            if (source.StartsWith("{") && source.EndsWith("}"))
+            if (IsBracketed(source, '{', '}'))
             {
                 source = source.Substring(1, source.Length - 2);
             }
 
             string separator = string.Empty;
             int indexSearch = SearchForOuterOperand(source, OperatorsValue, out separator);
+
+            //the last outer one of that operator, so that a-b-c is (a-b)-c
+            int following;
+            while (indexSearch != -1 && (following = SearchForOuterOperand(source.Substring(indexSearch + 1), new[] { separator }, out _)) != -1)
+            {
+                indexSearch += following + 1;
+            }
 
             if (indexSearch != -1)
             {
@@ -857,16 +864,16 @@ namespace Metro2033.Parser
             return value;
         }
 
-        private static bool IsBracketed(string source)
+        private static bool IsBracketed(string source, char open = '[', char close = ']')
         {
-            if (!source.StartsWith("[") || !source.EndsWith("]"))
+            if (!source.StartsWith(open) || !source.EndsWith(close))
             {
                 return false;
             }
 
             for (int i = 1, depth = 1; i < source.Length - 1; i++)
             {
-                depth += source[i] == '[' ? 1 : source[i] == ']' ? -1 : 0;
+                depth += source[i] == open ? 1 : source[i] == close ? -1 : 0;
 
                 if (depth == 0)
                 {
