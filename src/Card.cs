@@ -49,6 +49,7 @@ public class Card: MonoBehaviour
 		if (unit.cardcondition == 2)
 		{
 			CardDead.SetActive(true);
+			CardBusy.SetActive(false);
 
 			if(gameObject.activeInHierarchy)
 			StartCoroutine(CheckDeathTime());

@@ -35,7 +35,7 @@ public class CardsManager : MonoBehaviour
 			CardsManager.AddUnits();
 		}
 		MenuLoader.isnewgame = false;
-		AddScadowToSquad(unit[0]);
+		AddScadowToSquad(unit.First(x => x.cardsys == "scout_skadov_SILVER"));
 	}
     }
 
@@ -357,7 +357,7 @@ public class CardsManager : MonoBehaviour
 					bulletcost = 400;
 				}
 				
-				if (minuteleft >= deathtime*4 && minuteleft < deathtime*5)
+				if (minuteleft >= deathtime*4 && minuteleft <= deathtime*5)
 				{
 					bulletcost = 500;
 				}

@@ -156,6 +156,23 @@ public class ScreensTests : GameTest
 		card.deathtime = DateTime.Now.AddMinutes(-CardsManager.CardHealTime - 1).ToString();
 		CardsManager.RefreshDeathTime();
 		Assert.Equal(0, card.cardcondition);
+
+		// healed a few minutes before it revives, the card costs little; dead again at once, it costs the full price
+		CloseWindows();
+		CardsManager.DeadUnit(card.cardid, 1);
+		card.deathtime = DateTime.Now.AddMinutes(3 - CardsManager.CardHealTime).ToString();
+		CardsManager.GlobalCardSave(card);
+		Run("MapGUI OpenBunker");
+		Run("BarrackWindowNGUI HospitalClick");
+		Run("tap CardItem(Clone)0"); // the wolf's row, the hospital's only one
+		Assert.Contains("cost: 100", Run("labels HealUnitWindow"));
+		Run("tap HealUnitWindow.healButton");
+		CloseWindows();
+		CardsManager.DeadUnit(card.cardid, 1);
+		Run("MapGUI OpenBunker");
+		Run("BarrackWindowNGUI HospitalClick");
+		Run("tap CardItem(Clone)0");
+		Assert.Contains("cost: 500", Run("labels HealUnitWindow"));
 	}
 
 	[Fact]
