@@ -215,7 +215,7 @@ public class BattleManager
         if (_combatInformation.VictotyInfo.Retreated)
         {
             needWait = true;
-            if(looser.CanRetreat(attacker))
+            if(looser.CanRetreat(winer))
             {
                 _courutineDummy.StartCoroutine(looser.Retreat(winer));
             }

@@ -155,11 +155,11 @@ public class Squad
         var data = new SquadData
         {
             CurrentPoint = _currentPoint.Index,
-            DestanationPoint = _destanationPoint.Index,
+            DestanationPoint = _destanationPoint != null ? _destanationPoint.Index : 0,
             Owner = Player.Faction,
             Units = xmlUnits,
             Stage = SquadStage,
-            PreviousPoint = _previousPoint.Index,
+            PreviousPoint = _previousPoint != null ? _previousPoint.Index : 0,
             Index = Index,
             SquadType = SquadType,
             Behaviour = SquadBehaviour,
@@ -261,8 +261,8 @@ public class Squad
             return true;
         }
 
-        var visiblePoints = MapCore.Map.SelectedMapPoint.GetNormalPassableConnections();
-        visiblePoints.Add(MapCore.Map.SelectedMapPoint);
+        var visiblePoints = CurrentPoint.GetNormalPassableConnections();
+        visiblePoints.Add(CurrentPoint);
 
         foreach (var point in visiblePoints)
         {
@@ -942,6 +942,8 @@ public class Squad
         }
         else
         {
+            IsMoving = false;
+            ResetPath();
             yield break;
         }
 

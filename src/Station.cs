@@ -744,6 +744,7 @@ public class Station
                 MapCore.Map.SquadManager.DeleteGarrison(garrison);
             }
 
+            this.Owner = newOwner;
             MapCore.Map.SquadManager.GenerateNewSquad(newOwner, Position, SquadType.Garissoned);
 
             View.SetIcon();

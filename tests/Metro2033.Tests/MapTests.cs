@@ -84,6 +84,17 @@ public class MapTests : GameTest
         Run("tap MapGUI.QuestButton");
         Assert.Contains("Hire a Fighter", Run("labels UIPaperQuestsList"));
         Assert.NotNull(MapCore.Map.GetPoint(83).GetStation());
+
+        // a squad whose previous point is no longer on the map loads, and the game still saves
+        var save = PersistXMLSerializer.Load<SaveData>(2);
+        save.SquadDatas.Single(x => x.SquadName == SquadName.Light).PreviousPoint = 999;
+        PersistXMLSerializer.Save(save, 2);
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI ExitToMainMenu");
+        Run("LoadMenuFromMain LoadSlot1");
+        Run("MapGUI OpenMenu");
+        Run("MapMenuNGUI SaveSlot2");
+        Assert.True(GameCore.CheckSaveExistance(3));
     }
 
     [Fact]
@@ -252,6 +263,8 @@ public class MapTests : GameTest
         Assert.Single(map.PathFinder.FindWay(Point("taganskaya"), Point("paveletskaya")));
         var rats = NewSquad("oktyabrskaya", Faction.Wild, "wild_rats");
         Assert.Equal(new[] { "tunnel_ring", "paveletskaya" }, rats.FindWay(Point("taganskaya"), Point("paveletskaya")).Select(x => x.End.SysName));
+        Assert.Same(Point("taganskaya"), map.SelectedMapPoint);
+        Assert.False(rats.CheckVisibility()); // no human station or squad next to Oktyabrskaya, whatever point is selected
 
         MapCore.StationBlockManager.BlockStation("paveletskaya", "quest_block", StationBlockData.BlockType.MovementBlock);
         Assert.False(squad.SetNewCommand(Point("paveletskaya")));
@@ -318,6 +331,12 @@ public class MapTests : GameTest
         Run("BattleMenuNGUI OnSurrenderClick");
         Run("BattleResultWindowNGUI OnButtonBackPush");
         Assert.Equal(Faction.Wild, Point("kurskaya").GetStation().Owner.Faction);
+
+        // an owner change that leaves no forpost hands the burnt station and its garrison to the wild
+        var burnt = Point("kurskaya").GetStation();
+        burnt.ChangeOwner(MapCore.Map.HumanPlayer);
+        Assert.Equal(Faction.Wild, burnt.Owner.Faction);
+        Assert.Same(burnt.Owner, burnt.GetGarrison().Player);
     }
 
     [Fact]
