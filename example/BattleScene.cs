@@ -74,8 +74,8 @@ public static class BattleScene
 	{
 		var popups = Scene0.Child<PopupManager>(root, "PopupManager");
 		var label = Scene0.Child<UILabel>(templates, "Popup");
-		var clip = label.gameObject.AddComponent<Animation>()["Popup"].clip;
-		clip.length = 1f;
+		var clip = Resources.Load<AnimationClip>("Animations/Popup");
+		label.gameObject.AddComponent<Animation>().AddClip(clip, clip.name);
 		Scene0.Set(popups, "_stringOriginal", label.gameObject);
 		Scene0.Set(popups, "_clips", new List<AnimationClip> { clip });
 	}

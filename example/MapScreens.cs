@@ -154,7 +154,9 @@ public static class MapScreens
 	static PointInidicator Indicator(GameObject parent, string name)
 	{
 		var indicator = Scene0.Child<PointInidicator>(parent, name);
-		indicator.gameObject.AddComponent<Animation>();
+		var animation = indicator.gameObject.AddComponent<Animation>();
+		foreach (var clip in new[] { "IndicatorScaleOut", "IndicatorScaleIn", "IndicatorScale" })
+			animation.AddClip(new AnimationClip(), clip); // blank clips: the indicator scales in no time
 		indicator.Sprite = indicator.gameObject.AddComponent<tk2dSprite>();
 		return indicator;
 	}

@@ -157,6 +157,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> Loaded = new Dictionary<string, Object>();
 		// the shipped clips are blank placeholders with no samples to measure: each plays as a three-minute track
 		const float PlaceholderClipLength = 180f;
+		// the shipped animation clips are blank placeholders with no curves: each lasts a second
+		const float PlaceholderAnimationLength = 1f;
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -186,6 +188,7 @@ namespace UnityEngine
 					var png = File.ReadAllBytes(file);
 					asset = png.Length >= 24 ? new Texture2D(BigEndian(png, 16), BigEndian(png, 20)) : new Texture2D(0, 0); break;
 				case ".wav": case ".ogg": case ".mp3": asset = new AudioClip { length = PlaceholderClipLength }; break;
+				case ".anim": asset = new AnimationClip { length = PlaceholderAnimationLength }; break;
 				default: return null;
 			}
 			asset.name = name;

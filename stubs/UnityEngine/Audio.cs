@@ -33,7 +33,7 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		public float length { get; set; }
+		public float length { get; internal set; }
 	}
 
 	public class AnimationState
@@ -54,7 +54,7 @@ namespace UnityEngine
 		string _queued;
 
 		public AnimationClip clip { get; set; }
-		public AnimationState this[string name] { get { return State(name); } }
+		public AnimationState this[string name] { get { return _states.TryGetValue(name, out var state) ? state : null; } }
 		public bool isPlaying { get { return Current != null; } }
 		public bool IsPlaying(string name) { return Current?.name == name; }
 
@@ -63,21 +63,17 @@ namespace UnityEngine
 			get
 			{
 				foreach (var s in _states.Values) if (s.Playing) return s;
-				if (_queued != null) { var next = _queued; _queued = null; Play(next); return State(next).Playing ? State(next) : null; }
+				if (_queued != null) { var next = _queued; _queued = null; return Play(next) && this[next].Playing ? this[next] : null; }
 				return null;
 			}
 		}
-		AnimationState State(string name)
-		{
-			if (!_states.TryGetValue(name, out var state))
-				_states[name] = state = new AnimationState { name = name, clip = new AnimationClip { name = name } };
-			return state;
-		}
+		public void AddClip(AnimationClip clip, string newName) { _states[newName] = new AnimationState { name = newName, clip = clip }; }
 		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string name)
 		{
+			var state = this[name];
+			if (state == null) return false; // no clip of that name was added
 			Stop();
-			var state = State(name);
 			state.enabled = true;
 			state.time = 0f;
 			return true;
