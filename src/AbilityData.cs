@@ -230,9 +230,13 @@ public class AbilityData : ParameterContainer
         ExtractParameters(AccuracyFading,       parametrized, runtime);
         ExtractParameters(Charges,              parametrized, runtime);
         ExtractParameters(Recharge,             parametrized, runtime);
+        ExtractParameters(PreCharge,            parametrized, runtime);
         ExtractParameters(Range,                parametrized, runtime);
-        SecondaryEffects.ForEach(x => x.ForEach(y => y.ExtractParameters(parametrized, runtime)));
-        Condition.ForEach(x => x.ExtractParameters(parametrized, runtime));
+        ExtractParameters(TrigerChances,        parametrized, runtime);
+        if (SecondaryEffects != null)
+            SecondaryEffects.ForEach(x => x.ForEach(y => y.ExtractParameters(parametrized, runtime)));
+        if (Condition != null)
+            Condition.ForEach(x => x.ExtractParameters(parametrized, runtime));
     }
     
 

@@ -48,7 +48,7 @@ public class ResourceLoaderInfo
             foreach (AbilityBinding binding in bindings)
             {
                 AbilityData data = GetAbility(binding.EffectSystemName);
-                if (data == null)
+                if (data == null || _tempAbilityList.Any(x => x.SystemName == data.SystemName))
                 {
                     continue;
                 }

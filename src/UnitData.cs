@@ -19,6 +19,7 @@ public class UnitData
         CreateAbilities();
         if (BossHealth != 0)
         {
+            UnitOriginalData = UnitOriginalData.GetCopy();
             UnitOriginalData.Health = BossHealth;
         }
     }
@@ -198,7 +199,7 @@ public class UnitData
         switch (statTypeType)
         {
             case CharacteristicType.Health:
-                return needRawParameter ? (UnitOriginalData.Health - Damage) > 0 ? MaxHealth - Damage : 0 : Health;
+                return needRawParameter ? (UnitOriginalData.Health + Damage) > 0 ? MaxHealth + Damage : 0 : Health;
             case CharacteristicType.MaxHealth:
                 return needRawParameter ? UnitOriginalData.Health : MaxHealth;
             case CharacteristicType.Initiative:

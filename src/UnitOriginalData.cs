@@ -38,6 +38,11 @@ public class UnitOriginalData
     {
         return XpLvls.Count(x => exp >= x) + 1;
     }
+
+    public UnitOriginalData GetCopy()
+    {
+        return (UnitOriginalData)MemberwiseClone();
+    }
 }
 
 /// <summary>

@@ -62,7 +62,7 @@ public class UnitXMLData
             SystemName = SystemName,
             Exp = Exp,
             Echelon = Echelon,
-            BonusAbilities = BonusAbilities,
+            BonusAbilities = new List<string>(BonusAbilities),
             TemporaryAbilities = new List<string>(TemporaryAbilities),
             Damage = Damage,
             CanMoveThisTurn = CanMoveThisTurn,

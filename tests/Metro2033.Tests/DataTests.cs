@@ -81,11 +81,19 @@ public class DataTests : IDisposable
 		var target = new UnitData(db.Units["fighter"]);
 		var veteran = new UnitData(new UnitXMLData(db.Units["fighter"], db.Units["fighter"].XpLvls[1]));
 		Assert.Equal(3, veteran.Level);
+		Assert.Equal(200, new UnitData(new UnitXMLData(db.Units["rat"]), null, 200).MaxHealth);
+		Assert.Equal(25, new UnitData(db.Units["rat"]).MaxHealth);
 
 		var shot = new AbilityInfo(db.Abilities["sniper_shot"], sniper);
 		Assert.Equal(0f, shot.PrimaryEffect.EffectParameter.Value);
 		shot.PassRuntimeParameters(target, RuntimeValuePicker.RuntimePickerTargetType.Target);
 		Assert.Equal(-target.MaxHealth / 2f, shot.PrimaryEffect.EffectParameter.Value);
+		AbilityData aimed = db.Abilities["sniper_shot"];
+		aimed.PreCharge = new List<ValuePicker> { new RuntimeValuePicker { Target = RuntimeValuePicker.RuntimePickerTargetType.Self, Characteristic = CharacteristicType.Level } };
+		aimed.TrigerChances = new List<ValuePicker> { new ParameterValuePicker { Index = 1, Type = ParameterValuePicker.ParameterType.Context } };
+		var veteranShot = new AbilityInfo(aimed, veteran);
+		veteranShot.PassContextParameters(new List<ValuePicker> { N(40) }, ParameterValuePicker.ParameterType.Context);
+		Assert.Equal(new[] { 3, 40 }, new[] { veteranShot.PreCharge, veteranShot.TriggerChances });
 
 		var rookieStrike = target.Abilities.First(x => x.OriginalData.SystemName == "knife_strike");
 		var veteranStrike = veteran.Abilities.First(x => x.OriginalData.SystemName == "knife_strike");
@@ -114,6 +122,7 @@ public class DataTests : IDisposable
 		Assert.False(heal.CheckCondition());
 		patient.TakeDamage(-20, AbilityData.Source.None);
 		Assert.True(heal.CheckCondition());
+		Assert.Equal(patient.MaxHealth - 20, patient.GetParameter(CharacteristicType.Health, true));
 		Assert.Equal(patient.MaxHealth / 4f, heal.PrimaryEffect.EffectParameter.Value);
 
 		Assert.Equal(SpreadingType.Line, db.Abilities["shotgun_blast"].PrimaryEffect[0].Spreading);
@@ -122,6 +131,9 @@ public class DataTests : IDisposable
 		Assert.Equal(AbilityBehavior.Summon, db.Abilities["build_turrel"].Behaviour);
 		Assert.Equal("turrel", new AbilityInfo(db.Abilities["build_turrel"], patient).SpawnObjects.SpawnObject);
 		Assert.Equal(AbilityData.MovementType.Covered, patient.MovementType);
+		patient.AddBonusAbility(db.Abilities["armor_plates"], false);
+		new UnitData(patient.GetXmlDataCopy()).AddBonusAbility(db.Abilities["field_rations"], false);
+		Assert.Equal(new List<string> { "armor_plates" }, patient.XmlData.BonusAbilities);
 		Assert.NotSame(db.Abilities["heal"], db.Abilities["heal"]);
 
 		BuildingOriginalData barracks = db.Buildings["barracks"];
