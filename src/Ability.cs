@@ -826,7 +826,7 @@ public class Ability
 
                     yield return Owner.View.StartCoroutine(ExecuteOnDamageDealtAbility(Owner, target, hitTargets.Where(x => Mathf.Abs(x.Value) > 0).Sum(x => x.Value)));
 
-                    yield return Owner.View.StartCoroutine(ExecuteOnDamageRecievedAbility(Owner, target, hitTargets.Where(x => Mathf.Abs(x.Value) > 0).Sum(x => x.Value)));
+                    yield return Owner.View.StartCoroutine(ExecuteOnDamageRecievedAbility(target, Owner, hitTargets.Where(x => Mathf.Abs(x.Value) > 0).Sum(x => x.Value)));
                 }
             }
 
@@ -1004,7 +1004,7 @@ public class Ability
 
     private IEnumerator ExecuteOnDamageRecievedAbility(UnitCombatController owner, UnitCombatController initiator, float delta)
     {
-        List<Ability> abilities = Owner.GetAbilitiesByUsageType(AbilityData.UsageType.OnDamageRecieved, true);
+        List<Ability> abilities = owner.GetAbilitiesByUsageType(AbilityData.UsageType.OnDamageRecieved, true);
 
         foreach (Ability ability in abilities)
         {

@@ -46,7 +46,7 @@ public class AuraAbility : Ability
 		}						
 				
 		// remove buff to units, who shouldn't have them now		
-		var badGuys = _givenBuffes.Select(x => x.Unit).Except(affectUnits).ToList();
+		var badGuys = _givenBuffes.Select(x => x.Unit).Where(x => !affectUnits.Contains(x)).ToList();
 				
 		foreach(var badGuy in badGuys) 
 		{

@@ -70,7 +70,7 @@ public class BasicBattleAI
         }
         if (preview.Positive)
         {
-            return Mathf.Min(effect, target.MaxHealth - target.Health);
+            return Mathf.Min(effect, target.MaxHealth - target.Health) * chance;
         }
         return Mathf.Min(effect, target.Health) * chance;
     }

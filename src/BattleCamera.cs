@@ -64,6 +64,7 @@ public class BattleCamera : MonoBehaviour {
 	float _tapEndTime;
 	Vector3 _tapStartPosition;
 	bool _tapInProgress;
+	Coroutine _actionMovement;
 
 	public Camera ControlledCamera {
 		get {
@@ -207,7 +208,7 @@ public class BattleCamera : MonoBehaviour {
 		_returnPosition = ControlledCamera.transform.position;
 		_returnFov = ControlledCamera.fieldOfView;
 		yield return StartCoroutine(FocusOn(lookAtTarget, cameraPos, customFow));
-		StartCoroutine(ActionMovement(lookAtTarget));
+		_actionMovement = StartCoroutine(ActionMovement(lookAtTarget));
 		yield return new WaitForSeconds(0.5f);
 	}
 
@@ -216,7 +217,7 @@ public class BattleCamera : MonoBehaviour {
 			return;
 		}
 		StopCoroutine("ShowActionCamera");
-		StopCoroutine("ActionMovement");
+		StopCoroutine(_actionMovement);
 		StartCoroutine(UnFocus(_returnPosition, _returnFov));
 	}
 	#endregion
@@ -290,7 +291,7 @@ public class BattleCamera : MonoBehaviour {
 			ControlledCamera.transform.rotation = Quaternion.Slerp(startRotation, endRotation, nt);
 			yield return 0;
 		}
-		ControlledCamera.transform.position = _settings.DefaultPosition;
+		ControlledCamera.transform.position = endPos;
 		ControlledCamera.fieldOfView = endFov;
 		ControlledCamera.transform.rotation = endRotation;
 		_unFocusing = false;
@@ -321,8 +322,8 @@ public class BattleCamera : MonoBehaviour {
         touchPos.z = 0;
         Ray ray = BattleCore.UiCamera.GetComponent<Camera>().ScreenPointToRay(touchPos);
         LayerMask mask = new LayerMask();
-        mask.value = LayerMask.NameToLayer("2D");
-        if (Physics.Raycast(ray, (int)mask)) {
+        mask.value = LayerMask.GetMask("2D");
+        if (Physics.Raycast(ray, Mathf.Infinity, mask)) {
             _tapInProgress = false;
             return true;
         }

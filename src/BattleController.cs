@@ -1310,6 +1310,7 @@ public class BattleController : MonoBehaviour
                 {
                     oldPosition = lastPoint;
                     lastPoint -= transform.forward * 0.5f;
+                    path[path.Count - 1] = lastPoint;
                 }
             }
             yield return StartCoroutine(spawner.Move(path));
@@ -1432,11 +1433,14 @@ public class BattleController : MonoBehaviour
             Response response = new Response();
             foreach (AbilityExecuteDefinition abilityDefined in abilityGroup)
             {
+                Response executed = new Response();
+                response.Childs.Add(executed);
                 StartCoroutine(abilityDefined.Ability.ExecuteContinue(abilityDefined.Unit, () =>
                 {
-                    response.IsDone = true;
+                    executed.IsDone = true;
                 }));
             }
+            response.IsDone = true;
             while (!response.IsDone)
             {
                 yield return null;

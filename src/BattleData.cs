@@ -110,6 +110,10 @@ public class BattleData
                 break;
             }
         }
+        else if (!string.IsNullOrEmpty(station))
+        {
+            stationData.StationName = station;
+        }
         else
         {
             stationData.GenerateRandomStationName();

@@ -55,6 +55,10 @@ public class ConfirmationPanel : MonoBehaviour
 
     public void OnDestroy()
     {
+        if (Instance != this)
+        {
+            return;
+        }
         _blockingCollider.Clear();
         Instance = null;
     }
@@ -210,7 +214,7 @@ public class ConfirmationPanel : MonoBehaviour
 
     public void OnOutOfPanelClick(GameObject clickedObject)
     {
-        if (_battleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Spawn || _battleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Self)
+        if (_battleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Spawn && _battleController.ActiveAbility.Info.OriginalData.Target != AbilityData.TargetType.Self)
         {
             StartCoroutine(HideAllConfirmations());
             _battleController.ReselectUnits();

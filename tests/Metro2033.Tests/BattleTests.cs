@@ -89,6 +89,7 @@ public class BattleTests : GameTest
 		Attack("rat_d1");
 		Assert.True(Battle.ActiveAbility.Charged);
 		Play("tap AbilityButton2");
+		Play("tap blockingCollider"); // a tap beside the panel keeps a spawn's confirmation
 		Play("tap SpawnConfirmation(Clone)");
 		Assert.Contains(Battle.Units, x => x.Data.XmlData.SystemName == "turrel" && x.Side == UnitBattleSide.Attacker);
 
@@ -218,5 +219,52 @@ public class BattleTests : GameTest
 		Assert.True(surrender.VictotyInfo.AttackerIsWinner);
 		Assert.Single(surrender.VictotyInfo.AttackerSurvivours);
 		Assert.Equal("universal_map", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AurasTakeBackAllTheirEffectsAndAHitWakesTheVictimsReactions()
+	{
+		Begin();
+		Fight(Squad("2:medic:10", "1:fighter"), Squad("2:rat"), true, true);
+		var fighter = Unit("fighter_a2");
+		var aura = Unit("medic_a1").GetAbilitiesByUsageType(AbilityData.UsageType.Aura).Single();
+		aura.Info.OriginalData.SecondaryEffects[0].Add(new AbilityBinding { EffectSystemName = "armor_plates", EffectsChance = new NumericValuePicker { NumericValue = 100 }, Parameters = new List<ValuePicker>() });
+		Run("tap SkipButton");
+		Run("tap SkipButton");
+		Run("tap MoveForwardButton");
+		Run("tap MoveBackwardButton"); // back beside the medic, the fighter gets both of the aura's effects
+		Assert.Equal(new[] { 70f, 20f }, new[] { fighter.Data.Accuracy, fighter.Data.PhysicResistance });
+		for (int i = 0; i < 4; i++)
+		{
+			Run("tap SkipButton");
+		}
+		Run("tap MoveForwardButton"); // out of its range, he loses both
+		Assert.Equal(new[] { 60f, 10f }, new[] { fighter.Data.Accuracy, fighter.Data.PhysicResistance });
+
+		Fight(Squad("0:fighter"), Squad("0:rat"), true, false);
+		var rat = Unit("rat_d1");
+		// a rat that licks its wounds when hit
+		var licking = GameCore.DataBase.Abilities["heal"];
+		licking.Type = AbilityData.UsageType.OnDamageRecieved;
+		licking.Target = AbilityData.TargetType.Self;
+		rat.AddAbility(new AbilityInfo(licking, rat.Data), rat, false);
+		Affect(Unit("fighter_a1"), CharacteristicType.Accuracy, 100);
+		Attack("rat_d1");
+		Assert.Contains("rat_d1: +6 health", _log);
+	}
+
+	[Fact]
+	public void TheCameraLeavesACloseUpForTheViewItWasAskedToReturnTo()
+	{
+		Begin();
+		Fight(Squad("0:fighter"), Squad("0:rat"), true, true);
+		var camera = BattleCamera.Instance;
+		camera.Initialize(new GameObject("CameraLevel").AddComponent<CameraLevelSettings>());
+		var view = new Vector3(3f, 10f, -12f);
+		camera.ControlledCamera.fieldOfView = 30f;
+		camera.StartCoroutine(camera.UnFocus(view, 50f));
+		Host.RunUntilIdle();
+		Assert.Equal(view, camera.ControlledCamera.transform.position);
+		Assert.Equal(50f, camera.ControlledCamera.fieldOfView);
 	}
 }
