@@ -82,12 +82,15 @@ public class Commands
 		return "";
 	}
 
-	// what a finger on that object's spot touches: the collider there (its own or its parent's), else the object
+	// what a finger on that object's spot touches: the collider there (its own or its parent's), else the object;
+	// the spot is where the UI camera that sees the object shows it on the screen
 	static GameObject Touched(string name, out Vector2 at)
 	{
 		var target = GameObject.Find(name);
 		if (target == null) throw new ArgumentException("no active object " + name);
-		at = target.transform.position;
+		var camera = UICamera.currentCamera = Object.FindObjectsOfType<UICamera>().Select(x => x.GetComponent<Camera>())
+			.FirstOrDefault(c => c != null && c.enabled && (c.cullingMask & 1 << target.layer) != 0);
+		at = camera != null ? (Vector2)camera.WorldToScreenPoint(target.transform.position) : Vector2.zero;
 		var hit = target.GetComponentInParent<Collider>();
 		return hit != null ? hit.gameObject : target;
 	}

@@ -55,6 +55,7 @@ public static class MapScreens
 
 		var camera = Scene0.Child<Camera>(root, "MapCamera");
 		var cameraControlls = camera.gameObject.AddComponent<MapCameraControlls>();
+		MenuScene.InterfaceCamera(root);
 		Scene0.Set(cameraControlls, "_camera", camera);
 		BuildPalette(root);
 
@@ -103,6 +104,7 @@ public static class MapScreens
 		for (int i = 0; i < 5; i++)
 		{
 			var cell = Scene0.Child<UITouchReciever>(mapGui.SquadMenu.gameObject, "SquadCell" + i).gameObject;
+			cell.transform.localPosition = new Vector3(0f, 200f - 100f * i, 0f);
 			cell.AddComponent<BoxCollider>();
 			Fill(cell.AddComponent<UISquadCell>());
 		}

@@ -8,6 +8,7 @@ public static class MenuScene
 		var root = new GameObject("UI Root");
 		var hud = new GameObject("HUD");
 		hud.transform.SetParent(root.transform, false);
+		InterfaceCamera(root);
 		var templates = new GameObject("Templates");
 		templates.SetActive(false);
 
@@ -175,6 +176,15 @@ public static class MenuScene
 		Set(select, "_screens", screens);
 		Set(select, "_centerAcnchor", center);
 		Set(select, "_setButton", Button(select.gameObject, "SetLockScreenButton", "menu-lockscreen", select.SetLockScreen));
+	}
+
+	// the camera that shows the interface and sends its touches, as NGUI sets it up
+	public static void InterfaceCamera(GameObject root)
+	{
+		var camera = Scene0.Child<Camera>(root, "UICamera");
+		camera.orthographic = true;
+		camera.orthographicSize = 1f;
+		camera.gameObject.AddComponent<UICamera>();
 	}
 
 	static UIButton Button(GameObject parent, string name, string key, EventDelegate.Callback onClick)

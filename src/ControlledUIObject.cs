@@ -39,7 +39,8 @@ public class ControlledUIObject : MonoBehaviour
 	{
 		if (IsDragged)
 		{
-			transform.position += new Vector3(delta.x, delta.y, 0f);
+			Camera camera = UICamera.currentCamera;
+			transform.position = camera.ScreenToWorldPoint(camera.WorldToScreenPoint(transform.position) + new Vector3(delta.x, delta.y, 0f));
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stands in for Unity's camera, screen input, physics and colliders (BoxCollider): a camera that projects, input with no device, physics with no hits.
+// Stands in for Unity's camera, screen input, physics and colliders (BoxCollider): a camera that projects (perspective or orthographic), input with no device, physics with no hits.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,9 +19,11 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 5f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
-		float HalfHeight(float distance) { return (float)System.Math.Tan(fieldOfView * Mathf.Deg2Rad / 2) * distance; }
+		float HalfHeight(float distance) { return orthographic ? orthographicSize : (float)System.Math.Tan(fieldOfView * Mathf.Deg2Rad / 2) * distance; }
 
 		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -36,6 +38,7 @@ namespace UnityEngine
 			return h == 0f ? new Vector3(0.5f, 0.5f, local.z) : new Vector3(0.5f + local.x / (2 * w), 0.5f + local.y / (2 * h), local.z);
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
+		public Vector3 WorldToScreenPoint(Vector3 p) { var v = WorldToViewportPoint(p); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 		public Ray ScreenPointToRay(Vector3 p)
 		{
 			var v = ScreenToViewportPoint(p);
