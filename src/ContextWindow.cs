@@ -36,6 +36,10 @@ public class ContextWindow : MonoBehaviour
 
     public void Show()
     {
+        if (_bubble != null)
+        {
+            Destroy(_bubble);
+        }
         _bubble = NGUITools.AddChild(gameObject, _contexWindowPrefab.gameObject);
         UIWidget widget = _bubble.GetComponent<UIWidget>();
         widget.pivot = _pivot;

@@ -48,7 +48,7 @@ public class ControllableTween : MonoBehaviour
         var settings = EnableStates.FirstOrDefault(x => x.State.ToLower() == state);
         if (settings != null)
         {
-            yield return StartCoroutine(Tween(settings));
+            yield return StartCoroutine("Tween", settings);
         }
     }
 
@@ -140,16 +140,28 @@ public class ControllableTween : MonoBehaviour
                 }
                 else // lower
                 {
-                    _tweenWidget.alpha = Mathf.InverseLerp(alphaTween.RealStartValue.x, alphaTween.End.x, alphaTween.Curve.Evaluate(nt));
+                    _tweenWidget.alpha = Mathf.Lerp(alphaTween.RealStartValue.x, alphaTween.End.x, alphaTween.Curve.Evaluate(nt));
                 }
             }
             yield return null;
-            t += Time.deltaTime/Time.timeScale;
+            t += Time.unscaledDeltaTime;
         }
 
         if (coordTweenNeeded)
         {
-            transform.localPosition = coordTween.End;
+            if (offsetPoint == null)
+            {
+                transform.localPosition = coordTween.End;
+            }
+            else
+            {
+                Vector3 screenFinalPosition = toCamera.ViewportToWorldPoint(fromCamera.WorldToViewportPoint(offsetPoint.position));
+                if (BlockZ)
+                {
+                    screenFinalPosition.z = transform.position.z;
+                }
+                transform.localPosition = transform.parent.InverseTransformPoint(screenFinalPosition) + coordTween.End;
+            }
         }
         if (scaleTweenNeeded)
         {

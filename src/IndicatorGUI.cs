@@ -38,7 +38,7 @@ public class IndicatorGUI : MonoBehaviour {
 
 	public void Refresh() {
 		var activeSquad = MapCore.Map.SelectedSquad;
-		if (activeSquad == null || !activeSquad.IsVisible || MapCore.Map.SquadsOnMove) {
+		if (activeSquad == null || !activeSquad.IsVisible || MapCore.Map.SquadsOnMove || !activeSquad.CanMove) {
 			foreach (var item in _indicators) {
 				item.StartCoroutine(item.Hide());
 			}

@@ -418,6 +418,7 @@ public class MapGUI : MonoBehaviour
 			if (selectedsquad != null)
 			{
 				MapCore.Map.SelectSquad(selectedsquad);
+				selectedsquad = null;
 			}
 
 			foreach (Station station in stations)

@@ -179,7 +179,7 @@ public class NotebookStationItem : MonoBehaviour
         if (stat.GetGarrison().Units.Count() > 0)
         {
             squadgar.gameObject.SetActive(true);
-            squadgar.name = "icon-player-squad-guard";
+            squadgar.spriteName = "icon-player-squad-guard";
         }
 
         for (var i = 0; i < all.ToArray().Count(); i++)

@@ -36,13 +36,13 @@ public class PointInidicator : PoolComponent {
 
 	public IEnumerator ShowThenHide() {
 		GetComponent<Animation>().Play("IndicatorScaleOut");
-		yield return new WaitForSeconds(GetComponent<Animation>()["IndicatorScaleOut"].time);
+		yield return new WaitForSeconds(GetComponent<Animation>()["IndicatorScaleOut"].length);
 		GetComponent<Animation>().Play("IndicatorScaleIn");
 	}
 
 	public IEnumerator Hide() {
 		GetComponent<Animation>().Play("IndicatorScaleIn");
-		yield return new WaitForSeconds(GetComponent<Animation>()["IndicatorScaleIn"].time);
+		yield return new WaitForSeconds(GetComponent<Animation>()["IndicatorScaleIn"].length);
 		Pool.ReturnToPool(gameObject);
 	}
 

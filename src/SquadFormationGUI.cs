@@ -222,6 +222,7 @@ public class SquadFormationGUI : MonoBehaviour
         foreach (var echelonGUI in _echelons)
         {
             echelonGUI.Initialize();
+            echelonGUI.Anchor.OnDragIn -= OnUnitDragged;
             echelonGUI.Anchor.OnDragIn += OnUnitDragged;
         }
 

@@ -180,10 +180,14 @@ public class StationFrameGui : MonoBehaviour
                 _actionButton.isEnabled = false;
                 if (station == null)
                 {
+                    _settlego.SetActive(false);
+                    _actionLabel.gameObject.SetActive(true);
                     _actionLabel.text = GlobalSettings.Localization.LocalizeString("station-frame-destroyed");
                 }
                 else if (station.SettleStatus == StationSettleStatus.NonSettlable)
                 {
+                    _settlego.SetActive(false);
+                    _actionLabel.gameObject.SetActive(true);
                     _actionLabel.text = GlobalSettings.Localization.LocalizeString("station-frame-unsettleble");
                 }
                 else if (station.CanBeSettled(MapCore.Map.HumanPlayer))

@@ -227,6 +227,7 @@ public class StationSquadOverview : MonoBehaviour
 			if (i < squad.Units.Count)
 			{
 				_avatars[i].gameObject.SetActive(true);
+				_avatars[i].Click -= OnAvatarClick;
 
 				if (on)
 				{

@@ -84,7 +84,7 @@ public class TabUnitInfo : MonoBehaviour
 
 		FillResistance(_resPhysical, unit.PhysicResistance);
 		FillResistance(_resFire, unit.FireResistance);
-		FillResistance(_resLigtning, unit.PhysicResistance);
+		FillResistance(_resLigtning, unit.ElectricResistance);
 		FillResistance(_resPoison, unit.PoisonResistance);
 
 		_movementType.text = GlobalSettings.Localization[Constants.Strings.CreateMovementKey(unit.MovementType)];
@@ -118,8 +118,8 @@ public class TabUnitInfo : MonoBehaviour
 				string[] errorParts = error.Split(new[] { '*' }, StringSplitOptions.RemoveEmptyEntries);
 				error = errorParts[0];
 				messageEnd = " " + GlobalSettings.Localization.LocalizeString(GlobalSettings.CreateFactionNameKey((Faction)Enum.Parse(typeof(Faction), errorParts[1])));
-				_actionButtonError.text = GlobalSettings.Localization.LocalizeString(error) + messageEnd;
 			}
+			_actionButtonError.text = GlobalSettings.Localization.LocalizeString(error) + messageEnd;
 
             if (error.Contains("no_money"))
             {

@@ -30,7 +30,7 @@ public class UIPageStationSquads : UIPaperPage<Station>
             x.Player.IsHuman && (x.IsVisible || x.SquadType == SquadType.Garissoned)
         ).OrderBy(x => x.SquadName).ToList();
 
-        int containerPosition = 0;
+        int containerPosition = -1;
 
         for (int i = 0; i < squads.Count; i++)
         {

@@ -266,6 +266,7 @@ public class UISquadBlocker : MonoBehaviour
 
     public void Show(bool instant = false)
     {
+        _hide = false;
         if (!instant)
         {
 			_show = true;
@@ -280,6 +281,7 @@ public class UISquadBlocker : MonoBehaviour
     }
     public void Hide(bool instant = false)
     {
+        _show = false;
         if (!instant)
         {
 			_hide = true;

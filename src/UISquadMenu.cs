@@ -97,7 +97,7 @@ public class UISquadMenu : MonoBehaviour {
 		}
 
 		_selector.transform.parent = cell.transform;
-		_selector.transform.position = Vector3.zero;
+		_selector.transform.localPosition = Vector3.zero;
 		MapCore.Map.MapGui.OnSquadClick(cell.AssignedSquadName);
 	}
 

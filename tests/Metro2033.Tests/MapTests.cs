@@ -135,6 +135,10 @@ public class MapTests : GameTest
         NewSquad("paveletskaya", Faction.Hanse, "hanse_patrol");
         human.Resources = new ResourcesContainer { Money = 10, Food = 100 };
         Run("tap paveletskaya");
+        Run("tap tunnel_ring"); // after a station to settle, a tunnel says it has no station, with no settle marker
+        Assert.Contains("StationFrameGui.actionLabel: Destroyed", Run("labels StationFrameGui"));
+        Assert.Null(GameObject.Find("MapGUI.StationFrameGui.settlego"));
+        Run("tap paveletskaya");
         Run("StationFrameGui OnActionButtonClick");
         Assert.Equal(Faction.Wild, pavelets.Owner.Faction);
         human.Resources = new ResourcesContainer { Money = 100, Food = 100 };
@@ -227,7 +231,22 @@ public class MapTests : GameTest
         Assert.Equal(4, squad.Units.Count);
         Assert.Equal(3, kurskaya.GetGarrison().Units.Count);
 
+        // at a station with no squad of the player's, the new squads fill the page from its first place
+        Run("tap paveletskaya");
+        Run("StationFrameGui OnSquadButtonClick");
+        Run("UIPaperStationUnits ShowSquads");
+        Assert.NotNull(GameObject.Find("UIPageStationSquads.squadViews0"));
+        CloseWindows();
+
+        // the exchange window with no other squad at the station stays on its squad
+        var exchange = MapCore.InterfaceManager.ShowInterface<Assets.Scripts.UI._2D.NGUI.Scripts.Scripts.StationSquadExchange>();
+        exchange.Initialize(kurskaya.GetGarrison(), new System.Collections.Generic.List<Squad> { kurskaya.GetGarrison() });
+        Assert.DoesNotContain("Exception", Run("StationSquadExchange NextSquad"));
+        CloseWindows();
+
         // a long press on the squad's cell shows it, a tap opens its formation, where a unit is dragged to the back echelon
+        Run("tap SquadCell0"); // the selector frames the tapped cell
+        Assert.Equal(GameObject.Find("SquadCell0").transform.position, GameObject.Find("SquadMenu.selector").transform.position);
         Run("hold SquadCell0");
         Run("tap SquadMenu.squadView");
         Assert.Equal(1, squad.Units[0].XmlData.Echelon);
@@ -244,10 +263,38 @@ public class MapTests : GameTest
 
         Run("MapGUI OnSquadClick Light");
         Assert.Same(squad, map.SelectedSquad);
+        Run("frames 30");
+        var blocker = UnityEngine.Object.FindObjectOfType<UISquadBlocker>();
+        Assert.True(blocker.Active); // the reachable points are lit
+        blocker.Hide();
+        blocker.Show(); // shown again while it fades out, it stays
+        Run("frames 30");
+        Assert.True(blocker.Active);
+        Run("tap MapGUI.EyeButton");
+        Run("tap MapGUI.EyeButtonExit");
+        Assert.Same(squad, map.SelectedSquad);
+
+        // with their prefab's clips, a point's sign scales in before it goes, and the block sign shows before it scales in
+        var indicator = UnityEngine.Object.FindObjectsOfType<PointInidicator>().First(x => x.MapPoint != null);
+        indicator.GetComponent<Animation>()["IndicatorScaleIn"].clip.length = 0.5f;
+        map.DeselectSquad();
+        Host.RunFrames(5);
+        Assert.True(indicator.gameObject.activeSelf);
+        var block = GameObject.Find("BlockIndicator").GetComponent<PointInidicator>();
+        block.GetComponent<Animation>()["IndicatorScaleOut"].clip.length = 0.5f;
+        block.StartCoroutine(block.ShowThenHide());
+        Host.RunFrames(5);
+        Assert.True(block.GetComponent<Animation>().IsPlaying("IndicatorScaleOut"));
+        Run("MapGUI OnSquadClick Light");
+
         Run("tap taganskaya");
         Run("tap taganskaya");
         Assert.Same(Point("taganskaya"), squad.CurrentPoint);
         Assert.False(squad.CanMove);
+        Assert.Null(map.SelectedSquad);
+        Run("tap MapGUI.EyeButton");
+        Run("tap MapGUI.EyeButtonExit");
+        Assert.Null(map.SelectedSquad); // leaving the eye view brings back no squad chosen before an earlier one
 
         Assert.Single(map.PathFinder.FindWay(Point("taganskaya"), Point("paveletskaya")));
         var rats = NewSquad("oktyabrskaya", Faction.Wild, "wild_rats");

@@ -64,6 +64,25 @@ public class ScreensTests : GameTest
 		Run("tap kurskaya");
 		Assert.Contains("StationFrameGui.name: Kurskaya", Run("labels StationFrameGui"));
 
+		// a frame's tween, with states as a scene gives them: a new state stops the running one, and ends beside its offset point
+		var tween = Scene0.Child<ControllableTween>(GameObject.Find("MapGUI.StationFrameGui"), "Tween");
+		tween.offsetPoint = GameObject.Find("taganskaya").transform;
+		tween.fromCamera = tween.toCamera = UICamera.currentCamera;
+		var curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		tween.EnableStates = new List<ControllableTween.StateSettings>();
+		foreach (var state in new[] { "show", "hide" })
+		{
+			var move = new ControllableTween.TweenSettings { TweenType = TweenType.LocalPos, End = state == "show" ? Vector3.up : Vector3.right, Curve = curve };
+			tween.EnableStates.Add(new ControllableTween.StateSettings { State = state, Time = state == "show" ? 1f : 2f, TweenSettings = new List<ControllableTween.TweenSettings> { move } });
+		}
+		tween.StartCoroutine(tween.PlayTween("show"));
+		Host.RunFrames(5);
+		tween.StartCoroutine(tween.PlayTween("hide"));
+		Host.RunFrames(40);
+		Assert.True(tween.TweenInProgress);
+		Run("frames 30");
+		Assert.Equal(tween.transform.parent.InverseTransformPoint(tween.offsetPoint.position) + Vector3.right, tween.transform.localPosition);
+
 		// station window: a building is constructed and its cost paid
 		Run("StationFrameGui OnActionButtonClick");
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
@@ -193,6 +212,7 @@ public class ScreensTests : GameTest
 		Assert.True(MapCore.Map.HumanPlayer.Resources.Money < money);
 
 		Run("tap UIPageStationUnits.units0");
+		Assert.Contains("resLigtning: 0%", Run("labels UIPaperUnitInfo")); // the militia's lightning resistance, not its physical 5%
 		Run("tap UIPaperUnitInfo.info.actionButton");
 		Run("tap DialogWindowNGUI.buttons1");
 		Assert.Equal(Constants.MaxSquadCapacity - 1, garrison.Units.Count);

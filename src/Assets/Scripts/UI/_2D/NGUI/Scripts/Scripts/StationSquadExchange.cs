@@ -25,6 +25,10 @@ namespace Assets.Scripts.UI._2D.NGUI.Scripts.Scripts
 
 		public void NextSquad()
 		{
+			if (_others.Count == 0)
+			{
+				return;
+			}
 			_otherIndex = (_otherIndex + 1) % _others.Count;
 			_right.Initialize(_others[_otherIndex]);
 		}
