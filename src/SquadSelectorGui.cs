@@ -108,6 +108,7 @@ public class SquadSelectorGUI : MonoBehaviour
 		Debug.Log(_squads.Count);
         if (_squads.Count == 0)
         {
+            yield return StartCoroutine(_overAllContainer.PlayTween("hide"));
             yield break;
         }
 
