@@ -158,7 +158,7 @@ public static class MapScreens
 		var indicator = Scene0.Child<PointInidicator>(parent, name);
 		var animation = indicator.gameObject.AddComponent<Animation>();
 		foreach (var clip in new[] { "IndicatorScaleOut", "IndicatorScaleIn", "IndicatorScale" })
-			animation.AddClip(new AnimationClip(), clip); // blank clips: the indicator scales in no time
+			animation.AddClip(Resources.Load<AnimationClip>("Animations/" + clip), clip);
 		indicator.Sprite = indicator.gameObject.AddComponent<tk2dSprite>();
 		return indicator;
 	}

@@ -285,14 +285,12 @@ public class MapTests : GameTest
         Run("tap MapGUI.EyeButtonExit");
         Assert.Same(squad, map.SelectedSquad);
 
-        // with their prefab's clips, a point's sign scales in before it goes, and the block sign shows before it scales in
+        // a point's sign scales in before it goes, and the block sign shows before it scales in
         var indicator = UnityEngine.Object.FindObjectsOfType<PointInidicator>().First(x => x.MapPoint != null);
-        indicator.GetComponent<Animation>()["IndicatorScaleIn"].clip.length = 0.5f;
         map.DeselectSquad();
         Host.RunFrames(5);
         Assert.True(indicator.gameObject.activeSelf);
         var block = GameObject.Find("BlockIndicator").GetComponent<PointInidicator>();
-        block.GetComponent<Animation>()["IndicatorScaleOut"].clip.length = 0.5f;
         block.StartCoroutine(block.ShowThenHide());
         Host.RunFrames(5);
         Assert.True(block.GetComponent<Animation>().IsPlaying("IndicatorScaleOut"));
