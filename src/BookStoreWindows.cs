@@ -49,6 +49,7 @@ public class BookStoreWindows : BaseInterface
 	public void Awake()
 	{
 		RearrangeButtons();
+		// reading the purchase manager first starts the billing, so the handler waits only while billing is still pending
 		if (PurchaseManager.Instance != null && !Unibiller.Initialised) {
 			Unibiller.onBillerReady += _onBillerReady = (x) => {
 				RearrangeButtons();
