@@ -62,7 +62,7 @@ public class QuestGameTests : GameTest
     }
 
     [Fact]
-    public void J14_StoryQuestStartsFiresOnTheTurnRunsItsActionsAndShowsItsNewState()
+    public void StoryQuestStartsFiresOnTheTurnRunsItsActionsAndShowsItsNewState()
     {
         Boot();
         Run("MenuLoader NewGame");
@@ -106,7 +106,7 @@ public class QuestGameTests : GameTest
     }
 
     [Fact]
-    public void J15_QuestBlocksAStationAndOpensASpawnUntilItsTurnTriggerUnblocks()
+    public void QuestBlocksAStationAndOpensASpawnUntilItsTurnTriggerUnblocks()
     {
         Boot();
         Run("MenuLoader NewGame");

@@ -20,7 +20,7 @@ public class ScreensTests : GameTest
 	}
 
 	[Fact]
-	public void J4_TutorialHintsExplainGoOnWithThePlayersStepsSaveChaptersThatLoadAfterARestartAndEndAtTheLastStep()
+	public void TutorialHintsExplainGoOnWithThePlayersStepsSaveChaptersThatLoadAfterARestartAndEndAtTheLastStep()
 	{
 		GlobalTutorial.tutorialcount = 5;
 		NewGame("tap Tutorial4Button");
@@ -138,7 +138,7 @@ public class ScreensTests : GameTest
 	}
 
 	[Fact]
-	public void J11_CardsAreGivenStoredJoinASquadAreHealedForBulletsAndReviveAfterTheirDeathTime()
+	public void CardsAreGivenStoredJoinASquadAreHealedForBulletsAndReviveAfterTheirDeathTime()
 	{
 		NewGame();
 		float money = MapCore.Map.HumanPlayer.Resources.Money;
@@ -210,7 +210,7 @@ public class ScreensTests : GameTest
 	}
 
 	[Fact]
-	public void J17_JournalTabsShowTheCurrentStateAndHireAndDismissFromTheStationUnitsPage()
+	public void JournalTabsShowTheCurrentStateAndHireAndDismissFromTheStationUnitsPage()
 	{
 		NewGame();
 		Assert.Contains("stations0.name: Kurskaya", Run("MapGUI OpenNotebook") + Run("labels UIPaperEmpireOverview"));
