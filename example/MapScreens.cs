@@ -101,7 +101,7 @@ public static class MapScreens
 		Scene0.Set(mapGui, "_mapCameraControlls", cameraControlls);
 
 		mapGui.SquadMenu = Scene0.Child<UISquadMenu>(hud, "SquadMenu");
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < Constants.MaxAssaultSquadPerPlayer; i++)
 		{
 			var cell = Scene0.Child<UITouchReciever>(mapGui.SquadMenu.gameObject, "SquadCell" + i).gameObject;
 			cell.transform.localPosition = new Vector3(0f, 200f - 100f * i, 0f);
