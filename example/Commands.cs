@@ -91,8 +91,8 @@ public class Commands
 		var camera = UICamera.currentCamera = Object.FindObjectsOfType<UICamera>().Select(x => x.GetComponent<Camera>())
 			.FirstOrDefault(c => c != null && c.enabled && (c.cullingMask & 1 << target.layer) != 0);
 		at = camera != null ? (Vector2)camera.WorldToScreenPoint(target.transform.position) : Vector2.zero;
-		var hit = target.GetComponentInParent<Collider>();
-		return hit != null ? hit.gameObject : target;
+		var collider = target.GetComponentInParent<Collider>();
+		return collider != null ? collider.gameObject : target;
 	}
 
 	string Labels(string component)

@@ -39,13 +39,13 @@ public class UIButton : MonoBehaviour
 	{
 		get
 		{
-			Collider hit = GetComponent<Collider>();
-			return enabled && (hit == null || hit.enabled);
+			Collider collider = GetComponent<Collider>();
+			return enabled && (collider == null || collider.enabled);
 		}
 		set
 		{
-			Collider hit = GetComponent<Collider>();
-			if (hit != null) hit.enabled = value; else enabled = value;
+			Collider collider = GetComponent<Collider>();
+			if (collider != null) collider.enabled = value; else enabled = value;
 		}
 	}
 

@@ -102,8 +102,8 @@ namespace UnityEngine
 
 		static string Redirect(string url)
 		{
-			var b = Environment.GetEnvironmentVariable("METRO_WWW_BASE");
-			return string.IsNullOrEmpty(b) ? url : b.TrimEnd('/') + new Uri(url).PathAndQuery;
+			var wwwBase = Environment.GetEnvironmentVariable("METRO_WWW_BASE");
+			return string.IsNullOrEmpty(wwwBase) ? url : wwwBase.TrimEnd('/') + new Uri(url).PathAndQuery;
 		}
 
 		async Task<byte[]> Fetch(string address)

@@ -255,11 +255,11 @@ namespace UnityEngine
 			map[source.transform] = t;
 			foreach (var c in source._components.Where(c => !(c is Transform)))
 			{
-				var k = (Component)c.CopyObject();
-				k._gameObject = copy;
-				if (k is MonoBehaviour mb) mb._awoken = mb._started = mb._onEnabled = false;
-				copy._components.Add(k);
-				map[c] = k;
+				var clone = (Component)c.CopyObject();
+				clone._gameObject = copy;
+				if (clone is MonoBehaviour mb) mb._awoken = mb._started = mb._onEnabled = false;
+				copy._components.Add(clone);
+				map[c] = clone;
 			}
 			foreach (var child in source.transform._children.ToList()) Copy(child.gameObject, t, map);
 			return copy;
