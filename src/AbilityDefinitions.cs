@@ -27,9 +27,9 @@ public abstract class ParameterContainer
 
     protected void ExtractParameters(IEnumerable<ValuePicker> source, List<ParameterValuePicker> parametrized, List<RuntimeValuePicker> runtime)
     {
-        foreach (var binding in source)
+        foreach (var picker in source)
         {
-            ExtractParameters(binding, parametrized, runtime);
+            ExtractParameters(picker, parametrized, runtime);
         }
     }
 

@@ -194,9 +194,9 @@ public class UnitData
 
     public List<AbilityInfo> Abilities;
 
-    public float GetParameter(CharacteristicType statTypeType, bool needRawParameter = false)
+    public float GetParameter(CharacteristicType characteristic, bool needRawParameter = false)
     {
-        switch (statTypeType)
+        switch (characteristic)
         {
             case CharacteristicType.Health:
                 return needRawParameter ? (UnitOriginalData.Health + Damage) > 0 ? MaxHealth + Damage : 0 : Health;
