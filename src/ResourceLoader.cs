@@ -21,13 +21,13 @@ public class ResourceLoader
         var materialLoadPath = "Materials/" + type + "/" + Persistant.Quality.Memory.Textures; //Dynamic resolution
         
         string path = materialLoadPath + "/" + name;
-        string qString = string.Empty;
-        if (premium == 1) qString = "silver";
-        if (premium == 2) qString = "gold";
-        string gPath = materialLoadPath + "/" + qString + "/" + name; 
+        string premiumFolder = string.Empty;
+        if (premium == 1) premiumFolder = "silver";
+        if (premium == 2) premiumFolder = "gold";
+        string premiumPath = materialLoadPath + "/" + premiumFolder + "/" + name; 
         if (premium != 0)
         {
-            path = gPath;
+            path = premiumPath;
         }
         if (!_materials.ContainsKey(path))
         {
@@ -74,10 +74,10 @@ public class ResourceLoader
         string path = folder.Trim() + "/" + name.Trim();
         if (!(_originals.ContainsKey(path)))
         {
-            var loadOriginal = (Resources.Load(path) as GameObject);
-            if (loadOriginal != null)
+            var original = (Resources.Load(path) as GameObject);
+            if (original != null)
             {
-                _originals.Add(path, loadOriginal);
+                _originals.Add(path, original);
             }
             else
             {
