@@ -251,8 +251,8 @@ namespace Metro2033.Parser
                 return false;
             }
 
-            var time = input.Substring(1, input.Length - 1);
-            suggestion.Tag = time;
+            var tag = input.Substring(1, input.Length - 1);
+            suggestion.Tag = tag;
 
             return true;
         }
@@ -353,10 +353,10 @@ namespace Metro2033.Parser
             {
                 ParsedBinaryCondition condition = new ParsedBinaryCondition();
 
-                string next = source.Substring(0, indexSearch);
+                string first = source.Substring(0, indexSearch);
                 string second = source.Substring(indexSearch + separator.Length);
 
-                condition.Left = ParseCondition(next);
+                condition.Left = ParseCondition(first);
                 condition.Right = ParseCondition(second);
                 condition.Operator = separator;
 
@@ -375,10 +375,10 @@ namespace Metro2033.Parser
             {
                 ParsedBinaryBoolValueCondition condition = new ParsedBinaryBoolValueCondition();
 
-                string next = source.Substring(0, indexSearch2);
+                string first = source.Substring(0, indexSearch2);
                 string second = source.Substring(indexSearch2 + separator2.Length);
 
-                condition.Left = ParseValue(next);
+                condition.Left = ParseValue(first);
                 condition.Right = ParseValue(second);
                 condition.Operator = separator2;
 
@@ -407,16 +407,16 @@ namespace Metro2033.Parser
 
             if (indexSearch != -1)
             {
-                ParsedBinaryValue condition = new ParsedBinaryValue();
+                ParsedBinaryValue value = new ParsedBinaryValue();
 
-                string next = source.Substring(0, indexSearch);
+                string first = source.Substring(0, indexSearch);
                 string second = source.Substring(indexSearch + separator.Length);
 
-                condition.Left = ParseValue(next);
-                condition.Right = ParseValue(second);
-                condition.Operator = separator;
+                value.Left = ParseValue(first);
+                value.Right = ParseValue(second);
+                value.Operator = separator;
 
-                return condition;
+                return value;
             }
 
             return ParseSingleValue(source);
@@ -543,11 +543,11 @@ namespace Metro2033.Parser
             if (source.StartsWith(PrefixReputation))
             {
                 var remains = Cut(PrefixReputation, source);
-                var left = ParseEnumFactionRelation(remains);
+                var relation = ParseEnumFactionRelation(remains);
 
                 return new SimpleValue
                 {
-                    ConcreteValue = (int)left
+                    ConcreteValue = (int)relation
                 };
             }
 
@@ -590,10 +590,9 @@ namespace Metro2033.Parser
                 };
             }
 
-            var input = Convert.ToInt32(source);
             return new SimpleValue
             {
-                ConcreteValue = input
+                ConcreteValue = Convert.ToInt32(source)
             };
         }
 
@@ -750,12 +749,12 @@ namespace Metro2033.Parser
 
         public static List<GlobalTrigger> ParseTriggers(string source)
         {
-            var packages = source.Split(SeparatorManyTriggers, StringSplitOptions.RemoveEmptyEntries);
+            var triggerSources = source.Split(SeparatorManyTriggers, StringSplitOptions.RemoveEmptyEntries);
             List<GlobalTrigger> triggers = new List<GlobalTrigger>();
 
-            foreach (var package in packages)
+            foreach (var triggerSource in triggerSources)
             {
-                var trigger = ParseTrigger(package);
+                var trigger = ParseTrigger(triggerSource);
                 triggers.Add(trigger);
             }
 
@@ -830,8 +829,8 @@ namespace Metro2033.Parser
 
             foreach (var separator in separators)
             {
-                var currentId = 0;
-                var indexSearch = source.Substring(currentId).IndexOf(separator, StringComparison.OrdinalIgnoreCase);
+                var searchFrom = 0;
+                var indexSearch = source.Substring(searchFrom).IndexOf(separator, StringComparison.OrdinalIgnoreCase);
 
                 if (indexSearch == -1)
                 {
@@ -840,17 +839,17 @@ namespace Metro2033.Parser
 
                 for (; indexSearch != -1;)
                 {
-                    var outerCountBracket1 = source.Substring(0, indexSearch).Count(x => x == '[');
-                    var outerCountBracket2 = source.Substring(0, indexSearch).Count(x => x == ']');
+                    var openBrackets = source.Substring(0, indexSearch).Count(x => x == '[');
+                    var closeBrackets = source.Substring(0, indexSearch).Count(x => x == ']');
 
-                    if (outerCountBracket1 == outerCountBracket2)
+                    if (openBrackets == closeBrackets)
                     {
                         foundSeparator = separator;
                         return indexSearch;
                     }
 
-                    currentId = indexSearch + 1;
-                    indexSearch = source.IndexOf(separator, currentId, StringComparison.OrdinalIgnoreCase);
+                    searchFrom = indexSearch + 1;
+                    indexSearch = source.IndexOf(separator, searchFrom, StringComparison.OrdinalIgnoreCase);
                 }
             }
 
