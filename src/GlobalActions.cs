@@ -499,20 +499,20 @@ public class OpenSpawnAction : GlobalAction
             return;
         }
 
-        int it = 0;
+        int pointIndex = 0;
         Faction faction = _faction.Factions[0];
 
         for (int i = 0; i < _count; i++)
         {   
-            MapPoint point = mapPoints[it];
+            MapPoint point = mapPoints[pointIndex];
 
             MapCore.SpawnManager.OpenSpawn(_spawn.Names[0], faction, point, _behaviour.Behaviours[0]);
 
-            it++;
+            pointIndex++;
 
-            if (it >= mapPoints.Count)
+            if (pointIndex >= mapPoints.Count)
             {
-                it = 0;
+                pointIndex = 0;
             }
         }
     }
@@ -665,12 +665,12 @@ public class AddSquadAtHiddenPointAction : GlobalAction
         }
         foreach(var preset in squadPresets)
         {
-            var tempPreset = GameCore.DataBase.Squads[preset];
-            if (tempPreset == null)
+            var squadPreset = GameCore.DataBase.Squads[preset];
+            if (squadPreset == null)
             {
                 return;
             }
-            MapCore.Map.SquadManager.CreateSquadFromPreset(tempPreset, _faction.Factions.First(),behaviour, point);
+            MapCore.Map.SquadManager.CreateSquadFromPreset(squadPreset, _faction.Factions.First(),behaviour, point);
         }
     }
 }
