@@ -17,15 +17,15 @@ public class SetVariableAction : GlobalAction
     {
         string[] arguments = source.Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
 
-        if (arguments[0].StartsWith("global:"))
+        if (arguments[0].StartsWith(GlobalParser.PrefixGlobal))
         {
             _variableType = VariablesType.Global;
-            _variable = GlobalParser.Cut("global:", arguments[0]);
+            _variable = GlobalParser.Cut(GlobalParser.PrefixGlobal, arguments[0]);
         }
         else
         {
             _variableType = VariablesType.Local;
-            _variable = GlobalParser.Cut("local:", arguments[0]);
+            _variable = GlobalParser.Cut(GlobalParser.PrefixLocal, arguments[0]);
         }
 
         _value = Convert.ToInt32(arguments[1]);
@@ -54,15 +54,15 @@ public class ChangeVariableAction : GlobalAction
     {
         string[] arguments = source.Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
 
-        if (arguments[0].StartsWith("global:"))
+        if (arguments[0].StartsWith(GlobalParser.PrefixGlobal))
         {
             _variableType = VariablesType.Global;
-            _variable = GlobalParser.Cut("global:", arguments[0]);
+            _variable = GlobalParser.Cut(GlobalParser.PrefixGlobal, arguments[0]);
         }
         else
         {
             _variableType = VariablesType.Local;
-            _variable = GlobalParser.Cut("local:", arguments[0]);
+            _variable = GlobalParser.Cut(GlobalParser.PrefixLocal, arguments[0]);
         }
 
         _value = Convert.ToInt32(arguments[1]);
