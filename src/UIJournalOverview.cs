@@ -27,9 +27,9 @@ public class UIJournalOverview : UIJournal<int>
 
     private UIJournalTab CreateFaction()
     {
-        var journalTabEmpireOverview = new UIJournalTabFactions(this.Left, this.Right);
-        journalTabEmpireOverview.Initialize(this.ContextArg1);
-        return journalTabEmpireOverview;
+        var journalTabFactions = new UIJournalTabFactions(this.Left, this.Right);
+        journalTabFactions.Initialize(this.ContextArg1);
+        return journalTabFactions;
     }
 
     protected override void OnJournalExit()
@@ -39,9 +39,9 @@ public class UIJournalOverview : UIJournal<int>
         StartCoroutine (this.Close());
     }
 
-    public void Show(int p, JournalTab defaultTab = JournalTab.EmpireOverview, string additionalArgs = "")
+    public void Show(int arg, JournalTab defaultTab = JournalTab.EmpireOverview, string additionalArgs = "")
     {
-        this.Initialize(p, new List<JournalTab> { JournalTab.EmpireOverview, JournalTab.Factions}, defaultTab);
+        this.Initialize(arg, new List<JournalTab> { JournalTab.EmpireOverview, JournalTab.Factions}, defaultTab);
         this.SelectedTab.AcceptAdditionalArguments(additionalArgs);
     }
 

@@ -22,14 +22,14 @@ public class UIJournalTabStationUnits : UIJournalTab<UIPaperStationUnits, Statio
 		DestroyRightPaper();
 	}
 
-	private void OnUnitSelected(UnitContext unit)
+	private void OnUnitSelected(UnitContext context)
 	{
 		UIPaperUnitInfo paper = CreateRightPaper<UIPaperUnitInfo>();
 
 		paper.UnitHire += OnUnitHire;
 		paper.UnitDismiss += OnUnitDismiss;
 
-		paper.Initialize(unit);
+		paper.Initialize(context);
 	}
 
 	private void OnUnitDismiss(UnitData unit)

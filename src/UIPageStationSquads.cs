@@ -168,9 +168,9 @@ public class UIPageStationSquads : UIPaperPage<Station>
 
     public void OnUnitDelete(UnitData unitData)
     {
-        foreach (var squad in _squadViews)
+        foreach (var squadView in _squadViews)
         {
-            var units = squad.Units;
+            var units = squadView.Units;
 
             if (units == null || units.Count < 1)
             {
@@ -188,7 +188,7 @@ public class UIPageStationSquads : UIPaperPage<Station>
                 }
 
                 DestroyImmediate(unit.gameObject);
-                squad.ShuffleUnits();
+                squadView.ShuffleUnits();
                 break;
             }
         }
@@ -212,15 +212,15 @@ public class UIPageStationSquads : UIPaperPage<Station>
         AssignSquads();
         MapCore.Map.MapGui.RefreshSquads();
 
-        foreach (var squad in _squadViews)
+        foreach (var squadView in _squadViews)
         {
-            squad.Clear();
-            squad.gameObject.SetActive(false);
+            squadView.Clear();
+            squadView.gameObject.SetActive(false);
         }
 
-		foreach (var unitView in _squadDragContainers)
+		foreach (var squadDragContainer in _squadDragContainers)
 		{
-			unitView.ClearActions();
+			squadDragContainer.ClearActions();
 		}
 
         OnUnitSelected = null;
