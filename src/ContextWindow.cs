@@ -46,8 +46,8 @@ public class ContextWindow : MonoBehaviour
         _tween = _bubble.GetComponentInChildren<ControllableTween>();
         UILabel label = _bubble.GetComponentInChildren<UILabel>();
         label.text = GlobalSettings.Localization.LocalizeString(_localizationKey);
-        ControlledUIObject _controlledUiObject = _bubble.GetComponentInChildren<ControlledUIObject>();
-        _controlledUiObject.Click += Hide;
+        ControlledUIObject controlledUiObject = _bubble.GetComponentInChildren<ControlledUIObject>();
+        controlledUiObject.Click += Hide;
         _bubble.transform.localPosition = Vector3.zero;
         StartCoroutine(_tween.PlayTween("show"));
     }

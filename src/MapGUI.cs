@@ -58,8 +58,8 @@ public class MapGUI : MonoBehaviour
 	{
 		if (GlobalBenefits.havebulletbenefit)
 		{
-			int a = PlayerPrefs.GetInt("Benefits_bullets_local");
-			PlayerPrefs.SetInt("Benefits_bullets_local", a + 1);
+			int localCount = PlayerPrefs.GetInt("Benefits_bullets_local");
+			PlayerPrefs.SetInt("Benefits_bullets_local", localCount + 1);
 			int bullets = PlayerPrefs.GetInt("Benefits_bullets");
 			_humanPlayer.Resources.Money += bullets;
 			GlobalBenefits.havebulletbenefit = false;
@@ -332,13 +332,13 @@ public class MapGUI : MonoBehaviour
 		window.Initialize( MapCore.Map.HumanPlayer.UpkeepLog );
 	}
 
-	public void RefreshMapSquadsIndicators(SquadName _oursquad, bool canmove)
+	public void RefreshMapSquadsIndicators(SquadName squadName, bool canmove)
 	{
 		if (_humanPlayer != null)
 		{
 			foreach (Squad squad in _humanPlayer.Squads)
 			{
-				if (squad.SquadName == _oursquad)
+				if (squad.SquadName == squadName)
 				{
 					if (!canmove)
 					{
@@ -651,14 +651,14 @@ public class MapGUI : MonoBehaviour
 	{
 		if (!eyetrigger)
 		{
-			var _squads =   _humanPlayer.Squads.Where(x => x.IsVisible);
-			for (int i = 0; i < _squads.Count(); i++)
+			var visibleSquads =   _humanPlayer.Squads.Where(x => x.IsVisible);
+			for (int i = 0; i < visibleSquads.Count(); i++)
 			{
-				if (_squads.ToArray()[i].CurrentStation == point.GetStation())
+				if (visibleSquads.ToArray()[i].CurrentStation == point.GetStation())
 				{
-					if (_squads.ToArray()[i].SquadName != SquadName.Anchor)
+					if (visibleSquads.ToArray()[i].SquadName != SquadName.Anchor)
 					{
-						OnSquadClick(_squads.ToArray()[i].SquadName);
+						OnSquadClick(visibleSquads.ToArray()[i].SquadName);
 					}
 					break;
 				}

@@ -120,9 +120,9 @@ public class NotebookStationItem : MonoBehaviour
     {
     }
 
-    private void ShowBuildings(Station _station)
+    private void ShowBuildings(Station station)
     {
-        var buildings = _station.Buildings;
+        var buildings = station.Buildings;
         for (var i = 0; i < _stationBuildings.Count; ++i)
         {
             if (i < buildings.Count)
@@ -130,7 +130,7 @@ public class NotebookStationItem : MonoBehaviour
                 _stationBuildings[i].gameObject.SetActive(true);
                 _stationBuildings[i].PushContext(buildings[i]);
             }
-            else if (i < _station.Slots.Count)
+            else if (i < station.Slots.Count)
             {
                 _stationBuildings[i].gameObject.SetActive(true);
                 _stationBuildings[i].MakeFree();

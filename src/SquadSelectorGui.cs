@@ -31,9 +31,9 @@ public class SquadSelectorGUI : MonoBehaviour
         }
     }
 
-    public void OnSquadClick(GameObject squadObjects)
+    public void OnSquadClick(GameObject squadObject)
     {
-        var squadGui = squadObjects.GetComponent<SquadGUI>();
+        var squadGui = squadObject.GetComponent<SquadGUI>();
         if (squadGui == null || squadGui.Squad == null)
         {
             return;

@@ -283,8 +283,8 @@ public class StationFrameGui : MonoBehaviour
                     if (MapCore.StationBlockManager.BlockCheck(_mapPoint.SysName, StationBlockData.BlockType.SettleBlock))
                     {
                         var text = MapCore.StationBlockManager.GetBlockMessage(_mapPoint.SysName, StationBlockData.BlockType.SettleBlock);
-                        var order = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
-                        order.Initialize(String.Empty, text, new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
+                        var dialog = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
+                        dialog.Initialize(String.Empty, text, new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
                     }
                     else if (post.CheckResourceReq(humanPlayer))
                     {
@@ -294,8 +294,8 @@ public class StationFrameGui : MonoBehaviour
                     }
                     else
                     {
-                        var order = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
-                        order.Initialize(String.Empty, String.Format(GlobalSettings.Localization.LocalizeString("station-no-money-for-settle"), post.ResourceReq.Money), new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
+                        var dialog = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
+                        dialog.Initialize(String.Empty, String.Format(GlobalSettings.Localization.LocalizeString("station-no-money-for-settle"), post.ResourceReq.Money), new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
                     }
 
                     break;

@@ -25,14 +25,14 @@ public class UIFactionItem : MonoBehaviour
 
     }
 
-    public void PushContext(Player faction)
+    public void PushContext(Player player)
     {
-        Context = faction;
-        _icon.spriteName = GlobalSettings.CreateBigFactionIconName(faction.Faction);
+        Context = player;
+        _icon.spriteName = GlobalSettings.CreateBigFactionIconName(player.Faction);
         factionname = _icon.spriteName;
 
-        _faction.text = GlobalSettings.Localization.LocalizeString(GlobalSettings.CreateFactionNameKey(faction.Faction));
-        FactionRelation factionRelation = faction.GetRelation(MapCore.Map.HumanPlayer.Faction);
+        _faction.text = GlobalSettings.Localization.LocalizeString(GlobalSettings.CreateFactionNameKey(player.Faction));
+        FactionRelation factionRelation = player.GetRelation(MapCore.Map.HumanPlayer.Faction);
         _factionStatus.color = MapCore.MapColorPalette.GetRelationColor(factionRelation);
         _factionStatus.text = GlobalSettings.Localization[GlobalSettings.CreateRelationNameKey(factionRelation)];
 

@@ -484,13 +484,13 @@ public class UIPageBuildingInfo : MonoBehaviour
         CanHireTable.Reposition();
     }
 
-    private string Parse(string parser)
+    private string Parse(string text)
     {
-        if (parser.Contains("\\n"))
+        if (text.Contains("\\n"))
         {
-            parser = parser.Replace("\\n", Environment.NewLine + "        ");
+            text = text.Replace("\\n", Environment.NewLine + "        ");
         }
-        return parser;
+        return text;
     }
 
     public void Initialize(Station station, BuildingOriginalData original, Building building = null)

@@ -23,18 +23,18 @@ public class TurnFrameGUI : MonoBehaviour
             {
                 int playerIndexOffset = playerIndex + i;
 
-                var sChild = _factionSprites[_centerIndex + i];
+                var factionSprite = _factionSprites[_centerIndex + i];
                 if (playerIndexOffset >= 0 
                     && playerIndexOffset < MapCore.Map.OrderList.Count)
                 {
-                    if (!sChild.gameObject.activeSelf) sChild.gameObject.SetActive(true);
+                    if (!factionSprite.gameObject.activeSelf) factionSprite.gameObject.SetActive(true);
                     
 					Faction faction = MapCore.Map.OrderList[playerIndexOffset];
-                    sChild.spriteName = GlobalSettings.CreateSquadFactionIconName(faction);
+                    factionSprite.spriteName = GlobalSettings.CreateSquadFactionIconName(faction);
                 }
                 else
                 {
-                    if (sChild.gameObject.activeSelf) sChild.gameObject.SetActive(false);
+                    if (factionSprite.gameObject.activeSelf) factionSprite.gameObject.SetActive(false);
                 }
             }
             _factionName.text =	GlobalSettings.Localization.LocalizeString(GlobalSettings.CreateFactionNameKey(currentPlayer.Faction));
