@@ -18,10 +18,9 @@ public class HireUnitAvatar : UnitAvatar
         base.Refresh();
         _unitName.text = GlobalSettings.Localization.LocalizeString(Unit.UnitOriginalData.LocalizationKey);
 
-        var level = Unit.Level;
         _salary.text = GlobalSettings.Localization.LocalizeString("unit-salary") + " " +
                        Unit.UnitOriginalData.Salary;
-        _hireCost.text = Unit.UnitOriginalData.HireCost[level].ToString();
+        _hireCost.text = Unit.UnitOriginalData.HireCost[Unit.Level].ToString();
     }
 
     public override void Clear()

@@ -130,9 +130,7 @@ public class QuestInfoPanelNGUI : MonoBehaviour
             _title.color = Color.white;
         }
 
-        var title = GlobalSettings.Localization.LocalizeString(GlobalSettings.CreateQuestNameKey(quest));
-
-        _title.text = title;
+        _title.text = GlobalSettings.Localization.LocalizeString(GlobalSettings.CreateQuestNameKey(quest));
 
         if (_viewType == ViewType.Preview || _viewType == ViewType.Start)
         {

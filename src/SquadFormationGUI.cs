@@ -341,7 +341,7 @@ public class SquadFormationGUI : MonoBehaviour
         UnitAvatar avatar = unit.GetComponentInChildren<UnitAvatar>();
       
 
-        if (newEchelon != null && newEchelon.Units.Count < 4)
+        if (newEchelon != null && newEchelon.Units.Count < Constants.EchelonSize)
         {
             if (_echelons.Any(x => x.Units.Any(y => y == avatar)))
             {

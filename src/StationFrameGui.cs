@@ -34,8 +34,7 @@ public class StationFrameGui : MonoBehaviour
 
     public void Refresh()
     {
-        var currentMP = MapCore.Map.SelectedMapPoint;
-        StartCoroutine(RefreshRoutine(currentMP));
+        StartCoroutine(RefreshRoutine(MapCore.Map.SelectedMapPoint));
     }
 
     public void SetMode(ViewMode viewMode)
@@ -242,7 +241,7 @@ public class StationFrameGui : MonoBehaviour
 			TutoralObject.DestroyObjects(true, true);
             GlobalTutorial.step9softlock = false;
         }
-        MapCore.Map.MapGui.OpenJournal(_mapPoint, "indicator-notebook-units");
+        MapCore.Map.MapGui.OpenJournal(_mapPoint, StationWindowNGUI.UnitsTabKey);
     }
 
     public void OnActionButtonClick()

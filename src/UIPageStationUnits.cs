@@ -103,7 +103,7 @@ public class UIPageStationUnits : UIPaperPage<Station>
 
 	public override void Cleanup()
 	{
-		foreach (var avatar in _units.Concat(_hireUnits.Cast<UnitAvatar>()))
+		foreach (var avatar in _units.Concat(_hireUnits))
 		{
 			avatar.Clear();
 		}

@@ -20,7 +20,6 @@ public class UIStackHandler : MonoBehaviour
         {
             WidgetCoordinates coordinates = ExtractWidgetCoordinates(targets[i]);
             float yPositionOfPrevious = targets[i-1].transform.localPosition.y;
-            float yPosition = yPositionOfPrevious - Mathf.Abs(startCoordinates.Bottom) - _yStep - Mathf.Abs(coordinates.Top);
             AssignY(targets[i].transform, yPositionOfPrevious - Mathf.Abs(startCoordinates.Bottom) - _yStep - Mathf.Abs(coordinates.Top));
             startCoordinates = coordinates;
         }
