@@ -41,15 +41,15 @@ public class SquadGUI : ControlledUIObject
         var unitCount = _squad.Units.Count;
         for (var i = 0; i < unitCount; i++)
         {
-            var av = _avatars[i];
-            av.gameObject.SetActive(true);
-            av.Initialize(_squad.Units[i], _isVisible);
+            var avatar = _avatars[i];
+            avatar.gameObject.SetActive(true);
+            avatar.Initialize(_squad.Units[i], _isVisible);
         }
         for (var i = unitCount; i < _avatars.Count; i++)
         {
-            var av = _avatars[i];
-            av.Clear();
-            av.gameObject.SetActive(false);
+            var avatar = _avatars[i];
+            avatar.Clear();
+            avatar.gameObject.SetActive(false);
         }
     }
 

@@ -213,10 +213,10 @@ public class StationSquadOverview : MonoBehaviour
 	/// <param name="squad"></param>
 	private void FillSquad(Squad squad)
 	{
-		var squadName = squad.Player.IsHuman ? GlobalSettings.CreateSquadNameKey(squad.SquadName) :
+		var nameKey = squad.Player.IsHuman ? GlobalSettings.CreateSquadNameKey(squad.SquadName) :
 			GlobalSettings.CreateFactionNameKey(squad.Player.Faction);
 
-		_squadName.text = GlobalSettings.Localization[squadName];
+		_squadName.text = GlobalSettings.Localization[nameKey];
 
 		var station = _point.GetStation();
 

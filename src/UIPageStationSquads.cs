@@ -118,10 +118,10 @@ public class UIPageStationSquads : UIPaperPage<Station>
         }
 
         SquadIcon newSquadIcon = _squadIcons[_squadViews.IndexOf(newSquad)];
-        SquadIcon OldSquadIcon = _squadIcons[_squadViews.IndexOf(oldSquad)];
+        SquadIcon oldSquadIcon = _squadIcons[_squadViews.IndexOf(oldSquad)];
 
         newSquadIcon.Sprite.alpha = newSquadIcon.SquadName == SquadName.NONE || newSquad.HasUnits ? 1 : 0.3f;
-        OldSquadIcon.Sprite.alpha = OldSquadIcon.SquadName == SquadName.NONE || oldSquad.HasUnits ? 1 : 0.3f;
+        oldSquadIcon.Sprite.alpha = oldSquadIcon.SquadName == SquadName.NONE || oldSquad.HasUnits ? 1 : 0.3f;
 
         foreach (var squadView in _squadViews)
         {
