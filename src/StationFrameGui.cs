@@ -34,8 +34,7 @@ public class StationFrameGui : MonoBehaviour
 
     public void Refresh()
     {
-        var currentMP = MapCore.Map.SelectedMapPoint;
-        StartCoroutine(RefreshRoutine(currentMP));
+        StartCoroutine(RefreshRoutine(MapCore.Map.SelectedMapPoint));
     }
 
     public void SetMode(ViewMode viewMode)
@@ -242,7 +241,7 @@ public class StationFrameGui : MonoBehaviour
 			TutoralObject.DestroyObjects(true, true);
             GlobalTutorial.step9softlock = false;
         }
-        MapCore.Map.MapGui.OpenJournal(_mapPoint, "indicator-notebook-units");
+        MapCore.Map.MapGui.OpenJournal(_mapPoint, StationWindowNGUI.UnitsTabKey);
     }
 
     public void OnActionButtonClick()
@@ -283,8 +282,8 @@ public class StationFrameGui : MonoBehaviour
                     if (MapCore.StationBlockManager.BlockCheck(_mapPoint.SysName, StationBlockData.BlockType.SettleBlock))
                     {
                         var text = MapCore.StationBlockManager.GetBlockMessage(_mapPoint.SysName, StationBlockData.BlockType.SettleBlock);
-                        var order = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
-                        order.Initialize(String.Empty, text, new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
+                        var dialog = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
+                        dialog.Initialize(String.Empty, text, new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
                     }
                     else if (post.CheckResourceReq(humanPlayer))
                     {
@@ -294,8 +293,8 @@ public class StationFrameGui : MonoBehaviour
                     }
                     else
                     {
-                        var order = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
-                        order.Initialize(String.Empty, String.Format(GlobalSettings.Localization.LocalizeString("station-no-money-for-settle"), post.ResourceReq.Money), new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
+                        var dialog = MapCore.InterfaceManager.ShowInterface<DialogWindowNGUI>(false);
+                        dialog.Initialize(String.Empty, String.Format(GlobalSettings.Localization.LocalizeString("station-no-money-for-settle"), post.ResourceReq.Money), new[] { GlobalSettings.Localization.LocalizeString("ui-yes") });
                     }
 
                     break;
