@@ -583,14 +583,14 @@ public class Ability
                 break;
         }
 
-        bool fadePredicate = primaryEffect.SpreadingParameter == null;
+        bool noFading = primaryEffect.SpreadingParameter == null;
 
         foreach (UnitCombatController hittedUnit in hits)
         {
             if (primaryEffect.Characteristic == CharacteristicType.Health)
             {
                 HitType hitType = HitType.Hit;
-                if (fadePredicate)
+                if (noFading)
                 {
                     hitType = hittedUnit == target ? hit : CheckHit(hittedUnit, Owner);
                 }
@@ -600,7 +600,7 @@ public class Ability
                 }
 
                 int factor = fadeFactorSelector(target, hittedUnit);
-                bool isAoe = fadePredicate || hittedUnit != target;
+                bool isAoe = noFading || hittedUnit != target;
                 ApplyPrimaryEffect(hittedUnit, hitType, factor, hitTargets, isAoe, hitsResponse);
             }
             else
@@ -611,7 +611,7 @@ public class Ability
 
             if (hit == HitType.Hit || hit == HitType.MissCovered)
             {
-                if (fadePredicate)
+                if (noFading)
                 {
                     SpawnHitEffect(hittedUnit);
                 }
@@ -700,8 +700,8 @@ public class Ability
             Response damageResponse = target.View.ResponseCoroutine(takeDamage);
             if (realDamage < 0)
             {
-                bool same = !target.Covered;
-                Response reactResponse = target.View.ResponseCoroutine(target.View.RecieveDamage(isAoe, same));
+                bool playReaction = !target.Covered;
+                Response reactResponse = target.View.ResponseCoroutine(target.View.RecieveDamage(isAoe, playReaction));
                 hitsResponse.Childs.Add(reactResponse);
             }
 
@@ -947,9 +947,9 @@ public class Ability
         }
     }
 
-    private UnitCombatController PickTargetForOnDamageRecieved(AbilityData.TargetType target, UnitCombatController owner, UnitCombatController initiator)
+    private UnitCombatController PickTargetForOnDamageRecieved(AbilityData.TargetType targetType, UnitCombatController owner, UnitCombatController initiator)
     {
-        switch (target)
+        switch (targetType)
         {
             case AbilityData.TargetType.Friend:
             case AbilityData.TargetType.Self:
