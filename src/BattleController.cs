@@ -193,8 +193,8 @@ public class BattleController : MonoBehaviour
         }
         foreach (UnitXMLData unitData in DefenderUnits)
         {
-            UnitData attData = new UnitData(unitData);
-            UnitCombatController newUnit = CreateUnit(attData, UnitBattleSide.Defender, true);
+            UnitData defData = new UnitData(unitData);
+            UnitCombatController newUnit = CreateUnit(defData, UnitBattleSide.Defender, true);
             newUnit.View.transform.LookAt(AttackerSide.position);
             _units.Add(newUnit);
         }
@@ -499,10 +499,10 @@ public class BattleController : MonoBehaviour
 
     public void SetMoneyAndFoodForKill(UnitCombatController unit)
     {      
-        string unitsilver = unit.Data.XmlData.SystemName.ToString().ToLower();
-        if (unitsilver.ToLower().Contains("_silver"))
+        string unitName = unit.Data.XmlData.SystemName.ToString().ToLower();
+        if (unitName.ToLower().Contains("_silver"))
         {
-            switch (unitsilver)
+            switch (unitName)
             {
                 case "fighter_silver":
                     bulletaformatch = bulletaformatch + 3;
@@ -603,9 +603,9 @@ public class BattleController : MonoBehaviour
             }
         }
         else
-        if (unitsilver.ToLower().Contains("_gold"))
+        if (unitName.ToLower().Contains("_gold"))
         {
-            switch (unitsilver)
+            switch (unitName)
             {
                 case "fighter_gold":
                     bulletaformatch = bulletaformatch + 4;
@@ -767,7 +767,7 @@ public class BattleController : MonoBehaviour
         }
         else
         {
-             switch (unitsilver)
+             switch (unitName)
              {
                 case "fighter":
                     bulletaformatch = bulletaformatch + 2;
@@ -1013,14 +1013,14 @@ public class BattleController : MonoBehaviour
             victotyInfo.DefenderSurvivours = new List<UnitXMLData>();
             if (IsHuman(UnitBattleSide.Defender))
             {
-                int lore;
-                foreach (UnitXMLData units in deflist)
+                int roll;
+                foreach (UnitXMLData unitData in deflist)
                 {
-                    lore = UnityEngine.Random.Range(0, 2);
-                    Debug.Log(lore);
-                    if (lore == 1)
+                    roll = UnityEngine.Random.Range(0, 2);
+                    Debug.Log(roll);
+                    if (roll == 1)
                     {
-                        units.Damage = units.Damage - 5000;
+                        unitData.Damage = unitData.Damage - 5000;
                     }
                 }
                 Debug.LogWarning("Attackers WIN!");
@@ -1048,14 +1048,14 @@ public class BattleController : MonoBehaviour
             }
             if (IsHuman(UnitBattleSide.Attacker))
             {
-                int lore;
-                foreach (UnitXMLData units in attlist)
+                int roll;
+                foreach (UnitXMLData unitData in attlist)
                 {
-                    lore = UnityEngine.Random.Range(0, 2);
-                    Debug.Log(lore);
-                    if (lore == 1)
+                    roll = UnityEngine.Random.Range(0, 2);
+                    Debug.Log(roll);
+                    if (roll == 1)
                     {
-                        units.Damage = units.Damage - 5000;
+                        unitData.Damage = unitData.Damage - 5000;
                     }
                 }
                 Debug.LogWarning("Defenders WIN!");
@@ -1130,25 +1130,25 @@ public class BattleController : MonoBehaviour
 
     public void OnUnitInititativeChanged(UnitCombatController unit, int initiativeChages)
     {
-        bool unitHaveTurnsLeft = _unitOrder.All(x => x.Unit != unit);
-        if (unitHaveTurnsLeft)
+        bool unitNotInOrder = _unitOrder.All(x => x.Unit != unit);
+        if (unitNotInOrder)
         {
             return;
         }
-        List<OrderPair> _units = new List<OrderPair>();
+        List<OrderPair> laterOrder = new List<OrderPair>();
         for (int i = CurrentUnit + 1; i < _unitOrder.Count; i++)
         {
             if (_unitOrder[i].Unit == unit)
             {
                 _unitOrder[i].OrderInitiative += initiativeChages;
             }
-            _units.Add(_unitOrder[i]);
+            laterOrder.Add(_unitOrder[i]);
         }
-        _units = _units.OrderByDescending(x => x.OrderInitiative).ToList();
+        laterOrder = laterOrder.OrderByDescending(x => x.OrderInitiative).ToList();
         int listIndex = 0;
         for (int i = CurrentUnit + 1; i < _unitOrder.Count; i++)
         {
-            _unitOrder[i] = _units[listIndex];
+            _unitOrder[i] = laterOrder[listIndex];
             listIndex++;
         }
     }
