@@ -181,7 +181,7 @@ public class BattleData
         //если хоть одно значение не задано - включаем по умлочанию 
         if (attackers == null || defenders == null)
         {
-            List<string> res = ResourceTextLoader.LoadAsTextData("CSV/debugBattleSettings", string.Empty);
+            List<string> res = ResourceTextLoader.LoadAsTextData(Constants.Paths.DebugBattleSettings, string.Empty);
 
             _atackerUnits = GenerateUnits(res[0].Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
             _defendUnits = GenerateUnits(res[1].Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));   
