@@ -21,9 +21,9 @@ public class CameraAnimation : MonoBehaviour
 	void Start () 
 	{
          changeDirectionTime += Random.Range(0, 0.5f);
-	     Vector3 minutAngles = new Vector3(transform.rotation.eulerAngles.x - smooth.x,transform.rotation.eulerAngles.y - smooth.y,transform.rotation.eulerAngles.z - smooth.z); 
+	     Vector3 minAngles = new Vector3(transform.rotation.eulerAngles.x - smooth.x,transform.rotation.eulerAngles.y - smooth.y,transform.rotation.eulerAngles.z - smooth.z); 
          Vector3 maxAngles = new Vector3(transform.rotation.eulerAngles.x + smooth.x,transform.rotation.eulerAngles.y + smooth.y,transform.rotation.eulerAngles.z + smooth.z);
-         Vector3 newAngles = new Vector3(Mathf.Clamp(Random.Range(minutAngles.x, maxAngles.x), min.x, max.x), Mathf.Clamp(Random.Range(minutAngles.y, maxAngles.y), min.y, max.y), Mathf.Clamp(Random.Range(minutAngles.z, maxAngles.z), min.z, max.z));
+         Vector3 newAngles = new Vector3(Mathf.Clamp(Random.Range(minAngles.x, maxAngles.x), min.x, max.x), Mathf.Clamp(Random.Range(minAngles.y, maxAngles.y), min.y, max.y), Mathf.Clamp(Random.Range(minAngles.z, maxAngles.z), min.z, max.z));
          rotation = Quaternion.Euler(newAngles);
          FOV = Random.Range(minFOV,maxFOV);
 	}
@@ -34,9 +34,9 @@ public class CameraAnimation : MonoBehaviour
         if(time >= changeDirectionTime)
         {
             time = 0;
-            Vector3 minutAngles = new Vector3(transform.rotation.eulerAngles.x - smooth.x,transform.rotation.eulerAngles.y - smooth.y,transform.rotation.eulerAngles.z - smooth.z); 
+            Vector3 minAngles = new Vector3(transform.rotation.eulerAngles.x - smooth.x,transform.rotation.eulerAngles.y - smooth.y,transform.rotation.eulerAngles.z - smooth.z); 
             Vector3 maxAngles = new Vector3(transform.rotation.eulerAngles.x + smooth.x,transform.rotation.eulerAngles.y + smooth.y,transform.rotation.eulerAngles.z + smooth.z);
-            Vector3 newAngles = new Vector3(Mathf.Clamp(Random.Range(minutAngles.x, maxAngles.x), min.x, max.x), Mathf.Clamp(Random.Range(minutAngles.y, maxAngles.y), min.y, max.y), Mathf.Clamp(Random.Range(minutAngles.z, maxAngles.z), min.z, max.z));
+            Vector3 newAngles = new Vector3(Mathf.Clamp(Random.Range(minAngles.x, maxAngles.x), min.x, max.x), Mathf.Clamp(Random.Range(minAngles.y, maxAngles.y), min.y, max.y), Mathf.Clamp(Random.Range(minAngles.z, maxAngles.z), min.z, max.z));
             rotation = Quaternion.Euler(newAngles);
             FOV = Random.Range(minFOV,maxFOV);
         }
