@@ -363,24 +363,24 @@ public class BattleCamera : MonoBehaviour {
                 Vector2 xBorders = new Vector2(Mathf.Lerp(_settings.MinSize.XBorders.x, _settings.MaxSize.XBorders.x, xZoom), Mathf.Lerp(_settings.MinSize.XBorders.y, _settings.MaxSize.XBorders.y, xZoom));
 
                 scalingStarted = false;
-                Vector3 startTouchPos = Input.touches[0].position;
+                Vector3 touchPosition = Input.touches[0].position;
                 if (!dragStarted) {
                     dragStarted = true;
-                    oldTouchPosition = GetWorldTouchPos(startTouchPos);
+                    oldTouchPosition = GetWorldTouchPos(touchPosition);
                     oldCamerPosition = ControlledCamera.transform.position;
 
                     _tapStartTime = Time.time;
-                    _tapStartPosition = startTouchPos;
+                    _tapStartPosition = touchPosition;
                     _tapInProgress = true;
 
                     _dragOnGO = false;
-                    _ignoreTap = HasUITouch(startTouchPos);
+                    _ignoreTap = HasUITouch(touchPosition);
                 }
 
                 if (dragStarted && !_ignoreTap) {
-                    Vector3 worldTouchPos = GetWorldTouchPos(startTouchPos);
+                    Vector3 worldTouchPos = GetWorldTouchPos(touchPosition);
 
-                    if (_dragOnGO || ((startTouchPos - _tapStartPosition).magnitude / Screen.width) > _dragBorder) {
+                    if (_dragOnGO || ((touchPosition - _tapStartPosition).magnitude / Screen.width) > _dragBorder) {
                         _dragOnGO = true;
                         Vector3 delta = (worldTouchPos - oldTouchPosition);
                         delta.y = 0;
