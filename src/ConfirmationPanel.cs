@@ -71,8 +71,7 @@ public class ConfirmationPanel : MonoBehaviour
 
         if (definition.IsSpawn)
         {
-            var panel = CreateSpawnView(definition);
-            _existingSpawnConfirmation = panel;
+            _existingSpawnConfirmation = CreateSpawnView(definition);
         }
         else if (definition.HitType == AbilityHitType.FullField || definition.HitType == AbilityHitType.FullEchelon)
         {
@@ -184,9 +183,9 @@ public class ConfirmationPanel : MonoBehaviour
     private AbilityConfirmationSpawn CreateSpawnView(AbilityHitDefinition definition)
     {
         GameObject obj = NGUITools.AddChild(gameObject, _spawnView);
-        AbilityConfirmationSpawn secondary = obj.GetComponent<AbilityConfirmationSpawn>();
-        secondary.Show(definition, this, definition.MainHit.Target);
-        return secondary;
+        AbilityConfirmationSpawn spawn = obj.GetComponent<AbilityConfirmationSpawn>();
+        spawn.Show(definition, this, definition.MainHit.Target);
+        return spawn;
     }
 
     public void ConfirmTargeting()
