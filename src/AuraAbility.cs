@@ -63,10 +63,8 @@ public class AuraAbility : Ability
 		var finalUnits = affectUnits.Except(_givenBuffes.Select(x => x.Unit)).ToList();
 		foreach(var unit in finalUnits)
 		{
-			foreach (var item in Info.SecondaryEffects)
+			foreach (var effect in Info.SecondaryEffects)
 			{
-				var effect = item;
-
 				if (effect == null || string.IsNullOrEmpty(effect.EffectSystemName))
 				{
 					continue;
@@ -83,7 +81,7 @@ public class AuraAbility : Ability
 				
 				info.PassRuntimeParameters(Owner.Data, RuntimeValuePicker.RuntimePickerTargetType.Self);
 				info.PassRuntimeParameters(unit.Data, RuntimeValuePicker.RuntimePickerTargetType.Target);
-				info.PassContextParameters(item.Parameters, ParameterValuePicker.ParameterType.Context);
+				info.PassContextParameters(effect.Parameters, ParameterValuePicker.ParameterType.Context);
 
 				var ability = unit.AddAbilityByAura(info, Owner, this);
 
