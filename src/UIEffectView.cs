@@ -82,7 +82,6 @@ public class UIEffectView : MonoBehaviour
             minimum = v;
         }
 
-        string value = Mathf.Abs(minimum - maximum) < 1.0f ? minimum.ToString(CultureInfo.InvariantCulture) : string.Format("{0} - {1}", minimum, maximum);
-        return value;
+        return Mathf.Abs(minimum - maximum) < 1.0f ? minimum.ToString(CultureInfo.InvariantCulture) : string.Format("{0} - {1}", minimum, maximum);
     }
 }
