@@ -70,7 +70,7 @@ public class PopupManager : MonoBehaviour
         private int _numeric;
         private PopupManager _manager;
         
-        private UILabel _mesh;
+        private UILabel _label;
 
         private float _spawnTime;
         private float _lifeTime;
@@ -136,8 +136,8 @@ public class PopupManager : MonoBehaviour
 
             _manager = manager;
 
-            _mesh = NGUITools.AddChild(target.gameObject, _manager._stringOriginal).GetComponent<UILabel>();
-            _mesh.depth = 50;
+            _label = NGUITools.AddChild(target.gameObject, _manager._stringOriginal).GetComponent<UILabel>();
+            _label.depth = 50;
 
             _offset = _manager._initialOffset;
 
@@ -148,25 +148,25 @@ public class PopupManager : MonoBehaviour
             _scaleOutBeginTime = _manager._scaleInTime + _manager._scaleStableTime;
             _scaleOutFinishTime = _scaleOutBeginTime + _manager._scaleOutTime;
 
-            _mesh.StartCoroutine(StartAnimation());
+            _label.StartCoroutine(StartAnimation());
         }
 
         private void Pop(string text)
         {
-            _mesh.text = text;
-            _mesh.color = Color;
+            _label.text = text;
+            _label.color = Color;
         }
 
         public void Pop(int numeric)
         {
             _numeric += numeric;
-            _mesh.color = Color;
-            _mesh.text = _numeric.ToString(CultureInfo.InvariantCulture);
+            _label.color = Color;
+            _label.text = _numeric.ToString(CultureInfo.InvariantCulture);
         }
 
         private IEnumerator StartAnimation()
         {
-            var anim = _mesh.gameObject.GetComponent<Animation>();
+            var anim = _label.gameObject.GetComponent<Animation>();
             var clip = anim[ClipName];
             clip.speed = 1f/Time.timeScale;
             anim.Play(ClipName);
@@ -177,9 +177,9 @@ public class PopupManager : MonoBehaviour
                 yield return null;
             }
 
-            Pool.ReturnToPool(_mesh.gameObject);
+            Pool.ReturnToPool(_label.gameObject);
 
-            _mesh = null;
+            _label = null;
             Alive = false;
         }
     }
