@@ -11,29 +11,29 @@ public class StationTags
 
 	public StationTags()
 	{
-		string text = "CSV/station-tags";
-		Stream stream = (Application.platform != RuntimePlatform.WindowsPlayer) ? this.GetResourceStream(text) : this.GetFileStream(text);
+		string tagsPath = Constants.Paths.StationTags;
+		Stream stream = (Application.platform != RuntimePlatform.WindowsPlayer) ? this.GetResourceStream(tagsPath) : this.GetFileStream(tagsPath);
 		using StreamReader streamReader = new StreamReader(stream);
-		string text2 = streamReader.ReadLine();
-		List<string> list = (from x in text2.Replace(" ", string.Empty).Trim().ToLower().Split(GlobalParser.SeparatorColumns, StringSplitOptions.RemoveEmptyEntries)
+		string headerLine = streamReader.ReadLine();
+		List<string> tagNames = (from x in headerLine.Replace(" ", string.Empty).Trim().ToLower().Split(GlobalParser.SeparatorColumns, StringSplitOptions.RemoveEmptyEntries)
 		select x).ToList<string>();
-		string text3 = streamReader.ReadLine();
-		while (!string.IsNullOrEmpty(text3))
+		string line = streamReader.ReadLine();
+		while (!string.IsNullOrEmpty(line))
 		{
-			text3 = text3.Replace(" ", string.Empty).Trim().ToLower();
-			string[] array = text3.Split(GlobalParser.SeparatorColumns);
-			for (int i = 0; i < list.Count; i++)
+			line = line.Replace(" ", string.Empty).Trim().ToLower();
+			string[] columns = line.Split(GlobalParser.SeparatorColumns);
+			for (int i = 0; i < tagNames.Count; i++)
 			{
-				if (array.Length < i * 2 + 1)
+				if (columns.Length < i * 2 + 1)
 				{
 					break;
 				}
-				string text4 = array[i * 2];
-				string[] array2 = (array.Length > i * 2 + 1 ? array[i * 2 + 1] : string.Empty).Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
-				this.AddTag(text4, "#" + list[i]);
-				this.AddTags(text4, array2);
+				string station = columns[i * 2];
+				string[] stationTags = (columns.Length > i * 2 + 1 ? columns[i * 2 + 1] : string.Empty).Split(GlobalParser.SeparatorArguments, StringSplitOptions.RemoveEmptyEntries);
+				this.AddTag(station, "#" + tagNames[i]);
+				this.AddTags(station, stationTags);
 			}
-			text3 = streamReader.ReadLine();
+			line = streamReader.ReadLine();
 		}
 		streamReader.Close();
 		stream.Close();
@@ -67,11 +67,11 @@ public class StationTags
 		{
 			this._dictionary.Add(station, new List<string>());
 		}
-		IEnumerable<string> collection = from x in tags
+		IEnumerable<string> nonEmptyTags = from x in tags
 		where !string.IsNullOrEmpty(x)
 		select x;
 		List<string> list = this._dictionary[station];
-		list.AddRange(collection);
+		list.AddRange(nonEmptyTags);
 	}
 
 	public void Invalidate()
@@ -99,9 +99,9 @@ public class StationTags
 
 	private Stream GetFileStream(string path)
 	{
-		string path2 = string.Empty;
-		string path3 = path + ".csv";
-		string path4 = Path.Combine(path2, path3);
-		return File.OpenRead(path4);
+		string personalPath = string.Empty;
+		string fileName = path + ".csv";
+		string filePath = Path.Combine(personalPath, fileName);
+		return File.OpenRead(filePath);
 	}
 }
