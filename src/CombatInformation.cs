@@ -36,20 +36,19 @@ public class CombatInformation
         DefenderIndex = Defender.Index;
 
         Station station = attacker.CurrentStation;
-        int CoverBouns = 0;
-        int TurrelBonus = 0;
+        int coverBonus = 0;
+        int turrelBonus = 0;
 
         if (station != null)
         {
-            CoverBouns = (int)station.GetBonusSummary(OtherBonusType.addCover);
-            TurrelBonus = (int)station.GetBonusSummary(OtherBonusType.addTurrel);
+            coverBonus = (int)station.GetBonusSummary(OtherBonusType.addCover);
+            turrelBonus = (int)station.GetBonusSummary(OtherBonusType.addTurrel);
         }
 
         List<UnitXMLData> AttackerUnits = new List<UnitXMLData>();
         foreach (UnitData unit in Attacker.Units)
         {
-            var unitData = unit.GetXmlDataCopy();
-            AttackerUnits.Add(unitData);
+            AttackerUnits.Add(unit.GetXmlDataCopy());
         }
 
         List<UnitXMLData> DefenderUnits = new List<UnitXMLData>();
@@ -58,7 +57,7 @@ public class CombatInformation
             DefenderUnits.Add(unit.GetXmlDataCopy());
         }
 
-        for (int n = 0; n < TurrelBonus; n++)
+        for (int n = 0; n < turrelBonus; n++)
         {
             UnitOriginalData uod = GameCore.DataBase.Units["turrel"];
             if (uod != null)
@@ -76,7 +75,7 @@ public class CombatInformation
             }
         }
         string Location = null;
-        BattleData = new BattleData(AttackerUnits, DefenderUnits, attacker.Player.IsHuman, defender.Player.IsHuman, attacker.SquadAiName, defender.SquadAiName, Location, CoverBouns);
+        BattleData = new BattleData(AttackerUnits, DefenderUnits, attacker.Player.IsHuman, defender.Player.IsHuman, attacker.SquadAiName, defender.SquadAiName, Location, coverBonus);
     }
     
     
@@ -121,20 +120,20 @@ public class CombatInformation
             }
 
             VictotyInfo.AttackerIsWinner = totalAttackerXp > totalDefenderXp; 
-            List<UnitXMLData> LoserUnits = VictotyInfo.AttackerIsWinner ? AttackerUnits : DefenderUnits;
+            List<UnitXMLData> winnerUnits = VictotyInfo.AttackerIsWinner ? AttackerUnits : DefenderUnits;
 
-            float xpRatio = VictotyInfo.AttackerIsWinner ? (float)totalDefenderXp / (float)totalAttackerXp : (float)totalAttackerXp / (float)totalDefenderXp; 
-            foreach (UnitXMLData unit in LoserUnits)
+            float xpRatio = VictotyInfo.AttackerIsWinner ? (float)totalDefenderXp / totalAttackerXp : (float)totalAttackerXp / totalDefenderXp; 
+            foreach (UnitXMLData unit in winnerUnits)
             {
                 UnitOriginalData uod = GameCore.DataBase.Units[unit.SystemName];
-                int HealthLoser = (int)(uod.Health * xpRatio);
-                unit.Damage -= HealthLoser; 
+                int healthLost = (int)(uod.Health * xpRatio);
+                unit.Damage -= healthLost; 
                 
             }
         }
 
-        List<UnitXMLData> WinnerUnits = VictotyInfo.AttackerIsWinner ? DefenderUnits : AttackerUnits;
-        foreach (UnitXMLData unit in WinnerUnits)
+        List<UnitXMLData> loserUnits = VictotyInfo.AttackerIsWinner ? DefenderUnits : AttackerUnits;
+        foreach (UnitXMLData unit in loserUnits)
             unit.Damage = -9000;
 
        
