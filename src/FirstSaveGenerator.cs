@@ -18,7 +18,7 @@ public static class FirstSaveGenerator
 
     private static void AddFirstSaveData(SaveData data, Map map, int campainIndex)
     {
-		string firstSaveCsv = string.Format("CSV/campaign-{0}/first-save", MenuLoader.CampaignIndex);
+		string firstSaveCsv = string.Format(Constants.Paths.FirstSave, MenuLoader.CampaignIndex);
 		
         Stream fileStream = null;
         if (Application.platform == RuntimePlatform.WindowsPlayer)
@@ -34,13 +34,13 @@ public static class FirstSaveGenerator
         var mapNamesStr = reader.ReadLine();
         List<string> mapNames = mapNamesStr.Replace("\"", string.Empty).Replace(" ", string.Empty).Trim().Split(GlobalParser.SeparatorColumns, StringSplitOptions.RemoveEmptyEntries).ToList();
         
-        var stationString = reader.ReadLine();
+        var line = reader.ReadLine();
         data.StationDatas = new List<StationData>();
         data.SquadDatas = new List<SquadData>();
-        while(!string.IsNullOrEmpty(stationString) && !stationString.StartsWith("/"))
+        while(!string.IsNullOrEmpty(line) && !line.StartsWith("/"))
         {
-            stationString = stationString.Replace(" ", string.Empty).Trim();
-            var split = stationString.Split(GlobalParser.SeparatorColumns);
+            line = line.Replace(" ", string.Empty).Trim();
+            var split = line.Split(GlobalParser.SeparatorColumns);
             for (int i = 0; i < mapNames.Count; i++)
             {
                 //в строке 2 элемента: имя станции и ее данные
@@ -59,18 +59,18 @@ public static class FirstSaveGenerator
                     }
                 }
             }
-            stationString = reader.ReadLine();
+            line = reader.ReadLine();
         }
-        stationString = reader.ReadLine();
-        stationString = reader.ReadLine();
+        line = reader.ReadLine();
+        line = reader.ReadLine();
 
         data.PlayerDatas = new List<PlayerData>();
         Dictionary<Faction, string> relations = new Dictionary<Faction, string>();
         
-        while(!string.IsNullOrEmpty(stationString))
+        while(!string.IsNullOrEmpty(line))
         {
-            stationString = stationString.Replace(" ", string.Empty).Trim();
-            var split = stationString.Split(GlobalParser.SeparatorColumns);
+            line = line.Replace(" ", string.Empty).Trim();
+            var split = line.Split(GlobalParser.SeparatorColumns);
             var faction = GlobalParser.ParseEnumFaction(split[0]);
             var playerData = Player.GenerateNewPlayerData(faction, int.Parse(split[2]) > 0, int.Parse(split[4]), int.Parse(split[3]));
             if (split[1] != "none")
@@ -79,7 +79,7 @@ public static class FirstSaveGenerator
             }
             data.PlayerDatas.Add(playerData);
 
-            stationString = reader.ReadLine();
+            line = reader.ReadLine();
         }
 
         foreach(var factionRelation in relations)
@@ -88,9 +88,9 @@ public static class FirstSaveGenerator
 
             foreach(var val in values)
             {
-                var s = val.Split(_valueSeparators);
-                var targFaction = GlobalParser.ParseEnumFaction(s[0]);
-                var relation = GlobalParser.ParseEnumFactionRelation(s[1]);
+                var factionAndRelation = val.Split(_valueSeparators);
+                var targFaction = GlobalParser.ParseEnumFaction(factionAndRelation[0]);
+                var relation = GlobalParser.ParseEnumFactionRelation(factionAndRelation[1]);
                 var playerData = data.PlayerDatas.FirstOrDefault(x => x.Faction == factionRelation.Key);
                 if(playerData != null)
                 {
@@ -205,11 +205,11 @@ public static class FirstSaveGenerator
             }
         }
 
-        int k = 0;
+        int slotIndex = 0;
         foreach (var saveBuilding in result.BuildingSaves)
         {
-            result.Slots[k].BuildingIndex = saveBuilding.Index;
-            k++;
+            result.Slots[slotIndex].BuildingIndex = saveBuilding.Index;
+            slotIndex++;
         }
 
         return result;
@@ -219,11 +219,8 @@ public static class FirstSaveGenerator
     private static Stream GetResourceStream(string path)
     {
         var file = Resources.Load(path) as TextAsset;
-        MemoryStream stream = null;
 
-        stream = new MemoryStream(file.bytes);
-
-        return stream;
+        return new MemoryStream(file.bytes);
     }
 
     private static Stream GetFileStream(string path)
