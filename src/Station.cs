@@ -31,14 +31,13 @@ public class Station
         {
             foreach (WorkerData worker in data.WorkerDatas)
             {
-                WorkerData d = worker;
                 if (worker.WorkPlaceIndex > 0)
                 {
-                    worker.SetNewWorkPlace(Buildings.FirstOrDefault(x => x.Index == d.WorkPlaceIndex));
+                    worker.SetNewWorkPlace(Buildings.FirstOrDefault(x => x.Index == worker.WorkPlaceIndex));
                 }
                 if (worker.LivingPlaceIndex > 0)
                 {
-                    worker.SetNewLivingPlace(Buildings.FirstOrDefault(x => x.Index == d.LivingPlaceIndex));
+                    worker.SetNewLivingPlace(Buildings.FirstOrDefault(x => x.Index == worker.LivingPlaceIndex));
                 }
                 Workers.Add(worker);
             }
@@ -55,11 +54,11 @@ public class Station
         RefreshStation();
 
         //initialize view
-        GameObject vg = UnityEngine.Object.Instantiate(MapCore.Map.StationPrefab);
-        vg.transform.parent = MapCore.Map.transform;
-        vg.transform.localPosition = UnityEngine.Vector3.zero;
+        GameObject viewObject = UnityEngine.Object.Instantiate(MapCore.Map.StationPrefab);
+        viewObject.transform.parent = MapCore.Map.transform;
+        viewObject.transform.localPosition = UnityEngine.Vector3.zero;
 
-        StationView view = vg.GetComponent<StationView>();
+        StationView view = viewObject.GetComponent<StationView>();
         view.transform.parent = Position.transform;
         view.Initialize(this);
         View = view;
@@ -318,10 +317,9 @@ public class Station
         original = original.Except(currentTechnologies).ToList();
 
         List<TechnologyData> result = new List<TechnologyData>();
-        foreach (string t in original)
+        foreach (string technologyName in original)
         {
-            TechnologyData d = GameCore.DataBase.Technologies[t];
-            result.Add(d);
+            result.Add(GameCore.DataBase.Technologies[technologyName]);
         }
 
         return result;
@@ -755,9 +753,9 @@ public class Station
 
     public float GetBonusSummary(OtherBonusType bonus)
     {
-        List<OtherBonusPair> fields = Buildings.Where(x => x.IsActive).SelectMany(x => x.Original.OtherBonusPairs.Where(y => y.Bonus == bonus)).ToList();
+        List<OtherBonusPair> bonusPairs = Buildings.Where(x => x.IsActive).SelectMany(x => x.Original.OtherBonusPairs.Where(y => y.Bonus == bonus)).ToList();
         float result = 0;
-        foreach (OtherBonusPair otherBonusPair in fields)
+        foreach (OtherBonusPair otherBonusPair in bonusPairs)
         {
             result += otherBonusPair.Value;
         }
@@ -777,11 +775,11 @@ public class Station
 
     public List<TransitionPaint> GetColorBorders()
     {
-        List<MapPoint> connections = Position.GetNormalPassableConnections();
+        List<MapPoint> neighbourPoints = Position.GetNormalPassableConnections();
 
         List<TransitionPaint> result = new List<TransitionPaint>();
 
-        foreach (MapPoint mapPoint in connections)
+        foreach (MapPoint mapPoint in neighbourPoints)
         {
             Station station = mapPoint.GetStation();
             if (station != null && station.Owner.Faction != Faction.Wild && station.Owner == this.Owner)
@@ -816,7 +814,7 @@ public class Station
             return StationCommands.Bunker;
         }
 
-        if (Owner == humanPlayer || ((int)Owner.GetRelation(MapCore.Map.HumanPlayer.Faction) >= 60 &&
+        if (Owner == humanPlayer || (Owner.GetRelation(MapCore.Map.HumanPlayer.Faction) >= Relation.Friendly &&
              Position.Squads.Any(x => x.IsVisible && x.Player == humanPlayer)))
         {
             return StationCommands.Enter;
