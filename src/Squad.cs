@@ -387,8 +387,8 @@ public class Squad
     {
         for (var i = 0; i < Constants.EchelonCount / 2; i++)
         {
-            var units = _units.Count(x => x.XmlData.Echelon == i);
-            if (units < Constants.EchelonSize)
+            var unitCount = _units.Count(x => x.XmlData.Echelon == i);
+            if (unitCount < Constants.EchelonSize)
             {
                 return i;
             }
@@ -507,18 +507,18 @@ public class Squad
 
     public bool CanRetreat(Squad attacker)
     {
-        var connections = CurrentPoint.GetNormalPassableConnections();
-        if (connections.Count < 1)
+        var neighbourPoints = CurrentPoint.GetNormalPassableConnections();
+        if (neighbourPoints.Count < 1)
         {
             return false;
         }
 
         if (Player.IsHuman)
         {
-            connections.RemoveAll(x => MapCore.StationBlockManager.BlockCheck(x.SysName, StationBlockData.BlockType.MovementBlock));
+            neighbourPoints.RemoveAll(x => MapCore.StationBlockManager.BlockCheck(x.SysName, StationBlockData.BlockType.MovementBlock));
         }
 
-        return connections.Any(x => MapCore.Map.SquadManager.GetHostileSquads(this, x).Count == 0 &&
+        return neighbourPoints.Any(x => MapCore.Map.SquadManager.GetHostileSquads(this, x).Count == 0 &&
         x != attacker.CurrentPoint && x != attacker.PreviousPoint);
     }
 
@@ -535,17 +535,17 @@ public class Squad
         }
         else if (Player.IsHuman)
         {
-            var noramalConnection = CurrentPoint.GetNormalPassableConnections();
+            var neighbourPoints = CurrentPoint.GetNormalPassableConnections();
             if (Player.IsHuman)
             {
-                noramalConnection.RemoveAll(x => MapCore.StationBlockManager.BlockCheck(x.SysName, StationBlockData.BlockType.MovementBlock));
+                neighbourPoints.RemoveAll(x => MapCore.StationBlockManager.BlockCheck(x.SysName, StationBlockData.BlockType.MovementBlock));
             }
-            var retreatConnection = noramalConnection.FirstOrDefault(
+            var retreatPoint = neighbourPoints.FirstOrDefault(
                 x => x != attacker.CurrentPoint && x != attacker.PreviousPoint && MapCore.Map.SquadManager.GetHostileSquads(this, x).Count == 0);
 
-            if (retreatConnection != null)
+            if (retreatPoint != null)
             {
-                if (!SetNewCommand(retreatConnection))
+                if (!SetNewCommand(retreatPoint))
                 {
                     DieHard();
                 }
@@ -613,8 +613,8 @@ public class Squad
     {
         if (MapCore.Map.SelectedSquad == this && CanMove)
         {
-            var noramalConnection = CurrentPoint.GetNormalPassableConnections();
-            foreach (var mapPoint in noramalConnection)
+            var neighbourPoints = CurrentPoint.GetNormalPassableConnections();
+            foreach (var mapPoint in neighbourPoints)
             {
                 mapPoint.ShowPerehod();
             }
@@ -760,10 +760,10 @@ public class Squad
 
             if (CanMove)
             {
-                var connections = CurrentPoint.GetNormalPassableConnections();
-                foreach (var connection in connections)
+                var neighbourPoints = CurrentPoint.GetNormalPassableConnections();
+                foreach (var neighbourPoint in neighbourPoints)
                 {
-                    connection.ShowPerehod();
+                    neighbourPoint.ShowPerehod();
                 }
             }
         }
@@ -776,10 +776,10 @@ public class Squad
             SquadView.HideSelection();
         }
 
-        var connections = CurrentPoint.GetNormalPassableConnections();
-        foreach (var connection in connections)
+        var neighbourPoints = CurrentPoint.GetNormalPassableConnections();
+        foreach (var neighbourPoint in neighbourPoints)
         {
-            connection.HidePerehod();
+            neighbourPoint.HidePerehod();
         }
 
         MapCore.MapCamera.CancelFocus();
@@ -877,7 +877,7 @@ public class Squad
         int numberOfPlayerTroop = Units.Count(x => x.IsAlive);
         if (numberOfPlayerTroop > 0)
         {  // to deal with division by zero
-            float averageshare = (float)overAllAmount / (float)numberOfPlayerTroop; // everyone gets equal share
+            float averageshare = (float)overAllAmount / numberOfPlayerTroop; // everyone gets equal share
 
             // divide between all player units
             foreach (UnitData data in Units)
