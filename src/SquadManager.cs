@@ -142,7 +142,7 @@ public class SquadManager
             };
         }
 
-        SquadName squadX = squadType == SquadType.Assault && player.IsHuman ? GetUnusedName() : SquadName.None;
+        SquadName squadName = squadType == SquadType.Assault && player.IsHuman ? GetUnusedName() : SquadName.None;
         var squadData = new SquadData
         {
             CurrentPoint = mapPoint.Index,
@@ -153,7 +153,7 @@ public class SquadManager
             Owner = player.Faction,
             SquadType = squadType,
             Behaviour = behaviour,
-            SquadName = squadX,
+            SquadName = squadName,
             Units = new List<UnitXMLData>(),
             Tag = "",
             SquadAiName = SquadAiName.Basic
@@ -182,7 +182,7 @@ public class SquadManager
             };
         }
 
-        SquadName squadX = squadType == SquadType.Assault && player.IsHuman ? GetUnusedName() : SquadName.None;
+        SquadName squadName = squadType == SquadType.Assault && player.IsHuman ? GetUnusedName() : SquadName.None;
         var squadData = new SquadData
         {
             CurrentPoint = mapPoint.Index,
@@ -193,7 +193,7 @@ public class SquadManager
             Owner = player.Faction,
             SquadType = squadType,
             Behaviour = behaviour,
-            SquadName = squadX,
+            SquadName = squadName,
             Units = new List<UnitXMLData>(),
             Tag = "",
             SquadAiName = SquadAiName.Basic
@@ -267,9 +267,9 @@ public class SquadManager
     {
 
         var allNames = Enum.GetValues(typeof(SquadName)).Cast<SquadName>().ToList();
-        SquadName bublek = allNames.FirstOrDefault(x => x != SquadName.None && _squads.All(y => !y.Alive || y.SquadName != x));
+        SquadName unusedName = allNames.FirstOrDefault(x => x != SquadName.None && _squads.All(y => !y.Alive || y.SquadName != x));
 
-        return bublek;
+        return unusedName;
     }
 
     public void DepartSquads(Player departFrom, Player departTo)
