@@ -156,9 +156,8 @@ public class Building
 
     public void RefreshTechnologies()
     {
-        foreach (var techn in Original.Technologies)
+        foreach (var technologyName in Original.Technologies)
         {
-            var technologyName = techn;
             if (Technologies.Any(x => x.SysName == technologyName))
             {
             }
@@ -248,7 +247,7 @@ public class Building
 
     public BuildingSaveData GenerateSaveData()
     {
-        BuildingSaveData s =  new BuildingSaveData()
+        BuildingSaveData saveData =  new BuildingSaveData()
         {
             BuildCooldown = _buildCooldown,
             Index = Index,
@@ -260,9 +259,9 @@ public class Building
         };
         if(WeeklyUnit != null)
         {
-            s.WeeklyUnit = WeeklyUnit.SysName;
+            saveData.WeeklyUnit = WeeklyUnit.SysName;
         }
-        return s;
+        return saveData;
 
     }
 
