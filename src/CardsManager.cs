@@ -105,8 +105,8 @@ public class CardsManager : MonoBehaviour
 
 	public static void AddUnit(UnitCardsCollection unit, GameObject prefabPlace, GameObject prefabGameObject)
 	{
-	var cards=NGUITools.AddChild(prefabPlace, prefabGameObject);
-	Card card=cards.GetComponent<Card>();
+	var cardObject=NGUITools.AddChild(prefabPlace, prefabGameObject);
+	Card card=cardObject.GetComponent<Card>();
 	card.Init(unit);
         
 	}
@@ -191,7 +191,7 @@ public class CardsManager : MonoBehaviour
 	public static void GlobalCardSave(UnitCardsCollection currentunit)
 	{
 		int[] cardcond = new int[unit.Length];
-		int[] cardlvl = new int[unit.Length];
+		int[] cardlevel = new int[unit.Length];
 		string[] cardtime = new string[unit.Length];
 
 		for (int z= 0; z<unit.Length; z++)
@@ -203,13 +203,13 @@ public class CardsManager : MonoBehaviour
 				unit[z].cardlvl = currentunit.cardlvl;
 				cardcond[z] = currentunit.cardcondition;
 				cardtime[z] = currentunit.deathtime;
-				cardlvl[z] = currentunit.cardlvl;
+				cardlevel[z] = currentunit.cardlvl;
 			}
 			else
 			{
 				cardcond[z] = unit[z].cardcondition;
 				cardtime[z] = unit[z].deathtime; 
-				cardlvl[z] = unit[z].cardlvl;
+				cardlevel[z] = unit[z].cardlvl;
 			}
 		}
 
@@ -219,7 +219,7 @@ public class CardsManager : MonoBehaviour
         PlayerPrefsArray.SetStringArray("cardsdeathtime", cardtime);
         CardsManager.carddeathtime = PlayerPrefsArray.GetStringArray("cardsdeathtime");
 
-        PlayerPrefsArray.SetIntArray("cardslvl", cardlvl);
+        PlayerPrefsArray.SetIntArray("cardslvl", cardlevel);
         CardsManager.cardlvl = PlayerPrefsArray.GetIntArray("cardslvl");
 
         PlayerPrefs.Save();
