@@ -43,7 +43,7 @@ public class GlobalBenefits : BaseInterface
 
 	private string benefitdocumentpolish = "https://docs.google.com/uc?export=download&id=BENEFIT_DOCUMENT_POLISH_ID";
 
-	private string benefitdocumentam = "https://docs.google.com/uc?export=download&id=BENEFIT_DOCUMENT_PREMIUM_ID";
+	private string benefitdocumentpremium = "https://docs.google.com/uc?export=download&id=BENEFIT_DOCUMENT_PREMIUM_ID";
 
 	private void Start()
 	{
@@ -57,7 +57,7 @@ public class GlobalBenefits : BaseInterface
 		}
 		else if (Constants.IsPremium)
 		{
-			this.benefitdocument = this.benefitdocumentam;
+			this.benefitdocument = this.benefitdocumentpremium;
 		}
 		if (PersistentStuffBehaviour.Canshowbenefit)
 		{
@@ -122,7 +122,7 @@ public class GlobalBenefits : BaseInterface
 
 	private void SetBenefit()
 	{
-		string text = string.Empty;
+		string benefitType = string.Empty;
 		string[] array = this.benefitstring.Split(new char[]
 		{
 			'\r',
@@ -161,21 +161,21 @@ public class GlobalBenefits : BaseInterface
 			}
 			if (array2[1] == GoogleAnalytics.id.ToString() && array2.Length > 5)
 			{
-				text = array2[3];
-				if (text == "bullets")
+				benefitType = array2[3];
+				if (benefitType == "bullets")
 				{
-					int num;
-					int num2;
-					if (!int.TryParse(array2[4], out num) || !int.TryParse(array2[5], out num2))
+					int bullets;
+					int maxUses;
+					if (!int.TryParse(array2[4], out bullets) || !int.TryParse(array2[5], out maxUses))
 					{
 						continue;
 					}
 					this.BulletsCountLabel.text = array2[4];
-					PlayerPrefs.SetInt("Benefits_bullets", num);
+					PlayerPrefs.SetInt("Benefits_bullets", bullets);
 					if (PlayerPrefs.HasKey("Benefits_bullets_local"))
 					{
-						int @int = PlayerPrefs.GetInt("Benefits_bullets_local");
-						if (@int <= num2)
+						int timesUsed = PlayerPrefs.GetInt("Benefits_bullets_local");
+						if (timesUsed <= maxUses)
 						{
 							GlobalBenefits.havebulletbenefittemp = true;
 							this.ChangeLogoToBonus();
@@ -193,18 +193,18 @@ public class GlobalBenefits : BaseInterface
 						this.ChangeLogoToBonus();
 					}
 				}
-				if (text == "cards")
+				if (benefitType == "cards")
 				{
-					int num3;
-					if (!int.TryParse(array2[5], out num3))
+					int maxUses;
+					if (!int.TryParse(array2[5], out maxUses))
 					{
 						continue;
 					}
 					GlobalBenefits.benefitcardspack = 1;
 					if (PlayerPrefs.HasKey("Benefits_cards_local"))
 					{
-						int int2 = PlayerPrefs.GetInt("Benefits_cards_local");
-						if (int2 <= num3)
+						int timesUsed = PlayerPrefs.GetInt("Benefits_cards_local");
+						if (timesUsed <= maxUses)
 						{
 							this.havecardbenefittemp = true;
 							this.ChangeLogoToBonus();
@@ -222,18 +222,18 @@ public class GlobalBenefits : BaseInterface
 						this.ChangeLogoToBonus();
 					}
 				}
-				if (text == "cardspack2")
+				if (benefitType == "cardspack2")
 				{
-					int num4;
-					if (!int.TryParse(array2[5], out num4))
+					int maxUses;
+					if (!int.TryParse(array2[5], out maxUses))
 					{
 						continue;
 					}
 					GlobalBenefits.benefitcardspack = 2;
 					if (PlayerPrefs.HasKey("Benefits_cardspack2_local"))
 					{
-						int int3 = PlayerPrefs.GetInt("Benefits_cardspack2_local");
-						if (int3 <= num4)
+						int timesUsed = PlayerPrefs.GetInt("Benefits_cardspack2_local");
+						if (timesUsed <= maxUses)
 						{
 							this.havecardbenefittemp = true;
 							this.ChangeLogoToBonus();
@@ -251,18 +251,18 @@ public class GlobalBenefits : BaseInterface
 						this.ChangeLogoToBonus();
 					}
 				}
-				if (text == "cardspack3")
+				if (benefitType == "cardspack3")
 				{
-					int num5;
-					if (!int.TryParse(array2[5], out num5))
+					int maxUses;
+					if (!int.TryParse(array2[5], out maxUses))
 					{
 						continue;
 					}
 					GlobalBenefits.benefitcardspack = 3;
 					if (PlayerPrefs.HasKey("Benefits_cardspack3_local"))
 					{
-						int int4 = PlayerPrefs.GetInt("Benefits_cardspack3_local");
-						if (int4 <= num5)
+						int timesUsed = PlayerPrefs.GetInt("Benefits_cardspack3_local");
+						if (timesUsed <= maxUses)
 						{
 							this.havecardbenefittemp = true;
 							this.ChangeLogoToBonus();
@@ -280,18 +280,18 @@ public class GlobalBenefits : BaseInterface
 						this.ChangeLogoToBonus();
 					}
 				}
-				if (text == "cardspack4")
+				if (benefitType == "cardspack4")
 				{
-					int num6;
-					if (!int.TryParse(array2[5], out num6))
+					int maxUses;
+					if (!int.TryParse(array2[5], out maxUses))
 					{
 						continue;
 					}
 					GlobalBenefits.benefitcardspack = 4;
 					if (PlayerPrefs.HasKey("Benefits_cardspack4_local"))
 					{
-						int int5 = PlayerPrefs.GetInt("Benefits_cardspack4_local");
-						if (int5 <= num6)
+						int timesUsed = PlayerPrefs.GetInt("Benefits_cardspack4_local");
+						if (timesUsed <= maxUses)
 						{
 							this.havecardbenefittemp = true;
 							this.ChangeLogoToBonus();
@@ -320,7 +320,7 @@ public class GlobalBenefits : BaseInterface
 		WWW benefitwww = new WWW(url);
 		while (!benefitwww.isDone)
 		{
-			if (Time.time - this.timeStarted > 2f)
+			if (Time.time - this.timeStarted > timeout)
 			{
 				this.isDownloading = false;
 				benefitwww.Dispose();
