@@ -25,7 +25,7 @@ public class LoadTutorialFromMain : MonoBehaviour
 
     private void Refresh()
     {
-        if (GameCore.CheckSaveExistance(6))
+        if (GameCore.CheckSaveExistance(Constants.Tutorial1))
         {
             TutButton1.GetComponent<Collider>().enabled = true;
         }
@@ -34,7 +34,7 @@ public class LoadTutorialFromMain : MonoBehaviour
             TutButton1.GetComponent<Collider>().enabled = false;
         }
 
-        if (GameCore.CheckSaveExistance(7))
+        if (GameCore.CheckSaveExistance(Constants.Tutorial2))
         {
             TutButton2.GetComponent<Collider>().enabled = true;
         }
@@ -43,7 +43,7 @@ public class LoadTutorialFromMain : MonoBehaviour
             TutButton2.GetComponent<Collider>().enabled = false;
         }
 
-        if (GameCore.CheckSaveExistance(8))
+        if (GameCore.CheckSaveExistance(Constants.Tutorial3))
         {
             TutButton3.GetComponent<Collider>().enabled = true;
         }
@@ -55,19 +55,19 @@ public class LoadTutorialFromMain : MonoBehaviour
 
     public void Tutorial1SlotLoad()
     {
-        StartCoroutine(LoadSlot(6));
+        StartCoroutine(LoadSlot(Constants.Tutorial1));
         GlobalTutorial.tutorialcount = 10;
     }
 
     public void Tutorial2SlotLoad()
     {
-        StartCoroutine(LoadSlot(7));
+        StartCoroutine(LoadSlot(Constants.Tutorial2));
         GlobalTutorial.tutorialcount = 36;
     }
 
     public void Tutorial3SlotLoad()
     {
-        StartCoroutine(LoadSlot(8));
+        StartCoroutine(LoadSlot(Constants.Tutorial3));
         GlobalTutorial.tutorialcount = 63;
     }
 
