@@ -29,11 +29,11 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("localization_key", 0);
+			return PlayerPrefs.GetInt(LOCALISATION_KEY, 0);
 		}
 		set
 		{
-			PlayerPrefs.SetInt("localization_key", value);
+			PlayerPrefs.SetInt(LOCALISATION_KEY, value);
 			PlayerPrefs.Save();
 		}
 	}
@@ -42,12 +42,12 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetFloat("volume_music", 0.5f);
+			return PlayerPrefs.GetFloat(MUSIC_VOLUME_KEY, 0.5f);
 		}
 		set
 		{
-			float num = Mathf.Clamp(value, 0f, 1f);
-			PlayerPrefs.SetFloat("volume_music", num);
+			float volume = Mathf.Clamp(value, 0f, 1f);
+			PlayerPrefs.SetFloat(MUSIC_VOLUME_KEY, volume);
 			PlayerPrefs.Save();
 			if (this.MusicVolumeChanged != null)
 			{
@@ -60,12 +60,12 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetFloat("sound_effects_volume", 1f);
+			return PlayerPrefs.GetFloat(SOUND_EFFECTS_VOLUME_KEY, 1f);
 		}
 		set
 		{
-			float num = Mathf.Clamp(value, 0f, 1f);
-			PlayerPrefs.SetFloat("sound_effects_volume", num);
+			float volume = Mathf.Clamp(value, 0f, 1f);
+			PlayerPrefs.SetFloat(SOUND_EFFECTS_VOLUME_KEY, volume);
 			PlayerPrefs.Save();
 			if (this.SoundVolumeChanged != null)
 			{
@@ -78,11 +78,11 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("music_enabled", 1) != 0;
+			return PlayerPrefs.GetInt(MUSIC_ENABLED_KEY, 1) != 0;
 		}
 		set
 		{
-			PlayerPrefs.SetInt("music_enabled", (!value) ? 0 : 1);
+			PlayerPrefs.SetInt(MUSIC_ENABLED_KEY, (!value) ? 0 : 1);
 			PlayerPrefs.Save();
 			if (this.MusicStateChanged != null)
 			{
@@ -95,11 +95,11 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("sound_effects_enabled", 1) != 0;
+			return PlayerPrefs.GetInt(SOUND_EFFECTS_ENABLED_KEY, 1) != 0;
 		}
 		set
 		{
-			PlayerPrefs.SetInt("sound_effects_enabled", (!value) ? 0 : 1);
+			PlayerPrefs.SetInt(SOUND_EFFECTS_ENABLED_KEY, (!value) ? 0 : 1);
 			PlayerPrefs.Save();
 			if (this.SoundStateChanged != null)
 			{
@@ -112,12 +112,12 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetFloat("squad_speed", 1f);
+			return PlayerPrefs.GetFloat(SQUAD_SPEED_KEY, 1f);
 		}
 		set
 		{
-			float num = Mathf.Clamp(value, 0.5f, 2f);
-			PlayerPrefs.SetFloat("squad_speed", num);
+			float speed = Mathf.Clamp(value, 0.5f, 2f);
+			PlayerPrefs.SetFloat(SQUAD_SPEED_KEY, speed);
 			PlayerPrefs.Save();
 		}
 	}
@@ -126,12 +126,12 @@ public class UserPreferences
 	{
 		get
 		{
-			return PlayerPrefs.GetFloat("battle_speed", 1f);
+			return PlayerPrefs.GetFloat(BATTLE_ANIMATION_SPEED_KEY, 1f);
 		}
 		set
 		{
-			float num = Mathf.Clamp(value, 1f, 3f);
-			PlayerPrefs.SetFloat("battle_speed", num);
+			float speed = Mathf.Clamp(value, 1f, 3f);
+			PlayerPrefs.SetFloat(BATTLE_ANIMATION_SPEED_KEY, speed);
 			PlayerPrefs.Save();
 		}
 	}
