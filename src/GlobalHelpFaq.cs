@@ -72,20 +72,20 @@ public class GlobalHelpFaq : MonoBehaviour
 	{
 		this.ResetScroll();
 		this.hintslabel.text = GlobalSettings.Localization.LocalizeString("metro_helper_title_tip");
-		string parser = GlobalSettings.Localization.LocalizeString("metro_helper_economics_0");
-		this.economyLabel.text = "        " + this.Parse(parser);
+		string text = GlobalSettings.Localization.LocalizeString("metro_helper_economics_0");
+		this.economyLabel.text = "        " + this.Parse(text);
 		this.EconomyGo.SetActive(true);
 		this.FaqMainGo.SetActive(false);
 		this.HintsGo.SetActive(false);
 	}
 
-	private string Parse(string parser)
+	private string Parse(string text)
 	{
-		if (parser.Contains("\\n"))
+		if (text.Contains("\\n"))
 		{
-			parser = parser.Replace("\\n", Environment.NewLine + "        ");
+			text = text.Replace("\\n", Environment.NewLine + "        ");
 		}
-		return parser;
+		return text;
 	}
 
 	public void OpenFaq()
@@ -131,12 +131,12 @@ public class GlobalHelpFaq : MonoBehaviour
 	public void InitializeFaq()
 	{
 		this.isFaqInstance = true;
-		GameObject[] array = new GameObject[this.faqcount];
+		GameObject[] faqItems = new GameObject[this.faqcount];
 		for (int i = 0; i < this.faqcount; i++)
 		{
 			if (Application.platform == RuntimePlatform.Android)
 			{
-				array[i] = NGUITools.AddChild(this.gridgo, this.FaqPrefab);
+				faqItems[i] = NGUITools.AddChild(this.gridgo, this.FaqPrefab);
 				if (i == 7)
 				{
 					NGUITools.AddChild(this.gridgo, this.FaqLinkPrefab1);
@@ -146,29 +146,29 @@ public class GlobalHelpFaq : MonoBehaviour
 					NGUITools.AddChild(this.gridgo, this.FaqLinkPrefab2);
 				}
 				string text = GlobalSettings.Localization.LocalizeString("metro_helper_faq_" + i);
-				array[i].GetComponent<UILabel>().text = this.Parse(text, i);
+				faqItems[i].GetComponent<UILabel>().text = this.Parse(text, i);
 			}
 			else if (i != 7 && i != 8)
 			{
-				array[i] = NGUITools.AddChild(this.gridgo, this.FaqPrefab);
-				string text2 = GlobalSettings.Localization.LocalizeString("metro_helper_faq_" + i);
-				array[i].GetComponent<UILabel>().text = this.Parse(text2, i);
+				faqItems[i] = NGUITools.AddChild(this.gridgo, this.FaqPrefab);
+				string text = GlobalSettings.Localization.LocalizeString("metro_helper_faq_" + i);
+				faqItems[i].GetComponent<UILabel>().text = this.Parse(text, i);
 			}
 		}
 		this.gridgo.GetComponent<UITable>().Reposition();
 		base.gameObject.GetComponentInChildren<UIScrollBar>().value = 0f;
 	}
 
-	private string Parse(string parser, int i)
+	private string Parse(string text, int faqIndex)
 	{
-		if (parser.Contains("\\n"))
+		if (text.Contains("\\n"))
 		{
-			parser = parser.Replace("\\n", Environment.NewLine);
-			if (i != 7 && i != 8)
+			text = text.Replace("\\n", Environment.NewLine);
+			if (faqIndex != 7 && faqIndex != 8)
 			{
-				parser += Environment.NewLine;
+				text += Environment.NewLine;
 			}
 		}
-		return parser;
+		return text;
 	}
 }

@@ -17,12 +17,12 @@ public class GlobalHelpWorldHistory : MonoBehaviour
 		base.GetComponentInChildren<UIScrollBar>().value = 0f;
 	}
 
-	private string Parse(string parser)
+	private string Parse(string text)
 	{
-		if (parser.Contains("\\n"))
+		if (text.Contains("\\n"))
 		{
-			parser = parser.Replace("\\n", Environment.NewLine + "        ");
+			text = text.Replace("\\n", Environment.NewLine + "        ");
 		}
-		return parser;
+		return text;
 	}
 }
