@@ -277,9 +277,8 @@ public class TutorialManager : MonoBehaviour
 		
 		//Set sorting depth for inner GameObjects.
 		var go = tutorial.PhasesPrefabs[phase];
-		var index = phase;
-		var depth = tutorial.PhasesDepths != null && index < tutorial.PhasesDepths.Count && tutorial.PhasesDepths[index] > 0
-						? (tutorial.PhasesDepths[index])
+		var depth = tutorial.PhasesDepths != null && phase < tutorial.PhasesDepths.Count && tutorial.PhasesDepths[phase] > 0
+						? (tutorial.PhasesDepths[phase])
 						: tutorial.SortLayer;
 		
 		_spawnRoot.depth = depth;
@@ -292,11 +291,11 @@ public class TutorialManager : MonoBehaviour
 
 	public void SetPhase(string key, int phase)
 	{
-		var phaseDatas = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => string.Equals(x.SysName, key, StringComparison.OrdinalIgnoreCase));
+		var phaseData = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => string.Equals(x.SysName, key, StringComparison.OrdinalIgnoreCase));
 
-		if (phaseDatas != null)
+		if (phaseData != null)
 		{
-			phaseDatas.Phase = phase;
+			phaseData.Phase = phase;
 		}
 		else
 			_tutorialSaveData.PhaseDatas.Add(new PhaseData() { SysName = key, Phase = phase });
@@ -308,9 +307,9 @@ public class TutorialManager : MonoBehaviour
 		if (tutorial != null)
 		{
 			var tutorialPhase = -1;
-			var phaseDatas = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => string.Equals(x.SysName, key, StringComparison.OrdinalIgnoreCase));
-			if (phaseDatas != null)
-				tutorialPhase = phaseDatas.Phase;
+			var phaseData = _tutorialSaveData.PhaseDatas.FirstOrDefault(x => string.Equals(x.SysName, key, StringComparison.OrdinalIgnoreCase));
+			if (phaseData != null)
+				tutorialPhase = phaseData.Phase;
 
 			return tutorialPhase;
 		}

@@ -16,18 +16,18 @@ public class TutorialNextOrHide : MonoBehaviour
 
 	public virtual void OnClick()
 	{
-		TutorialManager managet = FindObjectOfType<TutorialManager>();
+		TutorialManager manager = FindObjectOfType<TutorialManager>();
 
-		if (managet == null)
+		if (manager == null)
 			return;
 
 		if (_hideThisAfterClick)
 		{
-			managet.HideAll();
+			manager.HideAll();
 		}
 		else
 		{
-			managet.ShowTutorial(_nextTutorial, _nextPhase);
+			manager.ShowTutorial(_nextTutorial, _nextPhase);
 		}
 	}
 }
