@@ -155,16 +155,16 @@ public class BookStoreWindows : BaseInterface
 		}
 	}
 
-    private void EnableButton(UIButton buyFull, UILabel labelFull, string price)
+    private void EnableButton(UIButton button, UILabel label, string price)
     {
-        buyFull.isEnabled = true;
-        labelFull.text = GlobalSettings.Localization["buy-label"] + " " + price;
+        button.isEnabled = true;
+        label.text = GlobalSettings.Localization["buy-label"] + " " + price;
     }
 
-    private void DisableButton(UIButton buyFull, UILabel labelFull)
+    private void DisableButton(UIButton button, UILabel label)
     {
-        buyFull.isEnabled = false;
-        labelFull.text = GlobalSettings.Localization["already-bought"];
+        button.isEnabled = false;
+        label.text = GlobalSettings.Localization["already-bought"];
     }
     
 	public void OnBuySecondPush()
@@ -185,7 +185,7 @@ public class BookStoreWindows : BaseInterface
 	    Persistant.Splash.CheckInternet (x => OnConnectionCheck ("BookStore_Buy_Book1_Full_Push", Metro2033Product.Book1_Full, x));
 	}
 
-	private void OnConnectionCheck(string logger, Metro2033Product product, bool hasConnection)
+	private void OnConnectionCheck(string eventName, Metro2033Product product, bool hasConnection)
 	{
 		_successfull = false;
 
@@ -194,7 +194,7 @@ public class BookStoreWindows : BaseInterface
 			
 			if(Unibiller.Initialised)
 			{
-				AnalyticsLogger.LogEvent(logger, new Dictionary<string, string>(), false);
+				AnalyticsLogger.LogEvent(eventName, new Dictionary<string, string>(), false);
 				currentproduct=product.ToString();
 				PurchaseManager.Instance.PurchaseProduct(product, OnPurchaseFinished);
 			}

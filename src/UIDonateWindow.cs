@@ -6,8 +6,8 @@ public class UIDonateWindow : BaseInterface
 {
 	public void Awake()
 	{
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Show", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Show", new Dictionary<string, string>{ {"quest", questName} });
 	}
 
     public void PurchaseProduct(Metro2033Product product)
@@ -45,43 +45,43 @@ public class UIDonateWindow : BaseInterface
 
     public void PurchaseBulletsSmall()
     {
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Bullets_Small_Push", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Bullets_Small_Push", new Dictionary<string, string>{ {"quest", questName} });
         this.PurchaseProduct(Metro2033Product.BulletsSmall);
     }
 
     public void PurchaseBulletsBig()
     {
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Bullets_Big_Push", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Bullets_Big_Push", new Dictionary<string, string>{ {"quest", questName} });
         this.PurchaseProduct(Metro2033Product.BulletsBig);
     }
 
     public void PurchaseBulletsHuge()
     {
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Bullets_Huge_Push", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Bullets_Huge_Push", new Dictionary<string, string>{ {"quest", questName} });
         this.PurchaseProduct(Metro2033Product.BulletsHuge);
     }
 
     public void PurchaseFoodSmall()
     {
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Food_Small_Push", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Food_Small_Push", new Dictionary<string, string>{ {"quest", questName} });
         this.PurchaseProduct(Metro2033Product.FoodSmall);
     }
 
     public void PurchaseFoodBig()
     {
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Food_Big_Push", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Food_Big_Push", new Dictionary<string, string>{ {"quest", questName} });
         this.PurchaseProduct(Metro2033Product.FoodBig);
     }
 
     public void PurchaseFoodHuge()
     {
-		string questName1 = MapCore.QuestManager.ExtractActiveQuestName ();
-		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Food_Huge_Push", new Dictionary<string, string>{ {"quest", questName1} });
+		string questName = MapCore.QuestManager.ExtractActiveQuestName ();
+		AnalyticsLogger.LogEvent ("ResourceStore_Buy_Food_Huge_Push", new Dictionary<string, string>{ {"quest", questName} });
         this.PurchaseProduct(Metro2033Product.FoodHuge);
     }
 }
