@@ -21,7 +21,7 @@ public class GoogleAnalytics : MonoBehaviour
 
 	public GoogleAnalyticsV4 PremiumAnalytics;
 
-	private GoogleAnalyticsV4 googleAnalyticsVar;
+	private GoogleAnalyticsV4 activeAnalytics;
 
 	public static float purchasecount;
 
@@ -31,22 +31,22 @@ public class GoogleAnalytics : MonoBehaviour
 	{
 		if (Constants.IsSpainVersion)
 		{
-			this.googleAnalyticsVar = this.SpainAnalytics;
+			this.activeAnalytics = this.SpainAnalytics;
 		}
 		else if (Constants.IsPolishVersion)
 		{
-			this.googleAnalyticsVar = this.PolishAnalytics;
+			this.activeAnalytics = this.PolishAnalytics;
 		}
 		else if (Constants.IsPremium)
 		{
-			this.googleAnalyticsVar = this.PremiumAnalytics;
+			this.activeAnalytics = this.PremiumAnalytics;
 		}
 		else
 		{
-			this.googleAnalyticsVar = this.NormalAnalytics;
+			this.activeAnalytics = this.NormalAnalytics;
 		}
-		this.googleAnalyticsVar.DispatchHits();
-		this.googleAnalyticsVar.StartSession();
+		this.activeAnalytics.DispatchHits();
+		this.activeAnalytics.StartSession();
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.WP8Player)
 		{
 			this.SetUniqueID();

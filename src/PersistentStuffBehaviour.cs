@@ -76,7 +76,7 @@ public class PersistentStuffBehaviour : MonoBehaviour
             GoogleAnalyticsV4.instance.LogScreen("Main menu");
         }
 
-        UniRate.Instance.OnPromptedForRating += InstanceOnOnPromptedForRating;
+        UniRate.Instance.OnPromptedForRating += OnPromptedForRating;
     }
 
 
@@ -90,7 +90,7 @@ public class PersistentStuffBehaviour : MonoBehaviour
         return false;
     }
 
-    private void InstanceOnOnPromptedForRating()
+    private void OnPromptedForRating()
     {
         if (MapCore.IsActive)
         {
