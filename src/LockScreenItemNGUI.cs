@@ -40,8 +40,8 @@ public class LockScreenItemNGUI : MonoBehaviour
         {
             _highlight.gameObject.SetActive(false);
         }
-        var label = _description.gameObject.GetComponent<UILabelLocalizer>();
-        label.LocalizationKey = GetDescription();
+        var localizer = _description.gameObject.GetComponent<UILabelLocalizer>();
+        localizer.LocalizationKey = GetDescription();
     }
 
     public void Show()

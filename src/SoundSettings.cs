@@ -21,13 +21,13 @@ public class SoundSettings
 
     public int GetPriority(UnitSounds sound)
     {
-        var soundPrior = Bindings.FirstOrDefault(x=> x.SoundType == sound);
-        return soundPrior != null?soundPrior.Priority:0;
+        var binding = Bindings.FirstOrDefault(x=> x.SoundType == sound);
+        return binding != null?binding.Priority:0;
     }
 
     public float GetChances(UnitSounds sound)
     {
-        var soundPrior = Bindings.FirstOrDefault(x => x.SoundType == sound);
-        return soundPrior != null?soundPrior.Chances:0;
+        var binding = Bindings.FirstOrDefault(x => x.SoundType == sound);
+        return binding != null?binding.Chances:0;
     }
 }
