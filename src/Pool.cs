@@ -24,7 +24,7 @@ public static class Pool
 
     public static GameObject Instantiate(GameObject original, Transform parent)
     {
-        GameObject instance = (GameObject) Object.Instantiate(original);
+        GameObject instance = Object.Instantiate(original);
         instance.transform.parent = parent;
         _originals.Add(instance, original);
         foreach (PoolComponent component in instance.GetComponentsInChildren<PoolComponent>(true))
