@@ -163,7 +163,7 @@ public class GameLocalization
 
     private void LoadStrings()
     {
-        string path = string.Format("CSV/Locale/{0}-locale", CurrentLanguage.ToString().ToLower());
+        string path = string.Format(Constants.Paths.Locale, CurrentLanguage.ToString().ToLower());
 
         Stream dataStream = (Application.platform == RuntimePlatform.WindowsPlayer) ? GetFileStream(path) : GetResourceStream(path);
         StreamReader streamReader = new StreamReader(dataStream);
@@ -205,7 +205,7 @@ public class GameLocalization
 
     private void LoadStations()
     {
-        string path = string.Format("CSV/Locale/{0}-locale-stations", CurrentLanguage.ToString().ToLower());
+        string path = string.Format(Constants.Paths.LocaleStations, CurrentLanguage.ToString().ToLower());
 
         Stream dataStream = (Application.platform == RuntimePlatform.WindowsPlayer) ? GetFileStream(path) : GetResourceStream(path);
         StreamReader streamReader = new StreamReader(dataStream);
