@@ -134,9 +134,9 @@ public class CardsMarket : BaseInterface
 	{
         int percent = 18;
         int basePrice = 500;
-        int radnom = UnityEngine.Random.Range(1, percent);
+        int steps = UnityEngine.Random.Range(1, percent);
         int minMoney = 1000;
-        return minMoney + basePrice * radnom;
+        return minMoney + basePrice * steps;
         
 	}
 
@@ -366,45 +366,44 @@ public class CardsMarket : BaseInterface
     }
     private void RandomCardIcon(int pack)
     {
-        string a = String.Empty;
-        int i = 0, j = 0;
-        string def = String.Empty;
+        int firstIcon = 0, endIcon = 0;
+        string defaultIcon = String.Empty;
         if (pack == 1)
         {
-            def = "unit-unknown";
-            i = 0;
-            j = 0;
+            defaultIcon = "unit-unknown";
+            firstIcon = 0;
+            endIcon = 0;
         }
         if (pack == 2)
         {
-            def = "unit-cockroach";
-            i = 0;
-            j = 5;
+            defaultIcon = "unit-cockroach";
+            firstIcon = 0;
+            endIcon = 5;
         }
         if (pack == 3)
         {
-            def = "unit-syringe";
-            i = 5;
-            j = 10;
+            defaultIcon = "unit-syringe";
+            firstIcon = 5;
+            endIcon = 10;
         }
         if (pack == 4)
         {
-            def = "unit-dog";
-            i = 10;
-            j = 15;
+            defaultIcon = "unit-dog";
+            firstIcon = 10;
+            endIcon = 15;
         }
-        for (int k = i; k < j; k++)
+        for (int k = firstIcon; k < endIcon; k++)
         {
             if (GoldCards[pack - 1].spriteName == "unit-" + cards_iconNames[k])
             {
-                if (k < j - 1)
+                if (k < endIcon - 1)
                 {
                     GoldCards[pack - 1].spriteName = "unit-" + cards_iconNames[k + 1];
                     return;
                 }
                 else
                 {
-                    GoldCards[pack - 1].spriteName = def;
+                    GoldCards[pack - 1].spriteName = defaultIcon;
                 }
             }
         }
