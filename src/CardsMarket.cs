@@ -76,15 +76,15 @@ public class CardsMarket : BaseInterface
     }
     private void CommonsToRealMassive()
     {
-        double z = 0;
+        double total = 0;
         for (int i = 0; i < commons.Length; i++) 
         {
-            z += commons[i];
+            total += commons[i];
         }
-        commons[0] /= z;
+        commons[0] /= total;
         for (int i = 1; i < commons.Length; i++)
         {
-            commons[i] = (commons[i] / z + commons[i - 1]);
+            commons[i] = (commons[i] / total + commons[i - 1]);
         }
         commons[commons.Length - 1] = 1;
     }
@@ -142,7 +142,7 @@ public class CardsMarket : BaseInterface
 
     public string GenerateCards(int cardtype)
     {
-        float z = 0;
+        float highest = 0;
         float newvalue;
         string finalsprite = String.Empty;
         System.Random random = new System.Random();
@@ -163,9 +163,9 @@ public class CardsMarket : BaseInterface
         for (int i = 0; i < 5; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max);
-            if (newvalue > z)
+            if (newvalue > highest)
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }
@@ -175,9 +175,9 @@ public class CardsMarket : BaseInterface
         for (int i = 5; i < 10; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max);
-            if (newvalue > z)
+            if (newvalue > highest)
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }
@@ -187,9 +187,9 @@ public class CardsMarket : BaseInterface
         for (int i = 10; i < 15; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max);
-            if (newvalue > z)
+            if (newvalue > highest)
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }
@@ -199,9 +199,9 @@ public class CardsMarket : BaseInterface
         for (int i = 15; i < 20; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max) * mainvar;
-            if (newvalue > z)
+            if (newvalue > highest)
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }
@@ -212,9 +212,9 @@ public class CardsMarket : BaseInterface
         for (int i = 5; i < 21; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max) * mainvar;
-            if (newvalue > z && choices.Contains(i))
+            if (newvalue > highest && choices.Contains(i))
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }
@@ -225,9 +225,9 @@ public class CardsMarket : BaseInterface
         for (int i = 0; i < 22; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max) * mainvar;
-            if (newvalue > z && choices.Contains(i))
+            if (newvalue > highest && choices.Contains(i))
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }
@@ -238,9 +238,9 @@ public class CardsMarket : BaseInterface
         for (int i = 8; i < 23; i++)
         {
             newvalue = UnityEngine.Random.Range(min, max) * mainvar;
-            if (newvalue > z && choices.Contains(i))
+            if (newvalue > highest && choices.Contains(i))
             {
-                z = newvalue;
+                highest = newvalue;
                 finalsprite = cards_iconNames[i];
             }
         }

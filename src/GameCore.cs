@@ -121,25 +121,25 @@ public static class GameCore
 		}
 		else
 		{
-			var s = string.Empty;
-			if (slot == Constants.AutoSaveSlot) { s = GlobalSettings.Localization.LocalizeString("save-autosave"); }
-			else if (slot == Constants.NextDaySlot) { s = GlobalSettings.Localization.LocalizeString("save-new-day"); }
-			else s = string.Format(GlobalSettings.Localization.LocalizeString("save-no-data"), (slot - 1).ToString());
-			s += " " + GlobalSettings.Localization.LocalizeString("save-exists"); 
-			return s;
+			var slotName = string.Empty;
+			if (slot == Constants.AutoSaveSlot) { slotName = GlobalSettings.Localization.LocalizeString("save-autosave"); }
+			else if (slot == Constants.NextDaySlot) { slotName = GlobalSettings.Localization.LocalizeString("save-new-day"); }
+			else slotName = string.Format(GlobalSettings.Localization.LocalizeString("save-no-data"), (slot - 1).ToString());
+			slotName += " " + GlobalSettings.Localization.LocalizeString("save-exists"); 
+			return slotName;
 		}
 
 	}
 
 	public static void SetSlotName(int slot)
 	{
-		var s = string.Empty;
+		var slotName = string.Empty;
 
-		if (slot == Constants.AutoSaveSlot) { s = GlobalSettings.Localization.LocalizeString("save-autosave"); }
-		else if (slot == Constants.NextDaySlot) { s = GlobalSettings.Localization.LocalizeString("save-new-day"); }
-		else s = (slot - 1).ToString();
+		if (slot == Constants.AutoSaveSlot) { slotName = GlobalSettings.Localization.LocalizeString("save-autosave"); }
+		else if (slot == Constants.NextDaySlot) { slotName = GlobalSettings.Localization.LocalizeString("save-new-day"); }
+		else slotName = (slot - 1).ToString();
 
-		var resultString = string.Format(GlobalSettings.Localization.LocalizeString("save-format"), s, MapCore.Map.TurnNumber.ToString(), System.DateTime.Now.ToString("T"));
+		var resultString = string.Format(GlobalSettings.Localization.LocalizeString("save-format"), slotName, MapCore.Map.TurnNumber.ToString(), System.DateTime.Now.ToString("T"));
 
 		PlayerPrefs.SetString("slot_data_" + slot, resultString);
 	}
